@@ -1,0 +1,6 @@
+using LandeRo.Network;
+
+namespace TorviNex.Types;
+public class OrderCancelRequestData : NetworkData {
+  public OrderRequestData orderRequest = new();
+}

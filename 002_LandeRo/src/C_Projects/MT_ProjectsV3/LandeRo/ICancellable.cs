@@ -1,0 +1,7 @@
+namespace LandeRo
+{
+    public interface ICancellable
+    {
+        public void Cancel();
+    }
+}

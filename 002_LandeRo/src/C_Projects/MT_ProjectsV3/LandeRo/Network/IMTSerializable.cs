@@ -1,0 +1,8 @@
+namespace LandeRo.Network
+{
+    public interface IMTSerializable
+    {
+        byte[] Serialize();
+        bool Deserialize(byte[] data);
+    }
+}

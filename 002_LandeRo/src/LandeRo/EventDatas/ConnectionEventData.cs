@@ -1,0 +1,10 @@
+using LiteNetLib;
+
+namespace LandeRo.EventDatas
+{
+    public class ConnectionEventData : EventData
+    {
+        public NetPeer peer;
+        public DisconnectInfo disconnectInfo;
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace LandeRo.Structs
+{
+    [Serializable]
+    public class FilterInfo : FilterMarketType
+    {
+        public string asset;
+    }
+}

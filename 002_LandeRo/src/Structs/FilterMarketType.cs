@@ -1,0 +1,11 @@
+using LandeRo.Types;
+using System;
+
+namespace LandeRo.Structs
+{
+    [Serializable]
+    public class FilterMarketType : FilterTimeStamp
+    {
+        public MarketType marketType;
+    }
+}

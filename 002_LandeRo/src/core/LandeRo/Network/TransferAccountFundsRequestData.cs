@@ -1,0 +1,64 @@
+using LandeRo.Types;
+using LandeRo.Utils;
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace LandeRo.Network
+{
+	public class TransferAccountFundsRequestData : NetworkData
+	{
+		public ExchangeType exchangeType;
+		public AccountType transferFrom;
+		public AccountType transferTo;
+		public string asset;
+		public double amount;
+
+		public override byte[] Serialize()
+		{
+			using(MemoryStream ms = new MemoryStream())
+			using(BinaryWriter bw = new BinaryWriter(ms))
+			{
+				try
+				{
+					bw.Write((byte)exchangeType);
+					bw.Write((byte)transferFrom);
+					bw.Write((byte)transferTo);
+					bw.Write(asset ?? "");
+					bw.Write(amount);
+
+					bw.Flush();
+					return ms.ToArray();
+				}
+				catch(Exception ex)
+				{
+					LandeRoUtils.MTLog(MTLogLevel.ERROR, ex.Message);
+					return null;
+				}
+			}
+		}
+
+		public override bool Deserialize(byte[] data)
+		{
+			using(MemoryStream ms = new MemoryStream(data))
+			using(BinaryReader br = new BinaryReader(ms))
+			{
+				try
+				{
+					exchangeType = (ExchangeType)br.ReadByte();
+					transferFrom = (AccountType)br.ReadByte();
+					transferTo = (AccountType)br.ReadByte();
+					asset = br.ReadString();
+					amount = br.ReadDouble();
+
+					return true;
+				}
+				catch(Exception ex)
+				{
+					LandeRoUtils.MTLog(MTLogLevel.ERROR, ex.Message);
+					return false;
+				}
+			}
+		}
+	}
+}
