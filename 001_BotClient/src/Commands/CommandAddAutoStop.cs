@@ -1,11 +1,9 @@
 using TorviNex.Client;
-using TorviNex.Commands.Collections;
 using TorviNex.Commands.Managers;
 using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
-using TorviNex.Types.Enums.Command;
 using TorviNex.Utils;
 using LandeRo;
 using LandeRo.Algorithms;
@@ -13,7 +11,6 @@ using LandeRo.Types;
 using LandeRo.Utils;
 using System.Collections.Concurrent;
 using System.Text;
-using static TorviNex.Types.Enums.Exchange.EnumExchangeCommands;
 
 namespace TorviNex.Commands
 {

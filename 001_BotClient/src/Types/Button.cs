@@ -34,7 +34,8 @@ namespace TorviNex.Types
         {
             CALLBACK = 1,
             URL = 2,
-            WEB_APP = 3
+            WEB_APP = 3,
+            BUTTON = 4
         }
     }
     public static class BaseButtons

@@ -390,7 +390,23 @@ namespace LandeRo.Network
        [LandeRo.Utils.MarkerAttrubute(MarkerValueFieldType.INT, MarkerType.ORDER_LONG_COUNT)] ORDER_LONG_COUNT,
        [LandeRo.Utils.MarkerAttrubute(MarkerValueFieldType.INT, MarkerType.ORDER_SHORT_COUNT)] ORDER_SHORT_COUNT,
 
-       [LandeRo.Utils.MarkerAttrubute(MarkerValueFieldType.LONG, MarkerType.WORKING_TIME)] WORKING_TIME
+       [LandeRo.Utils.MarkerAttrubute(MarkerValueFieldType.LONG, MarkerType.WORKING_TIME)] WORKING_TIME,
+
+       // legacy markers, mapped onto current ones by AlgorithmValidator
+       DELTA_2MIN,
+       RELATIVE_DELTA_2MIN,
+       DELTA_4MIN,
+       RELATIVE_DELTA_4MIN,
+       DELTA_10MIN,
+       RELATIVE_DELTA_10MIN,
+       DELTA_20MIN,
+       RELATIVE_DELTA_20MIN,
+       DELTA_40MIN,
+       RELATIVE_DELTA_40MIN,
+       DELTA_80MIN,
+       RELATIVE_DELTA_80MIN,
+       RELATIVE_DELTA_48H,
+       QUOTE_VOLUME_48H
 
     }
 }

@@ -609,6 +609,12 @@ namespace LandeRo
 
 		private void ProcessCoreServiceReply(in NetworkMessage data)
 		{
+			if(!CoreServiceControllerData.TryDeserialize(in data, out var reply))
+			{
+				LandeRoUtils.MTLog(MTLogLevel.ERROR, "CoreServiceReply Deserialize error: " + reply.SerializationError);
+				return;
+			}
+			LandeRoUtils.MTLog(MTLogLevel.INFO, $"Core service reply [{reply.Command}]: {reply.CommandReply}");
         }
 
 		private void ProcessLeverageInfoUpdateData(NetworkMessage data)

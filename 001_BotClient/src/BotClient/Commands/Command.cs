@@ -6,11 +6,11 @@ using TorviNex.Types.Enums;
 using TorviNex.Utils;
 using LandeRo;
 using System.Collections.Concurrent;
-using StepType = TorviNex.Types.Enums.Command.StepType;
+using StepType = TorviNex.Commands.Command.StepType;
 
 namespace TorviNex.Commands;
 
-public abstract class Command : Manager, IDisposable
+public abstract partial class Command : Manager, IDisposable
 {
     protected readonly SelectedProfiles _selectedProfiles;
     protected readonly CommandType _backCommand;
@@ -153,7 +153,7 @@ public abstract class Command : Manager, IDisposable
         else
         {
             _cancellation = new CancellationTokenSource();
-            _steps.Set(StepType.EXECUTE);
+            _steps.Set(StepType.REPEAT);
             return ExecuteMessage();
         }
     }
@@ -262,8 +262,8 @@ public abstract class Command : Manager, IDisposable
                 _steps.TryAdd(_steps.Count, step);
             }
 
-            _steps.TryAdd(_steps.Count, StepType.PROFILE);
-            _steps.TryAdd(_steps.Count, StepType.EXECUTE);
+            _steps.TryAdd(_steps.Count, StepType.CONFIRM);
+            _steps.TryAdd(_steps.Count, StepType.REPEAT);
             _currentStep = new KeyValuePair<int, StepType>(0, _steps[0]);
         }
 

@@ -5,7 +5,6 @@ using TorviNex.Exchanges;
 using TorviNex.Messangers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
-using TorviNex.Types.Enums.Command;
 using TorviNex.Utils;
 using LandeRo.Network;
 using LandeRo.Types;
@@ -37,7 +36,7 @@ namespace TorviNex.Commands
             if (transferData != null && selectedProfiles != null)
             {
                 _selectedProfiles.Rewrite(selectedProfiles);
-                _steps.Set(StepType.EXECUTE);
+                _steps.Set(StepType.CONFIRM);
             }
             else
             {
@@ -84,6 +83,22 @@ namespace TorviNex.Commands
             return mask.ToString();
         }
 
+        public override MessageData Message()
+        {
+            string text = Text();
+
+            return ChatMessages.AddDescription(text, _steps.CurrentStep.Value switch
+            {
+                StepType.PROFILE => ChatMessages.SelectProfile(ProfileManager),
+                StepType.MARKET => ChatMessages.AvailableMarket(_balance, _selectedProfiles.FirstExchangeType),
+                StepType.SYMBOL => ChatMessages.AvailableAssets(_balance[_request.transferFrom], _selectedProfiles.FirstExchangeType),
+                StepType.AMOUNT => ChatMessages.MessageAmount,
+                StepType.TO_MARKET => ChatMessages.MessageTransferMarket(_selectedProfiles.FirstExchangeType, _request.transferFrom, _request.asset),
+                StepType.CONFIRM => ChatMessages.MessageConfirm,
+                StepType.REPEAT => ChatMessages.MessageRepeatMessage,
+                _ => ChatMessages.MessageBadRequest,
+            });
+        }
 
         protected override MessageData HandleMessage(string text)
         {

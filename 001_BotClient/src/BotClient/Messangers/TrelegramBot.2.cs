@@ -3,7 +3,7 @@ using TorviNex.Commands.Managers;
 using TorviNex.Commands.Messages;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
-using LandeRo.Network.AlgorithmData;
+using static LandeRo.Network.AlgorithmData;
 using Telegram.Bot;
 using Telegram.Bot.Args;
 using Telegram.Bot.Exceptions;

@@ -2,7 +2,7 @@ using TorviNex.Commands;
 using TorviNex.Commands.Messages;
 using TorviNex.Types.Enums;
 using LandeRo.Network;
-using LandeRo.Network.AlgorithmData;
+using static LandeRo.Network.AlgorithmData;
 using LandeRo.Types;
 
 namespace TorviNex.Messangers;

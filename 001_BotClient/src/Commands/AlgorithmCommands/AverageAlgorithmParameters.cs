@@ -1,5 +1,4 @@
 using TorviNex.Types;
-using TorviNex.Types.Enums.Command;
 using System.Text;
 
 using TorviNex.Commands.Messages;

@@ -6,14 +6,13 @@ using Telegram.Bot;
 using Telegram.Bot.Types;
 
 using TorviNex.Client;
-using TorviNex.Commands.Data;
 using TorviNex.Commands.Messages;
 using TorviNex.Types;
-using TorviNex.Types.Enums.Command;
+using TorviNex.Types.Enums;
+using static TorviNex.Commands.Command;
 using TorviNex.Utils;
 
 using LandeRo;
-using LandeRo.Tasks;
 using LandeRo.Types;
 using LandeRo.Network;
 

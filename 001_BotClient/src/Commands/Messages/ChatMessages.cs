@@ -2,7 +2,6 @@ using TorviNex.Types;
 using TorviNex.Types.Enums;
 using LandeRo.Network;
 using LandeRo.Types;
-using LandeRo.Types.OrderBook;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
-using TorviNex.Types.Requests;
 using LandeRo;
 using LandeRo.Algorithms;
 using LandeRo.Network;

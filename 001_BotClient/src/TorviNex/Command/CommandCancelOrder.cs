@@ -1,6 +1,5 @@
 using TorviNex.Commands.Managers;
 using TorviNex.Commands.Messages;
-using TorviNex.Commands.Statistic;
 using TorviNex.Messangers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
@@ -11,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using static LandeRo.Enums;
 
 namespace TorviNex.Commands
 {

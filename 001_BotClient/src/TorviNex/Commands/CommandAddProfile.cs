@@ -2,7 +2,6 @@ using TorviNex.Client;
 using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
-using TorviNex.Types.Enums.Command;
 using TorviNex.Utils;
 using LandeRo;
 using System.Text;

@@ -2,7 +2,6 @@ using LandeRo.Network;
 using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
-using TorviNex.Types.Enums.Command;
 using TorviNex.Utils;
 using System.Text;
 

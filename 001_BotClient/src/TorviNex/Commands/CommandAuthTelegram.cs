@@ -1,7 +1,6 @@
 using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
-using TorviNex.Types.Enums.Command;
 using System.Text;
 
 namespace TorviNex.Commands

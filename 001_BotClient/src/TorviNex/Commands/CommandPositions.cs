@@ -1,7 +1,6 @@
 using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
-using TorviNex.Types.Commands;
 using TorviNex.Types.Enums;
 using TorviNex.Utils;
 using System.Text;

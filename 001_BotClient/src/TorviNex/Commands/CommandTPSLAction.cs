@@ -10,7 +10,6 @@ using TorviNex.Utils;
 using LandeRo;
 using LandeRo.Network;
 using LandeRo.Types;
-using TorviNex.Types.Enums.Command;
 
 namespace TorviNex.Commands;
 

@@ -6,7 +6,6 @@ using TorviNex.Types;
 using TorviNex.Types.Enums;
 using TorviNex.Utils;
 using LandeRo.Types;
-using TorviNex.Types.Enums.Command;
 
 namespace TorviNex.Commands;
 

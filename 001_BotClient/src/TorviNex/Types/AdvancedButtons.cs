@@ -6,7 +6,6 @@ using LandeRo.Network;
 using LandeRo.Types;
 using TorviNex.Commands;
 using TorviNex.Commands.AlgorithmCommands;
-using TorviNex.Commands.Interfaces;
 using TorviNex.Types.Enums;
 using TorviNex.Utils;
 using static TorviNex.Commands.Managers.ExchangeManager;

@@ -97,7 +97,7 @@ namespace LandeRo.Managers
                     {
 #pragma warning disable S2589 // Split always yields at least two parts here.
 
-                        string[] data = rkv.Split(':');
+                        string[] data = rkv.Split(':', 2);
                         if(data[0] != null && data[1] != null)
                         {
                             string kn = data[0].Trim();

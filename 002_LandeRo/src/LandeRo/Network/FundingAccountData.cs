@@ -32,7 +32,7 @@ namespace LandeRo.Network
                     }
                     catch (Exception ex)
                     {
-                        LandeRoUtils.MTLog(Types.MTLogLevel.ERROR, ex.Message);
+                        LandeRoUtils.MTLog(Utils.MTLogLevel.ERROR, ex.Message);
                         return null;
                     }
                 }
@@ -65,7 +65,7 @@ namespace LandeRo.Network
                     }
                     catch (Exception ex)
                     {
-                        LandeRoUtils.MTLog(Types.MTLogLevel.ERROR, ex.Message);
+                        LandeRoUtils.MTLog(Utils.MTLogLevel.ERROR, ex.Message);
                         return false;
                     }
                 }

@@ -1,4 +1,5 @@
 using TorviNex.Commands.Parsers;
+using TorviNex.Messangers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
 using TorviNex.Utils;

@@ -1,6 +1,6 @@
 using TorviNex.Client;
 using TorviNex.Exchanges.Binance;
-using TorviNex.Exchanges.Binance.JsonResponses;
+using TorviNex.Messangers;
 using LandeRo;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;

@@ -1,7 +1,6 @@
 using TorviNex.Commands.Managers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
-using TorviNex.Types.Enums.Command;
 using TorviNex.Utils;
 using LandeRo.Network;
 using LandeRo.Types;
@@ -11,6 +10,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using StepType = TorviNex.Commands.Command.StepType;
 
 namespace TorviNex.Commands.Messages
 {

@@ -3,7 +3,6 @@ using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
-using TorviNex.Types.Enums.Command;
 using TorviNex.Utils;
 
 namespace TorviNex.Commands;

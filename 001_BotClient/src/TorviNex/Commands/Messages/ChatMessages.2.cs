@@ -1,14 +1,6 @@
 using TorviNex.Commands.AlgorithmCommands;
-using TorviNex.Data.Algorithms;
-using TorviNex.Developer;
-using TorviNex.Handlers;
-using TorviNex.Hosting;
-using TorviNex.Network;
+using TorviNex.StaticServices;
 using TorviNex.Types.Enums;
-using TorviNex.Types.Enums.Command;
-using TorviNex.Types.Enums.Group;
-using TorviNex.Types.Models.User;
-using TorviNex.Types.Structs;
 using TorviNex.Utils;
 using LandeRo.Network;
 using LandeRo.Types;
@@ -184,7 +176,7 @@ namespace TorviNex.Commands.Messages
         public static string Formating<T>(this T value, TagType tag, string? url = null, string[]? values = null)
         {
             string result;
-            if (Messanger != Messangers.TELEGRAM)
+            if (Messanger != MessangerType.TELEGRAM)
             {
                 result = $"{value}{values?.Join()}";
             }

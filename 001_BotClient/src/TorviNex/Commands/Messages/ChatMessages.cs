@@ -1,12 +1,10 @@
 using TorviNex.Commands.Managers;
-using TorviNex.Commands.Validators;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
 using LandeRo.Types;
 using LandeRo.Utils;
 using Telegram.Bot.Types;
 using Telegram.Bot.Types.ReplyMarkups;
-using static TorviNex.Commands.Messages.TextFactory;
 
 namespace TorviNex.Commands.Messages
 {

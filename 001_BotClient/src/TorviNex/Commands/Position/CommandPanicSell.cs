@@ -3,7 +3,6 @@ using TorviNex.Commands.Managers;
 using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
-using TorviNex.Types.Commands;
 using TorviNex.Types.Enums;
 using TorviNex.Utils;
 using LandeRo;

@@ -121,6 +121,10 @@ namespace LandeRo
 
         public void Run()
         {
+            if (_netPeer == null || _netPeer.ConnectionState == ConnectionState.Disconnected)
+            {
+                Reconnect(Address, Port, ConnectionKeySeed, 0);
+            }
         }
 
         public void Stop()
@@ -651,7 +655,7 @@ namespace LandeRo
             }
             _netPeer.Send(encryptedData, (byte)DeliveryChannel.Control, DeliveryMethod.ReliableOrdered);
             _liveMarketUpdateCallbacks[msg.requestID] = callback;
-            RegisterSubscription(NetworkMessageType.SUBSCRIBE_KLINE, msg.requestID);
+            RegisterSubscription(NetworkMessageType.SUBSCRIBE_LIVE_MARKET, msg.requestID);
             return msg.requestID;
         }
 
@@ -974,7 +978,7 @@ namespace LandeRo
             }
 
             _netPeer.Send(encryptedData, (byte)DeliveryChannel.Control, DeliveryMethod.ReliableOrdered);
-            _coreStatusDataCallbacks[msg.requestID] = callback;
+            _exchangeInfoCallbacks[msg.requestID] = callback;
             RegisterSubscription(NetworkMessageType.SUBSCRIBE_TICKER, msg.requestID);
             return msg.requestID;
         }
@@ -1002,7 +1006,7 @@ namespace LandeRo
                 return;
             }
             _netPeer.Send(encryptedData, (byte)DeliveryChannel.Control, DeliveryMethod.ReliableOrdered);
-            _coreStatusDataCallbacks.TryRemove(currRequestID, out _);
+            _exchangeInfoCallbacks.TryRemove(currRequestID, out _);
             UnregisterSubscription(currRequestID);
         }
 
@@ -1060,7 +1064,7 @@ namespace LandeRo
 
             var msg = new NetworkMessage
             {
-                messageType = NetworkMessageType.ALGORITHMS_TP_SL_SUBSCRIBE,
+                messageType = NetworkMessageType.ALGORITHMS_TP_SL_UNSUBSCRIBE,
                 requestID = currRequestID,
                 messageBody = new byte[1]
             };
@@ -2232,7 +2236,7 @@ namespace LandeRo
 
         public int SendTradesRequest(ExchangeType exchangeType, MarketType marketType, string symbol, long toTimestamp, long minTradeId, Action<TradeListData> callback)
         {
-            var requestData = new TradeRequestData(TradeRequestCommand.GetData, exchangeType, marketType, symbol, 0, toTimestamp, minTradeId);
+            var requestData = new TradeRequestData(TradeRequestCommand.GetData, exchangeType, marketType, symbol, 0, 0, toTimestamp, minTradeId: minTradeId);
             if (TrySendRequest(requestData, NetworkMessageType.TRADES_REQUEST, out var requestID, msgPriority: NetworkMessagePriority.DEFAULT))
             {
                 _tradeUpdateCallbacks[requestID] = callback;

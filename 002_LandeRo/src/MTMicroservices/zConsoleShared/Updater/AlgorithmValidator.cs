@@ -709,7 +709,7 @@ public static class AlgorithmValidator
                 algorithm.args.Arguments["orderSizeUSDT"] = new Argument
                 {
                     name = "orderSizeUSDT",
-                    value = new ValueToggleButton<double>(Convert.ToDouble(orderSizeUsdt.value), isEnabled: false),
+                    value = new ValueToggleButton<double>(Convert.ToDouble(orderSizeUsdt.value), toggle: false),
                     argumentType = ArgumentType.ORDER_SIZE,
                     group = 60,
                     order = 4,
@@ -888,7 +888,7 @@ public static class AlgorithmValidator
             algorithmArgument.Arguments["orderSizeUSDT"] = new Argument
             {
                 name = "orderSizeUSDT",
-                value = new ValueToggleButton<double>(Convert.ToDouble(orderSizeUSDT.value), isEnabled: false),
+                value = new ValueToggleButton<double>(Convert.ToDouble(orderSizeUSDT.value), toggle: false),
                 argumentType = ArgumentType.ORDER_SIZE,
                 group = 60,
                 order = 4,
@@ -905,7 +905,7 @@ public static class AlgorithmValidator
             (var name, var type, var val) = argsList[i];
             if (name is "orderSizeUSDT")
             {
-                argsList[i] = (name, type, new ValueToggleButton<double>(Convert.ToDouble(val), isEnabled: false));
+                argsList[i] = (name, type, new ValueToggleButton<double>(Convert.ToDouble(val), toggle: false));
                 break;
             }
         }

@@ -58,6 +58,8 @@ namespace LandeRo.Network
 					{
 						case TradeRequestCommand.GetTrades:
 						case TradeRequestCommand.GetTradesBatch:
+						case TradeRequestCommand.GetData:
+						case TradeRequestCommand.Cancel:
 							bw.Write((byte)exchangeType);
 							bw.Write((byte)marketType);
 							bw.Write(symbol);
@@ -109,6 +111,8 @@ namespace LandeRo.Network
 					{
 						case TradeRequestCommand.GetTrades:
 						case TradeRequestCommand.GetTradesBatch:
+						case TradeRequestCommand.GetData:
+						case TradeRequestCommand.Cancel:
 							exchangeType = (ExchangeType)br.ReadByte();
 							marketType = (MarketType)br.ReadByte();
 							symbol = br.ReadString();

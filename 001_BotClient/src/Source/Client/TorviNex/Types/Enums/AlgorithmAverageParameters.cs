@@ -12,6 +12,11 @@ public static class AlgorithmAverageParameters {
   public const string MULTI_ORDERS_DISTANCE = "multiOrdersDistance";
   public const string MULTI_ORDERS_SIZE_INCREASE = "multiOrdersSizeIncrease";
 
+  public const string priceDistance = PRICE_DISTANCE;
+  public const string longPeriod = LONG_PERIOD;
+  public const string shortPeriod = SHORT_PERIOD;
+  public const string triggerDistance = TRIGGER_DISTANCE;
+
   public static readonly List<TimeFrame> longShortPeriodTimeFrames = new() { TimeFrame.ONE_SECOND, TimeFrame.TWO_SECONDS, TimeFrame.THREE_SECONDS, TimeFrame.FOUR_SECONDS, TimeFrame.FIVE_SECONDS, TimeFrame.TEN_SECONDS, TimeFrame.FIFTEEN_SECONDS,
                                                              TimeFrame.TWENTY_SECONDS, TimeFrame.TWENTY_FIVE_SECONDS, TimeFrame.THIRTY_SECONDS, TimeFrame.THIRTY_FIVE_SECONDS, TimeFrame.FORTY_SECONDS, TimeFrame.FORTY_FIVE_SECONDS, TimeFrame.FIFTY_SECONDS,
                                                              TimeFrame.FIFTY_FIVE_SECONDS, TimeFrame.ONE_MINUTE, TimeFrame.THREE_MINUTES, TimeFrame.FIVE_MINUTES, TimeFrame.FIFTEEN_MINUTES, TimeFrame.THIRTY_MINUTES, TimeFrame.ONE_HOUR };

@@ -1,6 +1,6 @@
-namespace TorviNex.Types.Enums;
+namespace TorviNex.Commands;
 
-public abstract class Command {
+public abstract partial class Command {
   public enum StepType : byte {
     ACTION,
     ADDRESS,
@@ -85,6 +85,7 @@ public abstract class Command {
     OPEN_BY_EXCEPT,
     ALGORITHM,
     ALGORITHM_PARAMETERS,
-    SET_VALUE
+    SET_VALUE,
+    NoStep
   }
 }

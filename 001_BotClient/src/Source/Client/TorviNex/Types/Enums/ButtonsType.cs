@@ -1,0 +1,6 @@
+namespace TorviNex.Types.Enums;
+
+public enum ButtonsType : byte {
+  NONE,
+  INLINE
+}

@@ -1,0 +1,5 @@
+namespace TorviNex.Types.Enums;
+
+public enum MessangerType : byte {
+  TELEGRAM
+}

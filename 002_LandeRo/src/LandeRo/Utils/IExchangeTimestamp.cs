@@ -1,0 +1,7 @@
+namespace LandeRo.Utils
+{
+    public interface IExchangeTimestamp
+    {
+        long EventTimestampMillies { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LandeRo.Types
+{
+    public enum AlgorithmGroupType : byte
+    {
+        AVERAGES,
+    }
+}

@@ -1,0 +1,9 @@
+namespace LandeRo.Types
+{
+    public enum BlackListFilterType
+    {
+        MARKET,
+        QUOTE,
+        SYMBOL,
+    }
+}

@@ -1,0 +1,8 @@
+namespace LandeRo.Types
+{
+    public enum ChangeType
+    {
+        TAKE_PROFIT,
+        STOP_LOSS,
+    }
+}

@@ -1,0 +1,9 @@
+namespace LandeRo.Types
+{
+    public interface IBlackListAsset
+    {
+        MarketType MarketType { get; }
+
+        string Asset { get; }
+    }
+}

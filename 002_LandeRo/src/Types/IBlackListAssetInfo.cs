@@ -1,0 +1,9 @@
+namespace LandeRo.Types
+{
+    public interface IBlackListAssetInfo : IBlackListAsset
+    {
+        long FromTimeStamp { get; }
+
+        long ToTimeStamp { get; }
+    }
+}

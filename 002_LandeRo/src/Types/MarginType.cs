@@ -1,0 +1,9 @@
+namespace LandeRo.Types
+{
+    public enum MarginType : byte
+    {
+        UNKNOWN = 0,
+        CROSS,
+        ISOLATED,
+    }
+}

@@ -1,0 +1,11 @@
+namespace LandeRo.Types
+{
+    public enum MarkerValueFieldType
+    {
+        UNKNOWN,
+        DOUBLE,
+        FLOAT,
+        INT,
+        LONG,
+    }
+}

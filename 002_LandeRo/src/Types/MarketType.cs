@@ -1,0 +1,12 @@
+namespace LandeRo.Types
+{
+    public enum MarketType : byte
+    {
+        UNKNOWN = 0,
+        SPOT,
+        MARGIN,
+        FUTURES,
+        DELIVERY,
+        ALL,
+    }
+}

@@ -1,0 +1,8 @@
+namespace LandeRo.Types
+{
+    public enum OrderSideType : short
+    {
+        BUY,
+        SELL,
+    }
+}

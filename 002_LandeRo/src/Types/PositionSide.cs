@@ -1,0 +1,10 @@
+namespace LandeRo.Types
+{
+    public enum PositionSide : byte
+    {
+        UNKNOWN = 0,
+        BOTH,
+        LONG,
+        SHORT,
+    }
+}

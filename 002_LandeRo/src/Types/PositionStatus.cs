@@ -1,0 +1,9 @@
+namespace LandeRo.Types
+{
+    public enum PositionStatus : byte
+    {
+        UNKNOWN = 0,
+        OPEN,
+        CLOSED,
+    }
+}

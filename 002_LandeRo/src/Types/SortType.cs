@@ -1,0 +1,7 @@
+namespace LandeRo.Types
+{
+    public enum SortType
+    {
+        ASCENDING,
+    }
+}

@@ -1,0 +1,9 @@
+namespace LandeRo.Types
+{
+    public enum SymbolStatusType : byte
+    {
+        PRE_TRADING,
+        TRADING,
+        BREAK,
+    }
+}

@@ -1,0 +1,9 @@
+namespace LandeRo.Types
+{
+    public enum TimeFrameType
+    {
+        SEC,
+        MIN,
+        HOUR,
+    }
+}

@@ -1,0 +1,11 @@
+namespace LandeRo.Types
+{
+    public enum TimeInForce : byte
+    {
+        UNKNOWN = 0,
+        GTC,
+        IOC,
+        FOK,
+        GTX,
+    }
+}

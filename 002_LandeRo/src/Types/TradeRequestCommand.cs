@@ -1,0 +1,10 @@
+namespace LandeRo.Types
+{
+    public enum TradeRequestCommand : byte
+    {
+        GetTrades,
+        GetTradesBatch,
+        Cancel,
+        GetData,
+    }
+}

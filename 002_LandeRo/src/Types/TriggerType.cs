@@ -1,0 +1,6 @@
+namespace LandeRo.Types
+{
+    public enum TriggerType
+    {
+    }
+}
