@@ -37,7 +37,9 @@ namespace Core
         public void Start()
         {
             var cryptoKey = AES256EncryptorPool.GenerateCryptoKey(_connectionKeySeed, out var connectionKey);
-            var listener = new UDPListener(connectionKey) { MsgProcessor = new CoreMessageProcessor(cryptoKey, State) };
+            var processor = new CoreMessageProcessor(cryptoKey, State);
+            var listener = new UDPListener(connectionKey) { MsgProcessor = processor };
+            listener.OnPeerDisconnected += (peer, _) => processor.RemovePeer(peer);
             _netManager = new NetManager(listener)
             {
                 DisconnectTimeout = 60000,
@@ -45,13 +47,16 @@ namespace Core
                 ChannelsCount = (byte)DeliveryChannel.NumberOfChannels
             };
             listener.NetManager = _netManager;
+            processor.NetManager = _netManager;
             _netManager.Start(IPAddress.Loopback, IPAddress.IPv6Loopback, Port);
             Port = _netManager.LocalPort;
+            State.IsRunning = true;
         }
 
         public void Stop()
         {
             _netManager?.Stop();
+            State.IsRunning = false;
         }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Telegram Bot API server: builds the app with the Bot API routes and the user side.
+// Stand-in for the Telegram Bot API server: builds the app with the Bot API routes, the user side and the
+// user-account side that the TdLib stand-in talks to.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -15,6 +16,7 @@ public static class TelegramServerApp
             builder.WebHost.UseUrls(DefaultUrl);
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         builder.Services.AddSingleton<BotState>();
+        builder.Services.AddSingleton<AccountState>();
         var app = builder.Build();
 
         app.MapMethods("/bot{token}/{method}", ["GET", "POST"], BotApi.Handle);
@@ -38,6 +40,7 @@ public static class TelegramServerApp
             return Results.Ok(new JsonObject { ["callback_query_id"] = id });
         });
         app.MapGet("/user/{chatId:long}/chat", (long chatId, BotState state) => Results.Ok(state.ChatView(chatId)));
+        AccountApi.Map(app);
 
         app.MapFallback(() => BotApi.Error(404, "Not Found"));
         return app;

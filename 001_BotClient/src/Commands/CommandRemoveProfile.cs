@@ -9,7 +9,7 @@ namespace TorviNex.Commands
     public sealed class CommandRemoveProfile : Command
     {
         public CommandRemoveProfile(BotController manager, SelectedProfiles? selectedProfiles = null) :
-            base(CommandType.MENU_PROFILE, manager, MultyIDRequired: false)
+            base(CommandType.MENU_PROFILE, manager)
         {
             _steps = new([Command.StepType.PROFILE]);
             if (selectedProfiles == null)
@@ -19,7 +19,7 @@ namespace TorviNex.Commands
             else
             {
                 _selectedProfiles.Rewrite(selectedProfiles);
-                _steps.Set(StepType.CONFIRM_REMOVE);
+                _steps.Set(StepType.CONFIRM);
             }
         }
 
@@ -28,7 +28,7 @@ namespace TorviNex.Commands
             return _steps.CurrentStep.Value != StepType.PROFILE
                 ? new()
                 {
-                    BaseText = $"{ChatMessages.HeaderItem(ChatMessages.TextRemoveProfile)}{InputItem(ChatMessages.FieldProfileName, _selectedProfiles.ProfileNames, StepType.INPUT_PROFILE_NAME)}",
+                    BaseText = $"{ChatMessages.HeaderItem(ChatMessages.TextRemoveProfile)}{InputItem(ChatMessages.FieldProfileName, _selectedProfiles.ProfileNames, StepType.PROFILE)}",
                     Buttons = ChatMessages.ButtonsRepeatRequest
                 }
                 : ChatMessages.AddDescription(ChatMessages.HeaderItem(ChatMessages.TextRemoveProfile), ChatMessages.SelectProfiles(_selectedProfiles, ProfileManager));

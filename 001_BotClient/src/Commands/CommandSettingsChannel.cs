@@ -15,7 +15,7 @@ namespace TorviNex.Commands
         private DefaultTelegramParser? _parser;
         private readonly List<long> _selectedChannels = new();
 
-        public CommandSettingsChannel(BotController manager) : base(CommandType.MENU_SIGNAL, manager)
+        public CommandSettingsChannel(BotController manager) : base(CommandType.MENU_SIGNAL, manager, false)
         {
             _parser = new();
             _steps = new Step(new StepType[] { StepType.CHANNELS, StepType.KEY_WORDS, StepType.BUY_WORDS, StepType.SELL_WORDS,
@@ -40,7 +40,7 @@ namespace TorviNex.Commands
         public override MessageData Message()
         {
             string text = Text();
-            MessageData message = _steps.CurrentStep switch
+            MessageData message = _steps.CurrentStep.Value switch
             {
                 StepType.CHANNELS      => ChatMessages.AvailableChannels(TelegramClient.Chats.Where(x => FileConfig.ChatParsers.ContainsKey(x.Key)), _selectedChannels),
                 StepType.KEY_WORDS     => ChatMessages.MessageKeyWords,
@@ -58,7 +58,7 @@ namespace TorviNex.Commands
 
         protected override MessageData HandleMessage(string text)
         {
-            bool isSuccess = _steps.CurrentStep switch
+            bool isSuccess = _steps.CurrentStep.Value switch
             {
                 StepType.CHANNELS      => ParseChannels(text),
                 StepType.KEY_WORDS     => ParseWords(_parser!.KeyWords, text),
@@ -73,7 +73,7 @@ namespace TorviNex.Commands
             if (!isSuccess)
                 return Error();
 
-            return _steps.CurrentStep == StepType.CHANNELS ? Message() : NextMessage();
+            return _steps.CurrentStep.Value == StepType.CHANNELS ? Message() : NextMessage();
         }
 
         private bool ParseChannels(string text)

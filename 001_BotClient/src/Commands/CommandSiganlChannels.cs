@@ -14,7 +14,7 @@ namespace TorviNex.Commands
     {
         private readonly ConcurrentDictionary<long, KeyValuePair<string, DefaultTelegramParser>> _parsers;
 
-        public CommandSiganlChannels(BotController manager) : base(CommandType.MENU_SIGNAL, manager)
+        public CommandSiganlChannels(BotController manager) : base(CommandType.MENU_SIGNAL, manager, false)
         {
             _steps = new Step(new StepType[] { StepType.CHANNELS });
             _parsers = new ConcurrentDictionary<long, KeyValuePair<string, DefaultTelegramParser>>(FileConfig.ChatParsers);
@@ -49,7 +49,7 @@ namespace TorviNex.Commands
             }
 
             string header = ChatMessages.HeaderItem(ChatMessages.FieldSignalsChannel);
-            MessageData message = _steps.CurrentStep switch
+            MessageData message = _steps.CurrentStep.Value switch
             {
                 StepType.CONFIRM => ChatMessages.MessageConfirm,
                 StepType.REPEAT  => ChatMessages.MessageRepeatMessage,

@@ -12,7 +12,7 @@ namespace TorviNex.Commands
     {
         private readonly AlgorithmData _request;
 
-        private CommandType CommandType => _request?.actionType == AlgorithmData.ActionType.StartAll ? CommandType.START_ALL_ALGORITHM : CommandType.STOP_ALL_ALGORITHM;
+        private CommandType CommandType => _request?.actionType == AlgorithmData.ActionType.START_ALL ? CommandType.START_ALL_ALGORITHM : CommandType.STOP_ALL_ALGORITHM;
 
         public CommandStartStopAllAlgorithm(BotController manager, AlgorithmData.ActionType action, SelectedProfiles? selectedProfiles = null) : base(CommandType.MENU_ALGORITHM, manager, true)
         {
@@ -29,20 +29,20 @@ namespace TorviNex.Commands
         {
             string actionName = _request?.actionType switch
             {
-                AlgorithmData.ActionType.StartAll => ChatMessages.FieldStartAll,
-                AlgorithmData.ActionType.StopAll  => ChatMessages.FieldStopAll,
+                AlgorithmData.ActionType.START_ALL => ChatMessages.FieldStartAll,
+                AlgorithmData.ActionType.STOP_ALL  => ChatMessages.FieldStopAll,
                 _                                 => ChatMessages.ErrorInfo,
             };
 
             StringBuilder stringBuilder = new(ChatMessages.HeaderItem(ChatMessages.FieldAlgorithm + " " + actionName));
-            _ = stringBuilder.Append(InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, _steps.CurrentStep));
+            _ = stringBuilder.Append(InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, _steps.CurrentStep.Value));
             return stringBuilder.ToString();
         }
 
         public override MessageData Message()
         {
             string text = Text();
-            MessageData message = _steps.CurrentStep switch
+            MessageData message = _steps.CurrentStep.Value switch
             {
                 StepType.PROFILE => ChatMessages.SelectProfiles(_selectedProfiles, ProfileManager),
                 StepType.CONFIRM => ChatMessages.MessageConfirm,
@@ -59,7 +59,7 @@ namespace TorviNex.Commands
                 _steps.Set(StepType.PROFILE);
                 return Error();
             }
-            _ = RequestsManager.SendToCore(_request, CommandType, Message(), LastMessageId, SelectedProfilesName, _cancellation);
+            RequestsManager.SendToCore(_request, CommandType, Message(), LastMessageId, SelectedProfilesName, _cancellation);
 
             return Message();
         }

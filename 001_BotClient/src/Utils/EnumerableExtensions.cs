@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -23,6 +24,11 @@ namespace TorviNex.Utils
         public static void AddRange<T>(this HashSet<T> set, IEnumerable<T> values)
         {
             set.UnionWith(values);
+        }
+
+        public static ConcurrentDictionary<TKey, TValue> ToConcurrentDictionary<TKey, TValue>(this IEnumerable<KeyValuePair<TKey, TValue>> values)
+        {
+            return new ConcurrentDictionary<TKey, TValue>(values);
         }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using LandeRo.Types;
 using LandeRo.Utils;
+using LandeRo.Algorithms;
+using Newtonsoft.Json;
 
 namespace LandeRo.Network
 {
@@ -84,6 +86,14 @@ namespace LandeRo.Network
             actionType = source.actionType;
             created = source.created;
             updated = source.updated;
+        }
+
+        /// <summary>
+        /// The value of a named argument of <see cref="argsJson"/> (e.g. "info", the algorithm's name), or null.
+        /// </summary>
+        public object GettArgumentValue(string name)
+        {
+            return string.IsNullOrEmpty(argsJson) ? null : JsonConvert.DeserializeObject<AlgorithmArguments>(argsJson)?[name];
         }
 
         public override byte[] Serialize()

@@ -8,5 +8,6 @@ namespace LandeRo.Types
         STOP_LIMIT,
         STOP_MARKET,
         POST_ONLY,
+        OCO,
     }
 }

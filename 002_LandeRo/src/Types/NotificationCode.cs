@@ -10,5 +10,6 @@ namespace LandeRo.Types
         LOT_SIZE_MINQTY,
         LOT_SIZE_MAXQTY,
         MIN_NOTIONAL,
+        ERROR,
     }
 }

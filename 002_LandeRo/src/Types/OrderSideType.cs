@@ -4,5 +4,6 @@ namespace LandeRo.Types
     {
         BUY,
         SELL,
+        NONE,
     }
 }

@@ -23,5 +23,6 @@ namespace LandeRo.Types
         MIN15 = 900,
         MIN30 = 1800,
         MIN60 = 3600,
+        DAY1 = 86400,
     }
 }

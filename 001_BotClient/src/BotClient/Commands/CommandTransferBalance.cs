@@ -29,8 +29,8 @@ namespace TorviNex.Commands
 
             _request = transferData ?? new TransferFundsRequestData()
             {
-                transferFrom = MarketType.Spot,
-                transferTo = MarketType.Futures
+                transferFrom = MarketType.SPOT,
+                transferTo = MarketType.FUTURES
             };
 
             if (transferData != null && selectedProfiles != null)
@@ -120,11 +120,11 @@ namespace TorviNex.Commands
                                     {
                                         _balance = new ConcurrentDictionary<MarketType, AccountInfoData>(controller.GetBalanceData(_cancellation) ?? new ConcurrentDictionary<MarketType, AccountInfoData>());
 
-                                        foreach (KeyValuePair<string, BalanceData> data in _balance[MarketType.Spot].balances)
+                                        foreach (KeyValuePair<string, BalanceData> data in _balance[MarketType.SPOT].balances)
                                         {
                                             if (data.Value.AvailableAmount > 0.0f && ExchangeManager.TryGetMarketsByQuote(_selectedProfiles.FirstExchangeType, data.Value.asset, out var markets) && markets.Count == 0)
                                             {
-                                                _balance[MarketType.Spot].balances.Remove(data.Key, out _);
+                                                _balance[MarketType.SPOT].balances.Remove(data.Key, out _);
                                             }
                                         }
 

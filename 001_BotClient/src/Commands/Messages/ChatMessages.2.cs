@@ -78,6 +78,50 @@ public static partial class ChatMessages
     public static string TextButtonAlgorithmManagement => Language == LanguageType.RU ? "Менеджмент" : "Management";
     public static string TextButtonRun => Language == LanguageType.RU ? "Запустить" : "Start";
 
+    public static string TextButtonAlgorithmName => Language == LanguageType.RU ? "Название алгоритма" : "Algorithm name";
+
+    public static string TextButtonMarketType => Language == LanguageType.RU ? "Рынок" : "Market";
+    public static string TextButtonSymbol => Language == LanguageType.RU ? "Торговая пара" : "Symbol";
+    public static string TextButtonQuoteAssets => Language == LanguageType.RU ? "Квотируемые активы" : "Quote assets";
+    public static string TextButtonWhiteList => Language == LanguageType.RU ? "Белый список" : "White list";
+    public static string TextButtonBlackList => Language == LanguageType.RU ? "Черный список" : "Black list";
+
+    public static string TextButtonSide => Language == LanguageType.RU ? "Направление" : "Side";
+    public static string TextButtonEmulationMode => Language == LanguageType.RU ? "Режим эмуляции" : "Emulation mode";
+    public static string TextButtonIcebergOrder => Language == LanguageType.RU ? "Айсберг ордер" : "Iceberg order";
+    public static string TextButtonOrderSize => Language == LanguageType.RU ? "Размер ордера" : "Order size";
+    public static string TextButtonOrderSizeMinValue => Language == LanguageType.RU ? "Минимальный размер ордера" : "Min order size";
+
+    public static string TextButtonTpIsOn => Language == LanguageType.RU ? "Использовать ТП" : "Use TP";
+    public static string TextButtonSlIsOn => Language == LanguageType.RU ? "Использовать СЛ" : "Use SL";
+    public static string TextButtonSlPercentage => Language == LanguageType.RU ? "Процент СЛ" : "SL percentage";
+    public static string TextButtonTsIsOn => Language == LanguageType.RU ? "Использовать трейлинг" : "Use trailing";
+    public static string TextButtonTsPercentage => Language == LanguageType.RU ? "Процент трейлинга" : "Trailing percentage";
+
+    public static string TextButtonShotDistance => Language == LanguageType.RU ? "Дистанция" : "Distance";
+    public static string TextButtonShotBuffer => Language == LanguageType.RU ? "Буфер" : "Buffer";
+    public static string TextButtonShotFollowPriceDelay => Language == LanguageType.RU ? "Задержка следования за ценой" : "Follow price delay";
+    public static string TextButtonShotTradeSource => Language == LanguageType.RU ? "Тип источника" : "Source type";
+    public static string TextButtonTickerSource => Language == LanguageType.RU ? "Тикер" : "Ticker";
+    public static string TextButtonTradeSource => Language == LanguageType.RU ? "Сделки" : "Trades";
+
+    public static string TextButtonAverageLongPeriod => Language == LanguageType.RU ? "Длинный промежуток" : "Long period";
+    public static string TextButtonAverageShortPeriod => Language == LanguageType.RU ? "Короткий промежуток" : "Short period";
+    public static string TextButtonAveragePriceDistance => Language == LanguageType.RU ? "Расстояние ордера" : "Order price distance";
+    public static string TextButtonAverageTriggerDistance => Language == LanguageType.RU ? "Дельта срабатывания" : "Trigger distance";
+
+    public static string TextButtonQuoteAssetsVolumeLevel => Language == LanguageType.RU ? "Объём квотируемых активов" : "Quote assets volume";
+    public static string TextButtonMinDistance => Language == LanguageType.RU ? "Минимальное расстояние" : "Min distance";
+    public static string TextButtonMaxDistance => Language == LanguageType.RU ? "Максимальное расстояние" : "Max distance";
+    public static string TextButtonVolumeBuffer => Language == LanguageType.RU ? "Буфер по объёму" : "Volume buffer";
+
+    public static string TextButtonChannelList => Language == LanguageType.RU ? "Список каналов" : "Channel list";
+
+    public static string TextButtonAvgTimeFrame => Language == LanguageType.RU ? "Временной промежуток" : "Time frame";
+    public static string TextButtonBidDelta => Language == LanguageType.RU ? "Дельта падения" : "Bid delta";
+    public static string TextButtonAskDelta => Language == LanguageType.RU ? "Дельта роста" : "Ask delta";
+    public static string TextButtonSignalFrequency => Language == LanguageType.RU ? "Частота сигнала" : "Signal frequency";
+
     #endregion
 
     #region [  CORE  ]

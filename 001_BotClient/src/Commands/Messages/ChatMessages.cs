@@ -16,7 +16,7 @@ namespace TorviNex.Commands.Messages
 
             foreach (var order in orders.orders)
             {
-                if(order.Value.isEmulated == false && order.Value.isTakeProfit == false && order.Value.isStopLoss == false && order.Value.qty > 0 && (order.Value.status == OrderStatus.New || order.Value.status == OrderStatus.PartiallyFilled))
+                if(order.Value.isEmulated == false && order.Value.isTakeProfit == false && order.Value.isStopLoss == false && order.Value.qty > 0 && (order.Value.status == OrderStatus.NEW || order.Value.status == OrderStatus.PARTIALLY_FILLED))
                 {
                     keyValuePairs.Add(OrderInfo(order.Value, exchangeType), order.Key);
                 }
@@ -107,9 +107,9 @@ namespace TorviNex.Commands.Messages
         public static ButtonsData ButtonsOrderSL => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.OrderSL, BaseButtons = BaseButtons.BackEditNext_MenuExecute };
         public static ButtonsData ButtonsSide => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.Side, BaseButtons = BaseButtons.BackEditNext_MenuExecute };
         public static ButtonsData ButtonsOrderDetails => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.OrderDetails, BaseButtons = BaseButtons.BackMenu };
-        public static ButtonsData ButtonsMarkets(ExchangeType exchangeType) => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.Markets(exchangeType, MarketType.linear, MarketType.inverse, MarketType.two_inverse), BaseButtons = BaseButtons.BackNext_MenuExecute }; 
-        public static ButtonsData ButtonsMarketsWithEdit(ExchangeType exchangeType) => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.Markets(exchangeType, MarketType.linear, MarketType.inverse, MarketType.two_inverse), BaseButtons = BaseButtons.BackEditNext_MenuExecute };
-        public static ButtonsData ButtonsMarketsWithoutSpot(ExchangeType exchangeType) => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.Markets(exchangeType, MarketType.inverse, MarketType.two_inverse), BaseButtons = BaseButtons.BackNext_MenuExecute };
+        public static ButtonsData ButtonsMarkets(ExchangeType exchangeType) => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.Markets(exchangeType, MarketType.SPOT, MarketType.FUTURES, MarketType.DELIVERY), BaseButtons = BaseButtons.BackNext_MenuExecute }; 
+        public static ButtonsData ButtonsMarketsWithEdit(ExchangeType exchangeType) => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.Markets(exchangeType, MarketType.SPOT, MarketType.FUTURES, MarketType.DELIVERY), BaseButtons = BaseButtons.BackEditNext_MenuExecute };
+        public static ButtonsData ButtonsMarketsWithoutSpot(ExchangeType exchangeType) => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.Markets(exchangeType, MarketType.FUTURES, MarketType.DELIVERY), BaseButtons = BaseButtons.BackNext_MenuExecute };
 
         public static ButtonsData ButtonsAddProfile => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.AddProfile, BaseButtons = BaseButtons.Menu };
         public static ButtonsData ButtonsSelectSourceType => new ButtonsData() { ButtonsType = ButtonsType.INLINE, AdvancedButtons = AdvancedButtons.SourceTypeParameters, BaseButtons = BaseButtons.BackNext_MenuExecute };
@@ -119,40 +119,40 @@ namespace TorviNex.Commands.Messages
         {
             get
             {
-                string startCommand = $"/{CommandType.start}".ToLower();
-                string helpCommand = $"/{CommandType.Help}".ToLower();
+                string startCommand = $"/{nameof(CommandType.start)}".ToLower();
+                string helpCommand = $"/{nameof(CommandType.Help)}".ToLower();
 
-                string orderCommand = $"/{CommandType.orders}".ToLower();
-                string addNewOrderCommand = $"/{CommandType.AddNewOrder}".ToLower();
-                string cancelPlacedOrdersCommand = $"/{CommandType.CancelPlacedOrders}".ToLower();
+                string orderCommand = $"/{nameof(CommandType.orders)}".ToLower();
+                string addNewOrderCommand = $"/{nameof(CommandType.AddNewOrder)}".ToLower();
+                string cancelPlacedOrdersCommand = $"/{nameof(CommandType.CancelPlacedOrders)}".ToLower();
 
-                string stopAllAlgorithmCommand = $"/{CommandType.stopallalgorithm}".ToLower();
-                string startAllAlgorithmCommand = $"/{CommandType.startallalgorithm}".ToLower();
-                string algorithmManagementCommand = $"/{CommandType.algorithmmanagement}".ToLower();
+                string stopAllAlgorithmCommand = $"/{nameof(CommandType.stopallalgorithm)}".ToLower();
+                string startAllAlgorithmCommand = $"/{nameof(CommandType.startallalgorithm)}".ToLower();
+                string algorithmManagementCommand = $"/{nameof(CommandType.algorithmmanagement)}".ToLower();
 
-                string panicSellCommand = $"/{CommandType.panicsell}".ToLower();
+                string panicSellCommand = $"/{nameof(CommandType.panicsell)}".ToLower();
 
-                string changeleverageCommand = $"/{CommandType.changeleverage}".ToLower();
-                string changeMarginCommand = $"/{CommandType.changemargin}".ToLower();
-                string getreportsCommand = $"/{CommandType.getreports}".ToLower();
-                string tradepairReportsCommand = $"/{CommandType.tradepair}".ToLower();
-                string getpositionsCommand = $"/{CommandType.getpositions}".ToLower();
+                string changeleverageCommand = $"/{nameof(CommandType.changeleverage)}".ToLower();
+                string changeMarginCommand = $"/{nameof(CommandType.changemargin)}".ToLower();
+                string getreportsCommand = $"/{nameof(CommandType.getreports)}".ToLower();
+                string tradepairReportsCommand = $"/{nameof(CommandType.tradepair)}".ToLower();
+                string getpositionsCommand = $"/{nameof(CommandType.getpositions)}".ToLower();
 
-                string getbalanceCommand = $"/{CommandType.getbalance}".ToLower();
-                string transferbalanceCommand = $"/{CommandType.transferbalance}".ToLower();
+                string getbalanceCommand = $"/{nameof(CommandType.getbalance)}".ToLower();
+                string transferbalanceCommand = $"/{nameof(CommandType.transferbalance)}".ToLower();
 
-                string changetelegramenabledCommand = $"/{CommandType.changetelegramenabled}".ToLower();
-                string changenotificationCommand = $"/{CommandType.changenotification}".ToLower();
-                string changelanguageCommand = $"/{CommandType.changelanguage}".ToLower();
+                string changetelegramenabledCommand = $"/{nameof(CommandType.changetelegramenabled)}".ToLower();
+                string changenotificationCommand = $"/{nameof(CommandType.changenotification)}".ToLower();
+                string changelanguageCommand = $"/{nameof(CommandType.changelanguage)}".ToLower();
 
-                string addNewProfileCommand = $"/{CommandType.addnewprofile}".ToLower();
-                string editProfileCommand = $"/{CommandType.editprofile}".ToLower();
-                string removeprofileCommand = $"/{CommandType.removeprofile}".ToLower();
+                string addNewProfileCommand = $"/{nameof(CommandType.addnewprofile)}".ToLower();
+                string editProfileCommand = $"/{nameof(CommandType.editprofile)}".ToLower();
+                string removeprofileCommand = $"/{nameof(CommandType.removeprofile)}".ToLower();
 
-                string statuscoreCommand = $"/{CommandType.statuscore}".ToLower();
-                string corerestartCommand = $"/{CommandType.corerestart}".ToLower();
-                string corerestartnoupdateCommand = $"/{CommandType.corerestartnoupdate}".ToLower();
-                string coreshutdownCommand = $"/{CommandType.coreshutdown}".ToLower();
+                string statuscoreCommand = $"/{nameof(CommandType.statuscore)}".ToLower();
+                string corerestartCommand = $"/{nameof(CommandType.corerestart)}".ToLower();
+                string corerestartnoupdateCommand = $"/{nameof(CommandType.corerestartnoupdate)}".ToLower();
+                string coreshutdownCommand = $"/{nameof(CommandType.coreshutdown)}".ToLower();
 
                 return new Dictionary<string, Dictionary<string, string>>
                 {

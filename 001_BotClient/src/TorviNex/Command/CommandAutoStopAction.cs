@@ -4,6 +4,7 @@ using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
+using TorviNex.Utils;
 using LandeRo;
 using LandeRo.Algorithms;
 using LandeRo.Network;
@@ -106,7 +107,7 @@ namespace TorviNex.Commands
         protected override MessageData HandleMessage(string text)
         {
             string error = null;
-            var result = _steps.CurrentStep.Value switch
+            Func<bool> result = _steps.CurrentStep.Value switch
             {
                 StepType.PROFILE => () =>
                 {

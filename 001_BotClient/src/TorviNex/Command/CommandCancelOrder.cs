@@ -32,9 +32,9 @@ namespace TorviNex.Commands
             });
             _request = cancelData ?? new()
             {
-                marketType = LandeRo.Types.MarketType.Spot,
+                marketType = LandeRo.Types.MarketType.SPOT,
                 cancelAll = true,
-                orderListData = new(LandeRo.Types.MarketType.Spot),
+                orderListData = new(LandeRo.Types.MarketType.SPOT),
             };
             if (cancelData != null && selectedProfiles != null)
             {
@@ -83,7 +83,7 @@ namespace TorviNex.Commands
         protected override MessageData HandleMessage(string text)
         {
             string error = null;
-            var result = _steps.CurrentStep.Value switch
+            Func<bool> result = _steps.CurrentStep.Value switch
             {
                 StepType.PROFILE => () =>
                 {

@@ -12,7 +12,7 @@ namespace TorviNex.Commands
     {
         private ProfileRecord _profile;
 
-        public CommandAddProfile(BotController manager, ProfileRecord? profile = null) : base(Types.Enums.CommandType.MENU_PROFILE, manager)
+        public CommandAddProfile(BotController manager, ProfileRecord? profile = null) : base(Types.Enums.CommandType.MENU_PROFILE, manager, false)
         {
             _steps = new(StepType.NAME,
                          StepType.CLIENT_TOKEN,
@@ -58,7 +58,7 @@ namespace TorviNex.Commands
         protected override MessageData HandleMessage(string text)
         {
             string? error = default;
-            if (!(_steps.CurrentStep.Value switch
+            if (!((Func<bool>)(_steps.CurrentStep.Value switch
             {
                 StepType.NAME => () =>
                 {
@@ -104,7 +104,7 @@ namespace TorviNex.Commands
                     error = ChatMessages.TextOutOfRequest;
                     return false;
                 }
-            })())
+            }))())
             {
                 return Error(error);
             }

@@ -13,7 +13,7 @@ namespace TorviNex.Commands
         private readonly HashSet<AlgorithmData> _selectedAlgorithms = new();
         private HashSet<AlgorithmData> _algorithmsData = new();
 
-        public CommandAlgorithmManagement(BotController manager) : base(Types.Enums.CommandType.MENU_ALGORITHM, manager, requestProfiles: true)
+        public CommandAlgorithmManagement(BotController manager) : base(Types.Enums.CommandType.MENU_ALGORITHM, manager)
         {
             _steps = new(StepType.PROFILE,
                          StepType.ACTION,
@@ -41,7 +41,7 @@ namespace TorviNex.Commands
             StepType.ALGORITHMS => _request.actionType switch
             {
                 AlgorithmData.ActionType.STOP => ChatMessages.AlgorithmNames(_algorithmsData.Where(x => x.isRunning), _selectedAlgorithms.Where(x => x.isRunning)),
-                AlgorithmData.ActionType.START or AlgorithmData.ActionType.UPDATE => ChatMessages.AlgorithmNames(_algorithmsData.Where(x => !x.isRunning), _selectedAlgorithms.Where(x => !x.isRunning)),
+                AlgorithmData.ActionType.START or AlgorithmData.ActionType.SAVE_START => ChatMessages.AlgorithmNames(_algorithmsData.Where(x => !x.isRunning), _selectedAlgorithms.Where(x => !x.isRunning)),
                 _ => ChatMessages.AlgorithmNames(_algorithmsData.AsEnumerable(), _selectedAlgorithms.AsEnumerable()),
             },
             StepType.CONFIRM => ChatMessages.MessageConfirm,
@@ -52,7 +52,7 @@ namespace TorviNex.Commands
         protected override MessageData HandleMessage(string text)
         {
             string? error = default;
-            if (!(_steps.CurrentStep.Value switch
+            if (!((Func<bool>)(_steps.CurrentStep.Value switch
             {
                 StepType.PROFILE => () =>
                 {
@@ -99,7 +99,7 @@ namespace TorviNex.Commands
                     error = ChatMessages.TextOutOfRequest;
                     return false;
                 }
-            })())
+            }))())
             {
                 return Error(error);
             }
@@ -110,7 +110,7 @@ namespace TorviNex.Commands
 
         protected override MessageData ExecuteMessage()
         {
-            if (_request.actionType == AlgorithmData.ActionType.NOTHING)
+            if (_request.actionType == AlgorithmData.ActionType.UNKNOWN)
             {
                 _steps.Set(StepType.ACTION);
                 return Message();

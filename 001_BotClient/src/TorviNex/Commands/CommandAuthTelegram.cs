@@ -7,7 +7,7 @@ namespace TorviNex.Commands
 {
     public class CommandAuthTelegram : Command
     {
-        public CommandAuthTelegram(BotController manager) : base(Types.Enums.CommandType.MENU_PROFILE, manager)
+        public CommandAuthTelegram(BotController manager) : base(Types.Enums.CommandType.MENU_PROFILE, manager, false)
         {
             _steps = new(StepType.TELEGRAM_AUTH);
         }

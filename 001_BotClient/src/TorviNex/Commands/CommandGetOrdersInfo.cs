@@ -1,6 +1,7 @@
 using TorviNex.Commands.Messages;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
+using TorviNex.Utils;
 using LandeRo.Network;
 using LandeRo.Types;
 using System.Collections.Concurrent;

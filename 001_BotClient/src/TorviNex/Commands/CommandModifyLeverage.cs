@@ -3,6 +3,7 @@ using TorviNex.Commands.Managers;
 using TorviNex.Commands.Messages;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
+using TorviNex.Utils;
 using LandeRo;
 using LandeRo.Network;
 using LandeRo.Types;
@@ -26,7 +27,7 @@ namespace TorviNex.Commands
             _request = leverageData ?? new()
             {
                 marketType = MarketType.FUTURES,
-                actionType = ModifyLeverageRequestData.ActionType.GET
+                actionType = ModifyLeverageRequestData.ActionType.MODIFY_TO_MAX
             };
 
             if (leverageData != null && selectedProfiles != null)
@@ -46,9 +47,9 @@ namespace TorviNex.Commands
 
             text.Append(InputItem(ChatMessages.FieldProfile,    _selectedProfiles.ProfileNames, Command.StepType.PROFILE));
             text.Append(InputItem(ChatMessages.FieldMarket,     ChatMessages.Translate(_request.marketType, _selectedProfiles.FirstExchangeType, false), Command.StepType.MARKET));
-            text.Append(InputItem(ChatMessages.FieldAction,     _request.actionType == ModifyLeverageRequestData.ActionType.SET ? ChatMessages.FieldNewLeverage : ChatMessages.FieldMaxLeverage, Command.StepType.ACTION));
+            text.Append(InputItem(ChatMessages.FieldAction,     _request.actionType == ModifyLeverageRequestData.ActionType.MODIFY_TO_NEW ? ChatMessages.FieldNewLeverage : ChatMessages.FieldMaxLeverage, Command.StepType.ACTION));
             text.Append(InputItem(ChatMessages.FieldSymbol,     _addedAllSymbols ? ChatMessages.TextAll : _request.asset, Command.StepType.SYMBOL));
-            if (_request.actionType != ModifyLeverageRequestData.ActionType.GET)
+            if (_request.actionType != ModifyLeverageRequestData.ActionType.MODIFY_TO_MAX)
             {
                 text.Append(InputItem(ChatMessages.FieldLeverage,   _request.newLeverage, Command.StepType.LEVERAGE));
             }
@@ -94,7 +95,7 @@ namespace TorviNex.Commands
                 Command.StepType.ACTION     => new Func<bool>(() =>
                 {
                     bool success = Utils.Validator.TryParse(text, out _request.actionType);
-                    if (success && _request.actionType == ModifyLeverageRequestData.ActionType.GET)
+                    if (success && _request.actionType == ModifyLeverageRequestData.ActionType.MODIFY_TO_MAX)
                     {
                         _request.asset = null;
                     }
@@ -149,7 +150,7 @@ namespace TorviNex.Commands
 
         protected override MessageData BackMessage()
         {
-            var stepType = _steps.CurrentStep.Value == Command.StepType.CONFIRM && _request.actionType == ModifyLeverageRequestData.ActionType.GET
+            var stepType = _steps.CurrentStep.Value == Command.StepType.CONFIRM && _request.actionType == ModifyLeverageRequestData.ActionType.MODIFY_TO_MAX
                            ? Command.StepType.SYMBOL : (_steps -= 1).CurrentStep.Value;
             _steps.Set(stepType);
             return Message();
@@ -157,7 +158,7 @@ namespace TorviNex.Commands
 
         protected override MessageData NextMessage()
         {
-            var stepType = _steps.CurrentStep.Value == Command.StepType.SYMBOL && _request.actionType == ModifyLeverageRequestData.ActionType.GET
+            var stepType = _steps.CurrentStep.Value == Command.StepType.SYMBOL && _request.actionType == ModifyLeverageRequestData.ActionType.MODIFY_TO_MAX
                            ? Command.StepType.CONFIRM : (_steps += 1).CurrentStep.Value;
             _steps.Set(stepType);
             return Message();

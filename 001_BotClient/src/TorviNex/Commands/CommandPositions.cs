@@ -22,7 +22,7 @@ namespace TorviNex.Commands
         private string Text()
         {
             StringBuilder builder = new(ChatMessages.HeaderItem(ChatMessages.FieldPositions));
-            builder.Append(InputItem(ChatMessages.FieldProfiles, _selectedProfiles.ProfileNames, StepType.INPUT_PROFILE));
+            builder.Append(InputItem(ChatMessages.FieldProfiles, _selectedProfiles.ProfileNames, StepType.PROFILE));
             builder.Append('\n');
             return builder.ToString();
         }
@@ -44,7 +44,7 @@ namespace TorviNex.Commands
         {
             if (_selectedProfiles.profiles.IsNullOrEmpty())
             {
-                _steps.Set(StepType.INPUT_PROFILE);
+                _steps.Set(StepType.PROFILE);
                 return Error();
             }
             RequestsManager.SendToCore(_selectedProfiles.FirstExchangeType, CommandType.GET_POSITIONS, Message(), LastMessageId, SelectedProfilesName, _cancellation);

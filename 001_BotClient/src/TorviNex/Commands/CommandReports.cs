@@ -29,7 +29,7 @@ namespace TorviNex.Commands
                 ]);
             _request = new()
             {
-                actionType = ActionType.NONE,
+                actionType = ActionType.UNKNOWN,
                 exchangeType = ExchangeType.NONE,
 
                 unixTimeFrom = 0,
@@ -43,12 +43,12 @@ namespace TorviNex.Commands
         private string Text()
         {
             StringBuilder builder = new(ChatMessages.HeaderItem(ChatMessages.FieldReports));
-            builder.Append(InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, StepType.INPUT_PROFILE));
-            builder.Append(InputItem(ChatMessages.FieldFrom, ChatMessages.DateTimeConvert(_rangeStart, _request.unixTimeFrom == 0), StepType.INPUT_DATE_FROM));
-            builder.Append(InputItem(ChatMessages.FieldTo, ChatMessages.DateTimeConvert(_rangeEnd, _request.unixTimeTo == 0), StepType.INPUT_DATE_TO));
-            builder.Append(InputItem(ChatMessages.FieldMarkets, _request.marketTypes.Count > 0 ? string.Join(",", _request.marketTypes.Select(x => ChatMessages.Translate(x, _selectedProfiles.FirstExchangeType))) : null, StepType.INPUT_MARKET));
-            builder.Append(InputItem($"{ChatMessages.FieldQuote}/{ChatMessages.FieldSymbol}", _request.symbolsFilter, StepType.INPUT_QUOTE));
-            builder.Append(InputItem(ChatMessages.FieldInfo, _request.algoNamesFilter, StepType.INPUT_INFO));
+            builder.Append(InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, StepType.PROFILE));
+            builder.Append(InputItem(ChatMessages.FieldFrom, ChatMessages.DateTimeConvert(_rangeStart, _request.unixTimeFrom == 0), StepType.DATE_FROM));
+            builder.Append(InputItem(ChatMessages.FieldTo, ChatMessages.DateTimeConvert(_rangeEnd, _request.unixTimeTo == 0), StepType.DATE_TO));
+            builder.Append(InputItem(ChatMessages.FieldMarkets, _request.marketTypes.Count > 0 ? string.Join(",", _request.marketTypes.Select(x => ChatMessages.Translate(x, _selectedProfiles.FirstExchangeType))) : null, StepType.MARKET));
+            builder.Append(InputItem($"{ChatMessages.FieldQuote}/{ChatMessages.FieldSymbol}", _request.symbolsFilter, StepType.QUOTE));
+            builder.Append(InputItem(ChatMessages.FieldInfo, _request.algoNamesFilter, StepType.INFO));
             builder.Append('\n');
             return builder.ToString();
         }
@@ -156,22 +156,22 @@ namespace TorviNex.Commands
         {
             if (_selectedProfiles.profiles.IsNullOrEmpty())
             {
-                _steps.Set(StepType.INPUT_PROFILE);
+                _steps.Set(StepType.PROFILE);
                 return Error();
             }
             if (_request.unixTimeFrom == 0)
             {
-                _steps.Set(StepType.INPUT_DATE_FROM);
+                _steps.Set(StepType.DATE_FROM);
                 return Message();
             }
             if (_request.unixTimeTo == 0)
             {
-                _steps.Set(StepType.INPUT_DATE_TO);
+                _steps.Set(StepType.DATE_TO);
                 return Message();
             }
             if (_request.marketTypes.Count == 0)
             {
-                _request.marketTypes.Add(MarketType.SPOT_MT5);
+                _request.marketTypes.Add(MarketType.SPOT);
                 _request.marketTypes.Add(MarketType.FUTURES);
                 _request.marketTypes.Add(MarketType.DELIVERY);
             }

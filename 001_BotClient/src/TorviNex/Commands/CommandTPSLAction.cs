@@ -70,7 +70,7 @@ public class CommandTPSLAction : Command
     protected override MessageData HandleMessage(string text)
     {
         string error = string.Empty;
-        bool success =  (_steps.CurrentStep.Value switch
+        bool success =  ((Func<bool>)(_steps.CurrentStep.Value switch
         {
             StepType.PROFILE => () =>
             {
@@ -123,7 +123,7 @@ public class CommandTPSLAction : Command
                 error = ChatMessages.TextOutOfRequest;
                 return false;
             }
-        })();
+        }))();
 
         if (success == false)
             return Error(error);

@@ -25,7 +25,7 @@ public sealed class CommandTradePairManagement : Command
         if (data is null)
             _request = new()
             {
-                ExchangeType = ExchangeType.GATE_IO,
+                ExchangeType = ExchangeType.BINANCE,
                 MarketType = MarketType.FUTURES,
                 Quote = "USDT"
             };
@@ -66,7 +66,7 @@ public sealed class CommandTradePairManagement : Command
     protected override MessageData HandleMessage(string text)
     {
         string? error = null;
-        bool success = (_steps.CurrentStep.Value switch
+        bool success = ((Func<bool>)(_steps.CurrentStep.Value switch
         {
             StepType.EXCHANGE => () => text.TryParse(out _request.ExchangeType),
             StepType.MARKET => () =>
@@ -89,7 +89,7 @@ public sealed class CommandTradePairManagement : Command
                 error = ChatMessages.TextOutOfRequest;
                 return false;
             }
-        })();
+        }))();
 
         if (success == false)
             return Error(error);

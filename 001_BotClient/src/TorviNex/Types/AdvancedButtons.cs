@@ -68,19 +68,19 @@ namespace TorviNex.Types
         {
             new List<Button>
             {
-                new(TextButtonH1, AutoStopsTimeFrame.H_1),
-                new(TextButtonH2, AutoStopsTimeFrame.H_2),
-                new(TextButtonH3, AutoStopsTimeFrame.H_3),
-                new(TextButtonH6, AutoStopsTimeFrame.H_6),
-                new(TextButtonH12, AutoStopsTimeFrame.H_12)
+                new(TextButtonH1, AutoStopsTimeFrame.H1),
+                new(TextButtonH2, AutoStopsTimeFrame.H2),
+                new(TextButtonH3, AutoStopsTimeFrame.H3),
+                new(TextButtonH6, AutoStopsTimeFrame.H6),
+                new(TextButtonH12, AutoStopsTimeFrame.H12)
             },
 
             new List<Button>
             {
-                new(TextButtonD1, AutoStopsTimeFrame.D_1),
-                new(TextButtonD3, AutoStopsTimeFrame.D_3),
-                new(TextButtonD7, AutoStopsTimeFrame.D_7),
-                new(TextButtonD30, AutoStopsTimeFrame.D_30)
+                new(TextButtonD1, AutoStopsTimeFrame.D1),
+                new(TextButtonD3, AutoStopsTimeFrame.D3),
+                new(TextButtonD7, AutoStopsTimeFrame.D7),
+                new(TextButtonD30, AutoStopsTimeFrame.D30)
             }
         };
 
@@ -117,12 +117,12 @@ namespace TorviNex.Types
 
         public static List<List<Button>> Leverage => new()
         {
-            new List<Button> { new(TextButtonSetMax, ModifyLeverageRequestData.ActionType.MAX), new(TextButtonValue, ModifyLeverageRequestData.ActionType.VALUE) }
+            new List<Button> { new(TextButtonSetMax, ModifyLeverageRequestData.ActionType.MODIFY_TO_MAX), new(TextButtonValue, ModifyLeverageRequestData.ActionType.MODIFY_TO_NEW) }
         };
 
         public static List<List<Button>> Margin => new()
         {
-            new List<Button> { new(TextButtonCross, MarginType.CROSSED), new(TextButtonIsolated, MarginType.ISOLATED) }
+            new List<Button> { new(TextButtonCross, MarginType.CROSS), new(TextButtonIsolated, MarginType.ISOLATED) }
         };
 
         public static List<List<Button>> OrdersAction => new()
@@ -327,7 +327,7 @@ namespace TorviNex.Types
             {
                 timeframeButtons.Add(new List<Button>
                 {
-                    new(Translate(item), item)
+                    new(item.Translate(), item)
                 });
             }
 
@@ -339,7 +339,7 @@ namespace TorviNex.Types
             var buttons = new List<List<Button>>();
             foreach (var item in parameters)
             {
-                buttons.Add(new List<Button> { new(Translate(item), item) });
+                buttons.Add(new List<Button> { new(item.Translate(), item) });
             }
 
             return buttons;
@@ -358,7 +358,7 @@ namespace TorviNex.Types
                     algorithmItemData.algorithmData.groupType switch
                     {
                         AlgorithmGroupType.SHOT => ShotQuickParameters,
-                        AlgorithmGroupType.AVERAGE => AverageQuickParameters,
+                        AlgorithmGroupType.AVERAGES => AverageQuickParameters,
                         AlgorithmGroupType.DEPTH_SHOT => DepthShotQuickParameters,
                         AlgorithmGroupType.SIGNALS => SignalQuickParameters,
                         AlgorithmGroupType.MARKET_WATCHER => MarketWatcherQuickParameters,
@@ -772,7 +772,7 @@ namespace TorviNex.Types
                 {
                     buttons.Add(new List<Button>
                     {
-                        new(Translate(market, exchangeType), market)
+                        new(market.Translate(exchangeType), market)
                     });
                 }
             }

@@ -234,12 +234,12 @@ namespace TorviNex.Commands
                         var exchangeType = _selectedProfiles.FirstExchangeType;
                         _selectedAlgorithm = values.groupType switch
                         {
-                            AlgorithmGroupType.Shot => new ShotAlgorithmParameters(exchangeType, values),
-                            AlgorithmGroupType.Average => new AverageAlgorithmParameters(exchangeType, values),
-                            AlgorithmGroupType.DepthShot => new DepthShotAlgorithmParameters(exchangeType, values),
-                            AlgorithmGroupType.Signal => new SignalAlgorithmParameters(exchangeType, values),
-                            AlgorithmGroupType.MarketWatcher => new MarketWatcherAlgorithmParameters(exchangeType, values),
-                            AlgorithmGroupType.MarketSaver => new MarketSaverAlgorithmParameters(exchangeType, values),
+                            AlgorithmGroupType.SHOT => new ShotAlgorithmParameters(exchangeType, values),
+                            AlgorithmGroupType.AVERAGES => new AverageAlgorithmParameters(exchangeType, values),
+                            AlgorithmGroupType.DEPTH_SHOT => new DepthShotAlgorithmParameters(exchangeType, values),
+                            AlgorithmGroupType.SIGNALS => new SignalAlgorithmParameters(exchangeType, values),
+                            AlgorithmGroupType.MARKET_WATCHER => new MarketWatcherAlgorithmParameters(exchangeType, values),
+                            AlgorithmGroupType.MARKET_SAVER => new MarketSaverAlgorithmParameters(exchangeType, values),
                             _ => null,
                         };
                         ApplyNewParameters();
@@ -287,12 +287,12 @@ namespace TorviNex.Commands
             }
             _changeParameterName = string.Empty;
             var data = _selectedAlgorithm.GetAlgorithmItemData().GetAndUpdatedData();
-            var actionType = AlgorithmData.ActionType.Add;
+            var actionType = AlgorithmData.ActionType.SAVE;
 
             if (data.isRunning)
             {
-                actionType = AlgorithmData.ActionType.Edit;
-                data.actionType = AlgorithmData.ActionType.Delete;
+                actionType = AlgorithmData.ActionType.SAVE_START;
+                data.actionType = AlgorithmData.ActionType.DELETE;
                 RequestsManager.SendToCore(data, CommandType.EDIT_ALGORITHMS_PARAMETERS, Message(), LastMessageId, SelectedProfilesName, _cancellation);
             }
 

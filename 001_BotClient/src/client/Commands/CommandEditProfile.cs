@@ -5,6 +5,7 @@ using TorviNex.Types;
 using TorviNex.Types.Enums;
 using TorviNex.Utils;
 using LandeRo;
+using LandeRo.Types;
 using System;
 using System.Text;
 using System.Threading;
@@ -14,7 +15,7 @@ namespace TorviNex.Commands
 {
     public sealed class CommandEditProfile : Command
     {
-        public CommandEditProfile(BotController manager) : base(CommandType.MENU_PROFILE, manager, cleanChat: false)
+        public CommandEditProfile(BotController manager) : base(CommandType.MENU_PROFILE, manager, false)
         {
             _steps = new(
                   StepType.PROFILE,

@@ -1,3 +1,4 @@
+using TorviNex.Commands.Messages;
 using TorviNex.Messangers;
 using TorviNex.Types;
 using TorviNex.Types.Enums;
@@ -11,7 +12,7 @@ namespace TorviNex.Commands
 {
     sealed public class CommandGetBalanceInfo : Command
     {
-        private MarketType _marketType = MarketType.Undefined;
+        private MarketType _marketType = MarketType.UNKNOWN;
 
         public CommandGetBalanceInfo(BotController manager, MarketType marketType = default, SelectedProfiles selectedProfiles = null) : base(CommandType.MENU_BALANCE, manager)
         {

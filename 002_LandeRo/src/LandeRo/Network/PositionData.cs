@@ -24,6 +24,17 @@ namespace LandeRo.Network {
 
 		public PositionData() {}
 
+		/// <summary>
+		/// Recomputes the unrealized PnL and the ROE (in %, against the initial margin) from the mark price; the exchange's own figures stay when there is no mark price.
+		/// </summary>
+		public PositionData UpdatePnlPosition(ExchangeType exchangeType) {
+			if (markPrice > 0 && entryPrice > 0 && positionAmount != 0) {
+				unrealizedPNL = (double)positionAmount * (markPrice - (double)entryPrice);
+				ROE = Math.Round(unrealizedPNL * 100 * Math.Max((short)1, leverage) / ((double)entryPrice * Math.Abs((double)positionAmount)), 2);
+			}
+			return this;
+		}
+
 		public PositionData(PositionData positionData) {
 			CopyFrom(positionData);
 		}

@@ -143,7 +143,7 @@ namespace TorviNex.Client
                         break;
                     case SignalData signalData:
                         SendSignalData(signalData);
-                        NetCallback(new NotificationMessageData(NotificationCode.SUCCESS_CHANGE_NOTIFICATION) {notificationCode = NotificationCode.SUCCESS_CHANGE_NOTIFICATION, msgString = "Send signal data"});
+                        NetCallback(new NotificationMessageData(NotificationCode.OK) {notificationCode = NotificationCode.OK, msgString = "Send signal data"});
                         break;
                     case TPSLInfoData tpslInfoData:
                         tpslInfoData.requestExchangeType = _exchangeType;
@@ -189,20 +189,20 @@ namespace TorviNex.Client
         {
             _isRestart = true;
             _connection?.ShutdownCore(action);
-            if (action != CoreServiceCommand.CORE_SERVICE_COMMAND_STOP)
+            if (action != CoreServiceCommand.SHUTDOWN)
             {
                 for (int i = 0; i < 4 && !cancellationToken.IsCancellationRequested && !TryConnect(); i++) { }
 
                 if (TryConnect() && !cancellationToken.IsCancellationRequested)
                 {
-                    callback(new NotificationMessageData(NotificationCode.SUCCESS_CHANGE_NOTIFICATION) { notificationCode = NotificationCode.SUCCESS_CHANGE_NOTIFICATION });
+                    callback(new NotificationMessageData(NotificationCode.OK) { notificationCode = NotificationCode.OK });
                 }
                 else
                 {
-                    callback(new NotificationMessageData(NotificationCode.SUCCESS_CHANGE_NOTIFICATION) { notificationCode = NotificationCode.ERROR, msgString = "Failed to connect" });
+                    callback(new NotificationMessageData(NotificationCode.OK) { notificationCode = NotificationCode.ERROR, msgString = "Failed to connect" });
                 }
             }
-            callback(new NotificationMessageData(NotificationCode.SUCCESS_CHANGE_NOTIFICATION) { notificationCode = NotificationCode.SUCCESS_CHANGE_NOTIFICATION });
+            callback(new NotificationMessageData(NotificationCode.OK) { notificationCode = NotificationCode.OK });
         }
 
         private void ChangeNotification(NotificationData data, Action<NotificationMessageData> callback, CancellationToken cancellationToken)
@@ -215,7 +215,7 @@ namespace TorviNex.Client
                 {
                     if (!i.IsSucceeded)
                     {
-                        LandeRoUtils.MTLog(MTLogLevel.Error, _profile.Name + " Error getting profile settings: '" + i.ErrorMessage + "'");
+                        LandeRoUtils.MTLog(MTLogLevel.ERROR, _profile.Name + " Error getting profile settings: '" + i.ErrorMessage + "'");
                         return;
                     }
 
@@ -225,14 +225,14 @@ namespace TorviNex.Client
                 profileSettings = waitProfileSetting.Take(cancellationToken);
                 if (profileSettings == null)
                 {
-                    callback(new NotificationMessageData(NotificationCode.SUCCESS_CHANGE_NOTIFICATION) { notificationCode = NotificationCode.ERROR,
+                    callback(new NotificationMessageData(NotificationCode.OK) { notificationCode = NotificationCode.ERROR,
                                                                                    msgString = _profile.Name + " Failed read ProfileSettingsData ..." });
                     return;
                 }
 
                 if (data.Compare(profileSettings)) 
                 {
-                    callback(new NotificationMessageData(NotificationCode.SUCCESS_CHANGE_NOTIFICATION) { notificationCode = NotificationCode.SUCCESS_CHANGE_NOTIFICATION });
+                    callback(new NotificationMessageData(NotificationCode.OK) { notificationCode = NotificationCode.OK });
                 }
                 profileSettings.BeginUpdate();
                 if (data.IsNotification)
@@ -261,13 +261,13 @@ namespace TorviNex.Client
                 {
                     _connection.SendUpdateProfileSettingsRequest(_profile.Name, updatedOptions, removedOptions, by =>
                     {
-                        callback(new NotificationMessageData(NotificationCode.SUCCESS_CHANGE_NOTIFICATION) { notificationCode = by.IsSucceeded ? NotificationCode.SUCCESS_CHANGE_NOTIFICATION : NotificationCode.ERROR,
+                        callback(new NotificationMessageData(NotificationCode.OK) { notificationCode = by.IsSucceeded ? NotificationCode.OK : NotificationCode.ERROR,
                                                                                                                                                          msgString = by .ErrorMessage });
                     });
                 }
                 else
                 {
-                    callback(new NotificationMessageData(NotificationCode.SUCCESS_CHANGE_NOTIFICATION) { notificationCode = NotificationCode.ERROR, msgString = "Bad request" });
+                    callback(new NotificationMessageData(NotificationCode.OK) { notificationCode = NotificationCode.ERROR, msgString = "Bad request" });
                 }
             }
             finally
@@ -290,7 +290,7 @@ namespace TorviNex.Client
                 {
                     subscriberID = _connection.SendUDSSubscribe(_exchangeType, (_, networkData) =>
                     {
-                        if (networkData is OrderListData orderListData && orderListData.marketType != MarketType.MARKET_TYPE_ALL)
+                        if (networkData is OrderListData orderListData && orderListData.marketType != MarketType.ALL)
                         {
                             waitOrderListData.Add(orderListData);
                         }
@@ -399,7 +399,7 @@ namespace TorviNex.Client
                             {
                                 foreach (var posInfo in positionsSymbol.Value)
                                 {
-                                    if (posInfo.Value.positionStatus == PositionStatus.POSITION_STATUS_LONG &&
+                                    if (posInfo.Value.positionStatus == PositionStatus.OPEN &&
                                         !positionsList[marketPositions.Key].Contains(posInfo.Value.symbol))
                                     {
                                         positionsList[marketPositions.Key].Add(posInfo.Value.symbol);
@@ -534,7 +534,7 @@ namespace TorviNex.Client
                     algorithms = new BlockingCollection<List<AlgorithmData>>();
                     subscriberID = _connection.SendAlgorithmsSubscribe((type, networkData) =>
                     {
-                        if (type == NetworkMessageType.ALGORITHM_LIST)
+                        if (type == NetworkMessageType.ALGORITHM_LIST_RESULT)
                         {
                             if (networkData is AlgorithmListData data)
                             {
@@ -644,12 +644,12 @@ namespace TorviNex.Client
 
         private void OnConnect(NetPeer peer)
         {
-            MTLogger.Info($"State:{peer.ConnectionState} {IsConnected} IP:{peer.EndPoint} Connection id:{_connection?.ConnectionInfo.connectionId}");
+            MTLogger.Info($"State:{peer.ConnectionState} {IsConnected} IP:{peer} Connection id:{_connection?.ConnectionInfo.connectionId}");
         }
         
         private void OnDisconnect(NetPeer peer, DisconnectInfo info)
         {
-            MTLogger.Info($"State:{peer.ConnectionState} {IsConnected} IP:{peer.EndPoint} Connection id:{_connection?.ConnectionInfo.connectionId}");
+            MTLogger.Info($"State:{peer.ConnectionState} {IsConnected} IP:{peer} Connection id:{_connection?.ConnectionInfo.connectionId}");
             
             if (!_isRestart && _reconnect < FileConfig.CountAttemptsConnect)
             {

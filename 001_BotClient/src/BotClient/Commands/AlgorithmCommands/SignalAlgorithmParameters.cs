@@ -1,6 +1,7 @@
 using System.Text;
 using TorviNex.Commands.AlgorithmCommands.Data;
 using TorviNex.Commands.Messages;
+using TorviNex.Utils;
 using LandeRo.Network;
 using LandeRo.Types;
 

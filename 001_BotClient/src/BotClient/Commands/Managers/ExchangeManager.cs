@@ -11,8 +11,8 @@ public static class ExchangeManager
         _exchanges = new()
         {
             { ExchangeType.OKX, new OKExchange() },
-            { ExchangeType.Binance, new BinanceExchange() },
-            { ExchangeType.ByBit, new ByBitExchange() }
+            { ExchangeType.BINANCE, new BinanceExchange() },
+            { ExchangeType.BYBIT, new ByBitExchange() }
         };
 
     public static Exchanges.Exchange GetExchange(ExchangeType exchangeType) => _exchanges[exchangeType];

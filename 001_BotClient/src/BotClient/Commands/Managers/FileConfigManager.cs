@@ -22,6 +22,7 @@ public sealed class FileConfigManager : Manager
     public ConcurrentDictionary<long, KeyValuePair<string, DefaultTelegramParser>> ChatParsers { get; private set; } = new();
 
     private string _telegramToken = string.Empty;
+    private string _botApiUrl = string.Empty;
     private long _chatID = 0;
     private LanguageType _language = LanguageType.EN;
     private int _maxActiveComands = 5;
@@ -100,6 +101,7 @@ public sealed class FileConfigManager : Manager
     }
 
     public string TelegramToken => _telegramToken;
+    public string BotApiUrl => _botApiUrl;
     public long ChatID => _chatID;
 
     public FileConfigManager(string directory, MessangerType messanger, BotController manager) : base(manager)
@@ -123,7 +125,7 @@ public sealed class FileConfigManager : Manager
 
         if (result.TryGetValue("chat_id", out var _chatId) && !string.IsNullOrEmpty(_chatId))
         {
-            if (Validator.TryParse(_chatId, out var chatID))
+            if (Validator.TryParse(_chatId, out long chatID))
                 this._chatID = chatID;
             else
                 MTLogger.Error($"Invalide config: chat_id");
@@ -132,6 +134,9 @@ public sealed class FileConfigManager : Manager
             return false;
 
         // Optoinal params
+        if (result.TryGetValue("bot_api_url", out var botApiUrl))
+            _botApiUrl = botApiUrl;
+
         if (result.TryGetValue("language", out var _lang) && !string.IsNullOrEmpty(_lang))
         {
             if (Enum.TryParse<LanguageType>(_lang, true, out var language) && !int.TryParse(_lang, out _))
@@ -149,7 +154,7 @@ public sealed class FileConfigManager : Manager
 
         if (result.TryGetValue("max_active_commands", out var _maxComands) && !string.IsNullOrEmpty(_maxComands))
         {
-            if (Validator.TryParse(_maxComands, out var maxComands))
+            if (Validator.TryParse(_maxComands, out int maxComands))
                 _maxActiveComands = maxComands;
             else
                 MTLogger.Error($"Invalide config: max_active_commands");
@@ -157,7 +162,7 @@ public sealed class FileConfigManager : Manager
 
         if (result.TryGetValue("count_button_columns", out var _countButtonColumns) && !string.IsNullOrEmpty(_countButtonColumns))
         {
-            if (Validator.TryParse(_countButtonColumns, out var countButtonColumns))
+            if (Validator.TryParse(_countButtonColumns, out int countButtonColumns))
                 this._countButtonColumns = countButtonColumns;
             else
                 MTLogger.Error($"Invalide config: count_button_columns");
@@ -165,7 +170,7 @@ public sealed class FileConfigManager : Manager
 
         if (result.TryGetValue("time_notification_delay", out var _timeNotificationDelay) && !string.IsNullOrEmpty(_timeNotificationDelay))
         {
-            if (Validator.TryParse(_timeNotificationDelay, out var timeNotificationDelay))
+            if (Validator.TryParse(_timeNotificationDelay, out int timeNotificationDelay))
                 this._timeNotificationDelay = timeNotificationDelay;
             else
                 MTLogger.Error($"Invalide config: time_notification_delay");
@@ -173,7 +178,7 @@ public sealed class FileConfigManager : Manager
 
         if (result.TryGetValue("use_core_connect_notification", out var _useCoreConnectNotification) && !string.IsNullOrEmpty(_useCoreConnectNotification))
         {
-            if (Validator.TryParse(_useCoreConnectNotification, out var useCoreConnectNotification))
+            if (Validator.TryParse(_useCoreConnectNotification, out bool useCoreConnectNotification))
                 this._useCoreConnectNotification = useCoreConnectNotification;
             else
                 MTLogger.Error($"Invalide config: use_core_connect_notification");
@@ -206,7 +211,7 @@ public sealed class FileConfigManager : Manager
 
         if (result.TryGetValue("coun_attempts-connect", out var _countAttempts) && !string.IsNullOrEmpty(_countAttempts))
         {
-            if (Validator.TryParse(_countAttempts, out var countAttempts))
+            if (Validator.TryParse(_countAttempts, out int countAttempts))
                 this._countAttemptsConnect = countAttempts;
             else
                 MTLogger.Error($"Invalide config: coun_attempts-connect");
@@ -226,6 +231,7 @@ public sealed class FileConfigManager : Manager
         {
             { "language", Language.ToString() },
             { "bot_token", TelegramToken },
+            { "bot_api_url", BotApiUrl },
             { "chat_id", ChatID.ToString() },
             { "default_profiles", ProfileDefaultManager.ProfileNames },
             { "max_active_commands", _maxActiveComands.ToString()},

@@ -44,9 +44,9 @@ public sealed class ProfileManager : Manager
             Name = name,
             clientToken = string.Empty,
             coreBindAddress = "localhost",
-            clientExchange = LandeRo.Types.ExchangeType.Binance,
+            clientExchange = LandeRo.Types.ExchangeType.BINANCE,
             coreBindPort = 4242,
-            launchMode = LandeRo.Types.LaunchMode.MoonBot_Studio
+            launchMode = LandeRo.Types.LaunchMode.RUN_CLIENT_ONLY
         };
     }
 

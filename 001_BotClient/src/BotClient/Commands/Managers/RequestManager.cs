@@ -22,6 +22,7 @@ namespace TorviNex.Commands.Managers
         {
             Thread setSettingsRequestThread = new Thread(() => 
             {
+                using var progress = new ProgressBar(messageData, messageId, _botController, profiles.Count(), cancellation);
                 switch (commandType)
                 {
                     case CommandType.SetSettings:
@@ -30,41 +31,28 @@ namespace TorviNex.Commands.Managers
                     case CommandType.OpenMarket:
                     case CommandType.CloseMarket:
                     case CommandType.SetAutoStop:
+                    case CommandType.UpdateSettings:
                     {
                         break;
                     }
-                    case CommandType.UpdateSettings:
-                        if (coreData is ClientSettings clientSettings)
-                        {
-                            SimpleRequest(clientSettings.GetUpdateProfilesData(profiles),
-                                CommandType.UpdateSettings,
-                                new ProgressBar((int)profiles.Count()), messageData, messageId, 
-                                profiles, cancellation);
-                        }
-                        else
-                        {
-                            messageData.Buttons = ChatMessages.ButtonsRepeatRequest;
-                            MessangerHandler.EditMessage(messageId, messageData);
-                        }
-                        break;
                     
                     case CommandType.CoreStatusData:
-                        GetCoreStatusRequest(new ProgressBar(profiles.Count()),
+                        GetCoreStatusRequest(progress,
                             messageData, messageId, profiles, cancellation);
                         break;
                     
                     case CommandType.BalanceData:
-                        GetBalanceRequest(MarketType.Spot, new ProgressBar(profiles.Count()),
+                        GetBalanceRequest(coreData is MarketType marketType ? marketType : MarketType.SPOT, progress,
                             messageData, messageId, profiles, cancellation);
                         break;
                     
                     case CommandType.ReportsData:
-                        GetReportsRequest(reportRequestData: new ReportRequestData(), progress: new ProgressBar(0),
+                        GetReportsRequest(reportRequestData: coreData as ReportRequestData ?? new ReportRequestData(), progress: progress,
                             messageData: messageData, messageId: messageId, profiles: profiles, cancellation: cancellation);
                         break;
                     
                     case CommandType.PositionsData:
-                        GetPositionsRequest(ExchangeType.Unknown, new ProgressBar(profiles.Count()),
+                        GetPositionsRequest(coreData is ExchangeType exchangeType ? exchangeType : ExchangeType.NONE, progress,
                             messageData, messageId, profiles, cancellation);
                         break;
                     
@@ -73,20 +61,29 @@ namespace TorviNex.Commands.Managers
                             autoStopAlgorithmDatas)
                         {
                             SetAutoStops(autoStopAlgorithmDatas.ToConcurrentDictionary(), 
-                                new ProgressBar(profiles.Count()),  messageData, messageId, profiles, cancellation);
+                                progress,  messageData, messageId, profiles, cancellation);
                         }
                         break;
                     
                     case CommandType.Add:
-                        if (coreData is ConcurrentDictionary<CommandAutoStopAction.AutostopType, List<AutoStopAlgorithmData>> algorithmDatas)
+                    case CommandType.ADD_AUTOSTOP_ON_BALANCE:
+                    case CommandType.ADD_AUTOSTOP_ON_BALANCE_EDIT:
+                    case CommandType.ADD_AUTOSTOP_ON_REPORT:
+                    case CommandType.ADD_AUTOSTOP_ON_REPORT_EDIT:
+                        if (coreData is KeyValuePair<CommandAutoStopAction.AutostopType, AutoStopAlgorithmData> algorithmData)
                         {
-                            AddAutoStop(new AutoStopAlgorithmData(algorithmDatas.First().Value.First()),
-                                algorithmDatas.First().Key,
-                                new ProgressBar(profiles.Count()),  messageData, messageId, profiles, cancellation);
+                            AddAutoStop(new AutoStopAlgorithmData(algorithmData.Value),
+                                algorithmData.Key,
+                                progress,  messageData, messageId, profiles, cancellation);
                         }
                         break;
                     default:
-                        MainLogger.Error($"Unhandled command type: {commandType}", nameof(SendToCore));
+                        if (coreData is Dictionary<string, NetworkData> requests)
+                            SimpleRequest(requests, commandType, progress, messageData, messageId, profiles, cancellation);
+                        else if (coreData is NetworkData request)
+                            SimpleRequest(new Dictionary<string, NetworkData> { { commandType.ToString(), request } }, commandType, progress, messageData, messageId, profiles, cancellation);
+                        else
+                            MTLogger.Error($"Unhandled command type: {commandType}");
                         break;
                 }
             });
@@ -198,15 +195,6 @@ namespace TorviNex.Commands.Managers
                 if (ProfileManager.TryGetServicesController(profileName, out ServicesController? controller) && controller.TryConnect())
                 {
                     var profileMarketType = marketType;
-                    switch (controller.Profile.clientExchange)
-                    {
-                        case ExchangeType.Mexc: 
-                            profileMarketType = MarketType.Futures;
-                            break;
-                        case ExchangeType.Bitget: 
-                            profileMarketType = MarketType.Futures;
-                            break;
-                    }
                     
                     var balance = controller.GetBalanceData(cancellation) ?? new ConcurrentDictionary<MarketType, AccountInfoData>();
                     if (balance != null && !balance.IsEmpty && balance.TryGetValue(profileMarketType, out var data) && !data.balances.IsEmpty)
@@ -307,7 +295,7 @@ namespace TorviNex.Commands.Managers
                         {
                             foreach (var position in symbol.Value.Values)
                             {
-                                if (position.positionStatus == PositionStatus.Opened)
+                                if (position.positionStatus == PositionStatus.OPEN)
                                 {
                                     if (!positionData[marketPositions.Key].positions.TryGetValue(position.symbol,
                                         out var value))

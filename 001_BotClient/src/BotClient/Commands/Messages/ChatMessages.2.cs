@@ -78,6 +78,15 @@ public static partial class ChatMessages
     public static string TextMarginal =>
         Language == LanguageType.RU ? "Маржинальный" : "Margin";
 
+    public static string TextAll =>
+        Language == LanguageType.RU ? "Все" : "All";
+
+    public static string TextNever =>
+        Language == LanguageType.RU ? "Никогда" : "Never";
+
+    public static string TextDataIsNull =>
+        Language == LanguageType.RU ? "Нет данных" : "No data";
+
     #endregion
 
     #region Commands
@@ -231,6 +240,12 @@ public static partial class ChatMessages
     public static string TextDisable =>
         Language == LanguageType.RU ? "Выключено" : "Disable";
 
+    public static string TextSuccesAuth =>
+        Language == LanguageType.RU ? "Авторизован" : "Authorized";
+
+    public static string TextInstruction =>
+        Language == LanguageType.RU ? "Нажмите «Авторизоваться», чтобы войти в Telegram профиль" : "Press «Login» to log in to the Telegram profile";
+
 
     public static string TextDefaultProfiles =>
         Language == LanguageType.RU ? "Выбранные по умолчанию" : "Selected profiles";
@@ -249,6 +264,18 @@ public static partial class ChatMessages
 
     public static string TextClientToken =>
        Language == LanguageType.RU ? "Клиент токен" : "Client token";
+
+    public static string TextProfileName =>
+        Language == LanguageType.RU ? "Введите имя профиля" : "Input profile name";
+
+    public static string TextProfileClientToken =>
+        Language == LanguageType.RU ? "Введите клиент токен" : "Input client token";
+
+    public static string TextProfileAddress =>
+        Language == LanguageType.RU ? "Введите адрес ядра" : "Input core address";
+
+    public static string TextProfilePort =>
+        Language == LanguageType.RU ? "Введите порт ядра" : "Input core port";
 
     public static string TextInstructionAuthTelegram =>
        Language == LanguageType.RU ? "Бот ожидает авторизации в консольном приложении.\n1. Введите свой номер телефона\n2. Дождитесь кода авторизации и введите его\n3. При необходимости введите пароль*" : "The bot waiting for authorization in the console application.\n1. Enter your phone number\n2. Wait for the authorization code and enter it\n3. If necessary, enter the password*";
@@ -278,6 +305,33 @@ public static partial class ChatMessages
     public static string TextSelectMarkets =>
         Language == LanguageType.RU ? "Выберите рынки" : "Select markets";
 
+    public static string TextSelectProfile =>
+        Language == LanguageType.RU ? "Выберите профиль" : "Select profile";
+
+    public static string TextSelectAction =>
+        Language == LanguageType.RU ? "Выберите действие" : "Select action";
+
+    public static string TextSelectAlgorithmName =>
+        Language == LanguageType.RU ? "Выберите алгоритм" : "Select algorithm";
+
+    public static string TextNoAvailableAlgorithms =>
+        Language == LanguageType.RU ? "Нет доступных алгоритмов" : "No available algorithms";
+
+    public static string TextSelectAutostop =>
+        Language == LanguageType.RU ? "Выберите авто-стоп" : "Select autostop";
+
+    public static string TextNoAvailableAutostops =>
+        Language == LanguageType.RU ? "Нет доступных авто-стопов" : "No available autostops";
+
+    public static string TextSelectParameter =>
+        Language == LanguageType.RU ? "Выберите параметр" : "Select parameter";
+
+    public static string TextSelectLanguage =>
+        Language == LanguageType.RU ? "Выберите язык" : "Select language";
+
+    public static string TextQuotes =>
+        Language == LanguageType.RU ? "Выберите котировку" : "Select quote";
+
     public static string TextUseFilters =>
        Language == LanguageType.RU ? "Использовать фильтра" : "Use filters";
 
@@ -293,6 +347,30 @@ public static partial class ChatMessages
 
     public static string TextInputInfo =>
         Language == LanguageType.RU ? "Введите информацию" : "Input info";
+
+    public static string TextInputAmount =>
+        Language == LanguageType.RU ? "Введите количество" : "Input amount";
+
+    public static string TextInputTimeFrame =>
+        Language == LanguageType.RU ? "Выберите временные рамки" : "Select timeframe";
+
+    public static string TextQuote =>
+        Language == LanguageType.RU ? "Введите котировку или торговую пару" : "Input quote or symbol";
+
+    public static string TextIncludeFilter =>
+        Language == LanguageType.RU ? "Использовать фильтр?" : "Use filter?";
+
+    public static string TextInputMaxActiveCommands =>
+        Language == LanguageType.RU ? "Введите максимальное количество активных команд (1-10)" : "Input max active commands (1-10)";
+
+    public static string TextInputCountButtonColumns =>
+        Language == LanguageType.RU ? "Введите количество колонок кнопок (1-3)" : "Input count button columns (1-3)";
+
+    public static string TextInputTimeNotificationDelay =>
+        Language == LanguageType.RU ? "Выберите задержку уведомлений" : "Select time delay notification";
+
+    public static string TextUseCoreConnectNotification =>
+        Language == LanguageType.RU ? "Присылать уведомления об отключении ядра?" : "Use core connect notification?";
 
     public static string TextDate =>
         Language == LanguageType.RU ? "Введите дату: " + TextDateFormat : "Input date: " + TextDateFormat;
@@ -425,6 +503,142 @@ public static partial class ChatMessages
 
     public static string TextOrderDetails =>
         Language == LanguageType.RU ? "Общие настройки" : "Details";
+
+    public static string TextLeverage =>
+        Language == LanguageType.RU ? "Введите плечо" : "Input leverage";
+
+    public static string TextChangeMarginType =>
+        Language == LanguageType.RU ? "Выберите тип маржи" : "Select margin type";
+
+
+    public static string TextNotification =>
+        Language == LanguageType.RU ? "Выберите уведомления" : "Select notifications";
+
+    public static string TextNotificationEnabled =>
+        Language == LanguageType.RU ? "Включить уведомления?" : "Enable notifications?";
+
+    public static string TextNotificationUseCustomBot =>
+        Language == LanguageType.RU ? "Использовать своего бота?" : "Use custom bot?";
+
+    public static string TextNotificationBotToken =>
+        Language == LanguageType.RU ? "Введите токен бота" : "Input bot token";
+
+    public static string TextNotificationChatId =>
+        Language == LanguageType.RU ? "Введите чат ID" : "Input chat id";
+
+
+    public static string TextKeyWords =>
+        Language == LanguageType.RU ? "Введите ключевые слова" : "Input keywords";
+
+    public static string TextOpenBy =>
+        Language == LanguageType.RU ? "Введите ключевые слова по отчетам" : "Input keywords open by reports";
+
+    public static string TextOpenByExcept =>
+        Language == LanguageType.RU ? "Исключить открытые по отчетам?" : "Except open by reports?";
+
+    public static string TextMaxLoss =>
+        Language == LanguageType.RU ? "Введите максимальный убыток" : "Input maximum loss";
+
+    public static string TextPanicSellOnTrigger =>
+        Language == LanguageType.RU ? "Использовать Паник Селл по триггеру?" : "Use panic sell if triggered?";
+
+
+    public static string TextBuyWords =>
+        Language == LanguageType.RU ? "Введите слова для покупки" : "Input words to buy";
+
+    public static string TextSellWords =>
+        Language == LanguageType.RU ? "Введите слова для продажи" : "Input words to sell";
+
+    public static string TextSpotWords =>
+        Language == LanguageType.RU ? "Введите слова для спотового рынка" : "Input words to spot market";
+
+    public static string TextFuturesWords =>
+        Language == LanguageType.RU ? "Введите слова для USDT-M рынка" : "Input words to USDT-M market";
+
+    public static string TextDeliveryWords =>
+        Language == LanguageType.RU ? "Введите слова для COIN-M рынка" : "Input words to COIN-M market";
+
+
+    public static string TextInputAlgorithmName =>
+        Language == LanguageType.RU ? "Введите название алгоритма" : "Input algorithm name";
+
+    public static string TextIsEmulation =>
+        Language == LanguageType.RU ? "Режим эмуляции" : "Emulation mode";
+
+    public static string TextOrderIceberg =>
+        Language == LanguageType.RU ? "Айсберг ордер" : "Iceberg order";
+
+    public static string TextInputQuoteAssets =>
+        Language == LanguageType.RU ? "Введите квотируемые активы" : "Input quote assets";
+
+    public static string TextInputWhiteList =>
+        Language == LanguageType.RU ? "Введите белый список" : "Input white list";
+
+    public static string TextInputBlackList =>
+        Language == LanguageType.RU ? "Введите черный список" : "Input black list";
+
+    public static string TextInputOrderSize =>
+        Language == LanguageType.RU ? "Введите размер ордера" : "Input order size";
+
+    public static string TextUseMinOrderSize =>
+        Language == LanguageType.RU ? "Использовать минимальный размер ордера?" : "Use min order size?";
+
+    public static string TextTrailingStopIsOn =>
+        Language == LanguageType.RU ? "Использовать трейлинг стоп?" : "Use trailing stop?";
+
+    public static string TextTralingStopPercentage =>
+        Language == LanguageType.RU ? "Введите процент трейлинг стопа" : "Input trailing stop percentage";
+
+    public static string TextInputDistance =>
+        Language == LanguageType.RU ? "Введите дистанцию" : "Input distance";
+
+    public static string TextInputBuffer =>
+        Language == LanguageType.RU ? "Введите буфер" : "Input buffer";
+
+    public static string TextInputFollowPriceDelay =>
+        Language == LanguageType.RU ? "Введите задержку на следование за ценой" : "Input follow price delay";
+
+    public static string TextSelectSourceType =>
+        Language == LanguageType.RU ? "Выберите тип источника" : "Select source type";
+
+    public static string TextSelectLongPeriod =>
+        Language == LanguageType.RU ? "Выберите длинный промежуток" : "Select long period";
+
+    public static string TextSelectShortPeriod =>
+        Language == LanguageType.RU ? "Выберите короткий промежуток" : "Select short period";
+
+    public static string TextInputPriceDistance =>
+        Language == LanguageType.RU ? "Введите расстояние для выставления ордера" : "Input order price distance";
+
+    public static string TextInputTriggerDistance =>
+        Language == LanguageType.RU ? "Введите относительную дельту между промежутками" : "Input trigger distance";
+
+    public static string TextInputQuoteAssetsVolumeLevel =>
+        Language == LanguageType.RU ? "Введите объём квотируемых активов" : "Input quote assets volume level";
+
+    public static string TextInputMinDistance =>
+        Language == LanguageType.RU ? "Введите минимальное расстояние" : "Input min distance";
+
+    public static string TextInputMaxDistance =>
+        Language == LanguageType.RU ? "Введите максимальное расстояние" : "Input max distance";
+
+    public static string TextInputVolumeBuffer =>
+        Language == LanguageType.RU ? "Введите буфер по объёму" : "Input volume buffer";
+
+    public static string TextInputChannelList =>
+        Language == LanguageType.RU ? "Введите список каналов" : "Input channel list";
+
+    public static string TextSelectTimeFrame =>
+        Language == LanguageType.RU ? "Выберите временной промежуток" : "Select time frame";
+
+    public static string TextInputBidDelta =>
+        Language == LanguageType.RU ? "Введите дельту падения" : "Input bid delta";
+
+    public static string TextInputAskDelta =>
+        Language == LanguageType.RU ? "Введите дельту роста" : "Input ask delta";
+
+    public static string TextInputSignalFrequency =>
+        Language == LanguageType.RU ? "Введите частоту повторного сигнала" : "Input signal frequency";
 
     #endregion
 

@@ -172,6 +172,38 @@ namespace TorviNex.Commands.Messages
 
         public static string ErrorNotFound { get { return Language == LanguageType.RU ? "Не найдены" : "Not found"; } }
 
+        public static string ErrorProfile { get { return Language == LanguageType.RU ? "Профиль" : "Profile"; } }
+
+        public static string ErrorSelectMinOneProfile { get { return Language == LanguageType.RU ? "Выберите хотя бы один профиль" : "Select at least one profile"; } }
+
+        public static string ErrorFailedConnection { get { return Language == LanguageType.RU ? "Не удалось подключиться к ядру" : "Failed to connect to the core"; } }
+
+        public static string ErrorPhoneNumber { get { return Language == LanguageType.RU ? "Номер телефона" : "Phone number"; } }
+
+        public static string ErrorChatId { get { return Language == LanguageType.RU ? "Чат ID" : "Chat id"; } }
+
+        public static string ErrorChannel { get { return Language == LanguageType.RU ? "Канал" : "Channel"; } }
+
+        public static string ErrorExchange { get { return Language == LanguageType.RU ? "Биржа" : "Exchange"; } }
+
+        public static string ErrorMarket { get { return Language == LanguageType.RU ? "Рынок" : "Market"; } }
+
+        public static string ErrorSymbol { get { return Language == LanguageType.RU ? "Торговая пара" : "Symbol"; } }
+
+        public static string ErrorAmount { get { return Language == LanguageType.RU ? "Количество" : "Amount"; } }
+
+        public static string ErrorDate { get { return Language == LanguageType.RU ? "Дата" : "Date"; } }
+
+        public static string ErrorTimeframe { get { return Language == LanguageType.RU ? "Временные рамки" : "Timeframe"; } }
+
+        public static string ErrorOrder { get { return Language == LanguageType.RU ? "Тип ордера" : "Order type"; } }
+
+        public static string ErrorOrders { get { return Language == LanguageType.RU ? "Ордера" : "Orders"; } }
+
+        public static string ErrorOrderSize { get { return Language == LanguageType.RU ? "Размер ордера" : "Order size"; } }
+
+        public static string ErrorParameter { get { return Language == LanguageType.RU ? "Параметр" : "Parameter"; } }
+
         #endregion
 
         #region variable textButton

@@ -25,7 +25,7 @@ namespace TorviNex.Commands.Messages
 			}
 		}
 
-		public static MessageData AddDescription(MessageData dataMessage, string TextMessage)
+		public static MessageData AddDescription(this MessageData dataMessage, string TextMessage)
 		{
 			lock (dataMessage)
 			{
@@ -72,14 +72,14 @@ namespace TorviNex.Commands.Messages
 		{
 			if (ExchangeManager.TryGetMarketsByQuote(exchange, quote, out HashSet<MarketType> markets))
 			{
-				if (exchange == ExchangeType.BINANCE && String.Equals(quote,"bnb", StringComparison.InvariantCultureIgnoreCase) && from == MarketType.LINEAR)
+				if (exchange == ExchangeType.BINANCE && String.Equals(quote,"bnb", StringComparison.InvariantCultureIgnoreCase) && from == MarketType.SPOT)
 				{
-					_ = markets.Add(MarketType.INVERSE);
+					_ = markets.Add(MarketType.DELIVERY);
 					_ = markets.Add(MarketType.MARGIN);
 				}
                 else
                 {
-					_ = markets.Add(MarketType.LINEAR);
+					_ = markets.Add(MarketType.SPOT);
 				}
 				
 			}
@@ -103,7 +103,7 @@ namespace TorviNex.Commands.Messages
 
 		public static MessageData AvailableAssets(AccountInfoData balance, ExchangeType exchangeType)
 		{
-			var values = balance.balances.Where(item => item.Value.assetBalance > 0).ToDictionary(item => AvaibleAssetsInfo(item.Key, item.Value), item => item.Key.ToUpper());
+			var values = balance.balances.Where(item => item.Value.totalAmount > 0).ToDictionary(item => AvaibleAssetsInfo(item.Key, item.Value), item => item.Key.ToUpper());
 
 			ButtonsData pressedButtons = new ButtonsData()
 			{
@@ -169,13 +169,13 @@ namespace TorviNex.Commands.Messages
 
 		public static MessageData AvailableMarket(ExchangeType exchangeType, ConcurrentDictionary<MarketType, OrderListData> orders)
 		{
-			Dictionary<MarketType, int> values = orders.ToDictionary(item => item.Key, item => item.Value.orders.Count(order => CountStatuses(order.Value)));
+			Dictionary<MarketType, int> values = orders.ToDictionary(item => item.Key, item => item.Value.orders.Count(order => IsActiveOrder(order.Value)));
 			return AvailableMarket(exchangeType, new ConcurrentDictionary<MarketType, int>(values));
 		}
 
 		public static MessageData AvailableMarket(ConcurrentDictionary<MarketType, AccountInfoData> balance, ExchangeType exchangeType)
 		{
-			Dictionary<MarketType, int> values = balance?.ToDictionary(item => item.Key, item => item.Value.balances?.Count(item => item.Value.assetBalance != 0) ?? 0) ?? new Dictionary<MarketType, int>();
+			Dictionary<MarketType, int> values = balance?.ToDictionary(item => item.Key, item => item.Value.balances?.Count(item => item.Value.totalAmount != 0) ?? 0) ?? new Dictionary<MarketType, int>();
 			return AvailableMarket(exchangeType, new ConcurrentDictionary<MarketType, int>(values));
 		}
 
@@ -320,7 +320,7 @@ namespace TorviNex.Commands.Messages
 					if (actionType == CommandAutoStopAction.ActionType.REMOVE || (actionType == CommandAutoStopAction.ActionType.START && !alg.isRunning) || (actionType == CommandAutoStopAction.ActionType.STOP && alg.isRunning))
 					{
 						
-						if(algList.Key == CommandAutoStopAction.AutostopType.AUTO_STOP)
+						if(algList.Key == CommandAutoStopAction.AutostopType.ON_BALANCE)
 							_ = values.TryAdd($"[{Translate(alg.marketType, exchangeType, false)}] {alg.asset.ToUpper()} [{alg.minMargin}] [{Translate(algList.Key)}] [{alg.id}]", $"{alg.id}");
 						else
                         {

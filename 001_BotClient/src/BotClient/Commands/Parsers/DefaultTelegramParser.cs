@@ -58,9 +58,9 @@ namespace TorviNex.Commands.Parsers
 
             return marketType switch
             {
-                MarketType.Futures => Validator.TryRegexParse($"(\\b|\\S)({key}f+u+t+u+r+(e+|e+s+|)|ф+ь+ю+ч+(е+р+с+ы+|и+)|u+s+d+t+([^a-z0-9]*)m+)(\\W|$)", text),
-                MarketType.Spot => Validator.TryRegexParse($"(\\b|\\S)({key}s+p+o+t+|с+п+о+т+)(\\W|$)", text),
-                MarketType.Delivery => Validator.TryRegexParse($"(\\b|\\S)({key}d+e+l+i+v+e+r(|i+)|д+е+л+и+в+е+р+(|и+)|q+u+a+r+t+e+r+l+y+|c+o+i+n+([^a-z0-9]*)m+)(\\W|$)", text),
+                MarketType.FUTURES => Validator.TryRegexParse($"(\\b|\\S)({key}f+u+t+u+r+(e+|e+s+|)|ф+ь+ю+ч+(е+р+с+ы+|и+)|u+s+d+t+([^a-z0-9]*)m+)(\\W|$)", text),
+                MarketType.SPOT => Validator.TryRegexParse($"(\\b|\\S)({key}s+p+o+t+|с+п+о+т+)(\\W|$)", text),
+                MarketType.DELIVERY => Validator.TryRegexParse($"(\\b|\\S)({key}d+e+l+i+v+e+r(|i+)|д+е+л+и+в+е+р+(|и+)|q+u+a+r+t+e+r+l+y+|c+o+i+n+([^a-z0-9]*)m+)(\\W|$)", text),
                 _ => false,
             };
         }
@@ -77,8 +77,8 @@ namespace TorviNex.Commands.Parsers
             MatchCollection matches = null;
             bool parse = sideType switch
             {
-                OrderSideType.LONG => Validator.TryRegexParse($"(\\b|\\S)({key}b+u+y+|l+o+n+g+|(п*о*)к+у+п+(к+а+|(и+|a+)т+ь+)|л+о+н+г+).*", text, out matches),
-                OrderSideType.SHORT => Validator.TryRegexParse($"(\\b|\\S)({key}s+h+o+r+t+|s+e+l+|п+р+о+д+а+(т+ь+|ж+а+|в+а+т+ь)|ш+о+р+т+(и+т+ь+|)).*", text, out matches),
+                OrderSideType.BUY => Validator.TryRegexParse($"(\\b|\\S)({key}b+u+y+|l+o+n+g+|(п*о*)к+у+п+(к+а+|(и+|a+)т+ь+)|л+о+н+г+).*", text, out matches),
+                OrderSideType.SELL => Validator.TryRegexParse($"(\\b|\\S)({key}s+h+o+r+t+|s+e+l+|п+р+о+д+а+(т+ь+|ж+а+|в+а+т+ь)|ш+о+р+т+(и+т+ь+|)).*", text, out matches),
                 _ => false,
             };
 
@@ -88,7 +88,7 @@ namespace TorviNex.Commands.Parsers
             {
                 for (int i = 0; i < matches.Count; i++)
                 {
-                    if (Validator.TryRegexParse(@"\d+\S\s|\d+(\.|,)\d", matches[i].Value, out var matchList))
+                    if (Validator.TryRegexParse(@"\d+\S\s|\d+(\.|,)\d", matches[i].Value, out MatchCollection matchList))
                     {
                         for (int j = 0; j < matchList.Count; j++)
                         {
@@ -120,16 +120,16 @@ namespace TorviNex.Commands.Parsers
                 key += $"{string.Join('+', word.ToCharArray())}|";
             }
 
-            if (Validator.TryRegexParse($"(\\b|\\S)({key}b+u+y+|l+o+n+g+|(п*о*)к+у+п+(к+а+|(и+|a+)т+ь+)|л+о+н+г+|s+h+o+r+t+|s+e+l+|п+р+о+д+а+(т+ь+|ж+а+|в+а+т+ь)|ш+о+р+т+(и+т+ь+|))(\\W|$)", text, out var value)
+            if (Validator.TryRegexParse($"(\\b|\\S)({key}b+u+y+|l+o+n+g+|(п*о*)к+у+п+(к+а+|(и+|a+)т+ь+)|л+о+н+г+|s+h+o+r+t+|s+e+l+|п+р+о+д+а+(т+ь+|ж+а+|в+а+т+ь)|ш+о+р+т+(и+т+ь+|))(\\W|$)", text, out MatchCollection value)
                 && value.Count > 0)
             {
-                if (TryParseSide(value[0].Value, OrderSideType.SHORT, sellWords, out _))
+                if (TryParseSide(value[0].Value, OrderSideType.SELL, sellWords, out _))
                 {
-                    orderSide = OrderSideType.SHORT;
+                    orderSide = OrderSideType.SELL;
                 }
-                else if (TryParseSide(value[0].Value, OrderSideType.LONG, sellWords, out _))
+                else if (TryParseSide(value[0].Value, OrderSideType.BUY, sellWords, out _))
                 {
-                    orderSide = OrderSideType.LONG;
+                    orderSide = OrderSideType.BUY;
                 }
             }
 
@@ -147,9 +147,9 @@ namespace TorviNex.Commands.Parsers
 
             return exchangeType switch
             {
-                ExchangeType.Binance => Validator.TryRegexParse($"(\\b|\\S)({key}b+i+n+a+n+c+e*|б+а+н+а+н+е*|б+и+н+а+н+с+)[^a-z0-9]", text),
-                ExchangeType.Okx => Validator.TryRegexParse($"(\\b|\\S)({key}o+k+e*x+|о+к+е+к+с+|о+к+х+)[^a-z0-9]", text),
-                ExchangeType.Bybit => Validator.TryRegexParse($"(\\b|\\S)({key}b+y+b*i+t+)[^a-z0-9]", text),
+                ExchangeType.BINANCE => Validator.TryRegexParse($"(\\b|\\S)({key}b+i+n+a+n+c+e*|б+а+н+а+н+е*|б+и+н+а+н+с+)[^a-z0-9]", text),
+                ExchangeType.OKX => Validator.TryRegexParse($"(\\b|\\S)({key}o+k+e*x+|о+к+е+к+с+|о+к+х+)[^a-z0-9]", text),
+                ExchangeType.BYBIT => Validator.TryRegexParse($"(\\b|\\S)({key}b+y+b*i+t+)[^a-z0-9]", text),
                 _ => false,
             };
         }
@@ -180,7 +180,7 @@ namespace TorviNex.Commands.Parsers
 
         private bool TryParsePrice(SignalData signalData, IEnumerable<decimal> buyPrices, IEnumerable<decimal> sellPrices)
         {
-            if (signalData.orderSide == OrderSideType.SHORT && sellPrices.Any())
+            if (signalData.orderSide == OrderSideType.SELL && sellPrices.Any())
             {
                 signalData.price = sellPrices.ElementAt(0);
                 return true;
@@ -206,9 +206,9 @@ namespace TorviNex.Commands.Parsers
 
         private bool TryParseTakeProfit(string text, SignalData signalData, IEnumerable<decimal> buyPrices, IEnumerable<decimal> sellPrices)
         {
-            if (Validator.TryRegexParse($"(\\b|\\S)(t+a+k+e+|t+p+|p+r+o+f+i+t+).*", text, out var match))
+            if (Validator.TryRegexParse($"(\\b|\\S)(t+a+k+e+|t+p+|p+r+o+f+i+t+).*", text, out Match match))
             {
-                if (Validator.TryRegexParse($"\\b\\d+[.,]?\\d*", match.Value, out var takeProfitTarget)
+                if (Validator.TryRegexParse($"\\b\\d+[.,]?\\d*", match.Value, out Match takeProfitTarget)
                     && Validator.TryParse(takeProfitTarget.Value, out var takeProfitValue, false))
                 {
                     signalData.useTakeProfit = true;
@@ -218,14 +218,14 @@ namespace TorviNex.Commands.Parsers
                 return true;
             }
 
-            if (signalData.orderSide == OrderSideType.LONG && sellPrices.Any())
+            if (signalData.orderSide == OrderSideType.BUY && sellPrices.Any())
             {
                 signalData.useTakeProfit = true;
                 signalData.takeProfitPercentage = Math.Abs((float)(sellPrices.ElementAt(0) * 100 / signalData.price - 100));
                 return true;
             }
 
-            if (signalData.orderSide == OrderSideType.SHORT && buyPrices.Any())
+            if (signalData.orderSide == OrderSideType.SELL && buyPrices.Any())
             {
                 signalData.useTakeProfit = true;
                 signalData.takeProfitPercentage = Math.Abs((float)(buyPrices.ElementAt(0) * 100 / signalData.price - 100));
@@ -237,9 +237,9 @@ namespace TorviNex.Commands.Parsers
 
         private bool TryParseStopLoss(string text, SignalData signalData)
         {
-            if (Validator.TryRegexParse($"(\\b|\\S)(s+l|s+t+o+p|l+o+s+).*", text, out var match))
+            if (Validator.TryRegexParse($"(\\b|\\S)(s+l|s+t+o+p|l+o+s+).*", text, out Match match))
             {
-                if (Validator.TryRegexParse($"\\b\\d+[.,]?\\d*", match.Value, out var stopLossTarget)
+                if (Validator.TryRegexParse($"\\b\\d+[.,]?\\d*", match.Value, out Match stopLossTarget)
                     && Validator.TryParse(stopLossTarget.Value, out var stopLossValue, false))
                 {
                     signalData.useStopLoss = true;
@@ -269,51 +269,51 @@ namespace TorviNex.Commands.Parsers
                 return false;
             }
 
-            if (TryParseExchange(text, ExchangeType.Binance, BinanceWords))   {
+            if (TryParseExchange(text, ExchangeType.BINANCE, BinanceWords))   {
                 MTLogger.Info($"Success parsed exchange: Binance");
-                signalData.exchangeType = ExchangeType.Binance;
+                signalData.exchangeType = ExchangeType.BINANCE;
             }
-            else if (TryParseExchange(text, ExchangeType.Okx, OkxWords))   {
+            else if (TryParseExchange(text, ExchangeType.OKX, OkxWords))   {
                 MTLogger.Info($"Success parsed exchange: OKX");
-                signalData.exchangeType = ExchangeType.Okx;
+                signalData.exchangeType = ExchangeType.OKX;
             }
-            else if (TryParseExchange(text, ExchangeType.Bybit, ByBitWords)) {
+            else if (TryParseExchange(text, ExchangeType.BYBIT, ByBitWords)) {
                 MTLogger.Info($"Success parsed exchange: BYBIT");
-                signalData.exchangeType = ExchangeType.Bybit; 
+                signalData.exchangeType = ExchangeType.BYBIT; 
             }
             else {
                 MTLogger.Info($"Failed parsed exchange");
-                signalData.exchangeType = ExchangeType.Binance; 
+                signalData.exchangeType = ExchangeType.BINANCE; 
             }
 
-            if (TryParseMarket(text, MarketType.Futures, FuturesWords)) {
+            if (TryParseMarket(text, MarketType.FUTURES, FuturesWords)) {
                 MTLogger.Info($"Success parsed market: Futures");
-                signalData.marketType = MarketType.Futures; 
+                signalData.marketType = MarketType.FUTURES; 
             }
-            else if (TryParseMarket(text, MarketType.Spot, SpotWords))  {
+            else if (TryParseMarket(text, MarketType.SPOT, SpotWords))  {
                 MTLogger.Info($"Success parsed market: Spot");
-                signalData.marketType = MarketType.Spot; 
+                signalData.marketType = MarketType.SPOT; 
             }
-            else if (TryParseMarket(text, MarketType.Delivery, DeliveryWords)) {
+            else if (TryParseMarket(text, MarketType.DELIVERY, DeliveryWords)) {
                 MTLogger.Info($"Success parsed market: Delivary");
-                signalData.marketType = MarketType.Delivery; 
+                signalData.marketType = MarketType.DELIVERY; 
             }
             else  {
                 MTLogger.Info($"Failed parsed market");
-                signalData.marketType = MarketType.Spot; 
+                signalData.marketType = MarketType.SPOT; 
             }
 
             if (!TryParseFirstSide(text, BuyWords, SellWords, out signalData.orderSide))
             {
                 MTLogger.Info($"Failed parsed order side");
-                signalData.orderSide = OrderSideType.LONG;
+                signalData.orderSide = OrderSideType.BUY;
             }
             else
             {
                 MTLogger.Info($"Success parsed market: {signalData.orderSide}");
 
-                TryParseSide(text, OrderSideType.LONG, BuyWords, out buyPrices);
-                TryParseSide(text, OrderSideType.SHORT, SellWords, out sellPrices);
+                TryParseSide(text, OrderSideType.BUY, BuyWords, out buyPrices);
+                TryParseSide(text, OrderSideType.SELL, SellWords, out sellPrices);
             }
 
             if (TryParseSymbols(text, signalData.exchangeType, signalData.marketType, out var symbols))

@@ -12,34 +12,34 @@ namespace TorviNex.Exchanges.Binance
         protected override Dictionary<MarketType, string> BaseAddress { get; set; } = new()
         {
             { MarketType.SPOT, "https://api.binance.com" },
-            { MarketType.LINEAR_FUTURE, "https://fapi.binance.com" },
-            { MarketType.INVERSE_FUTURE, "https://dapi.binance.com" }
+            { MarketType.FUTURES, "https://fapi.binance.com" },
+            { MarketType.DELIVERY, "https://dapi.binance.com" }
         };
 
         protected override Dictionary<MarketType, string> EndPointMarkPrice { get; set; } = new()
         {
             { MarketType.SPOT, "/api/v1/ticker/price?symbol=" },
-            { MarketType.LINEAR_FUTURE, "/fapi/v1/ticker/price?symbol=" },
-            { MarketType.INVERSE_FUTURE, "/dapi/v1/ticker/price?symbol=" }
+            { MarketType.FUTURES, "/fapi/v1/ticker/price?symbol=" },
+            { MarketType.DELIVERY, "/dapi/v1/ticker/price?symbol=" }
         };
 
         protected override Dictionary<MarketType, string> EndPointSymbolsInfo { get; set; } = new()
         {
             { MarketType.SPOT, "/api/v3/exchangeInfo" },
-            { MarketType.LINEAR_FUTURE, "/fapi/v1/exchangeInfo" },
-            { MarketType.INVERSE_FUTURE, "/dapi/v1/exchangeInfo" }
+            { MarketType.FUTURES, "/fapi/v1/exchangeInfo" },
+            { MarketType.DELIVERY, "/dapi/v1/exchangeInfo" }
         };
 
         public BinanceExchange() : base(new HashSet<MarketType>
             {
-                MarketType.INVERSE_FUTURE,
+                MarketType.DELIVERY,
                 MarketType.SPOT,
-                MarketType.LINEAR_FUTURE
+                MarketType.FUTURES
             }, new HashSet<MarketType>
             {
-                MarketType.INVERSE_FUTURE,
+                MarketType.DELIVERY,
                 MarketType.SPOT,
-                MarketType.LINEAR_FUTURE
+                MarketType.FUTURES
             })
         {
         }

@@ -13,23 +13,23 @@ public class ByBitExchange : Exchange
     protected override Dictionary<MarketType, string> BaseAddress { get; set; } = new()
     {
         { MarketType.SPOT, "https://api.bybit.com/" },
-        { MarketType.LINEAR_FUTURE, "https://api.bybit.com/" }
+        { MarketType.FUTURES, "https://api.bybit.com/" }
     };
 
     protected override Dictionary<MarketType, string> EndPointMarkPrice { get; set; } = new()
     {
         { MarketType.SPOT, "v5/market/tickers?category=spot&symbol=" },
-        { MarketType.LINEAR_FUTURE, "v5/market/tickers?category=linear&symbol=" }
+        { MarketType.FUTURES, "v5/market/tickers?category=linear&symbol=" }
     };
 
     protected override Dictionary<MarketType, string> EndPointSymbolsInfo { get; set; } = new()
     {
         { MarketType.SPOT, "v5/market/instruments-info?category=spot" },
-        { MarketType.LINEAR_FUTURE, "v5/market/instruments-info?category=linear" }
+        { MarketType.FUTURES, "v5/market/instruments-info?category=linear" }
     };
 
     public ByBitExchange() : base(new HashSet<MarketType> { MarketType.SPOT },
-        new HashSet<MarketType> { MarketType.SPOT, MarketType.LINEAR_FUTURE })
+        new HashSet<MarketType> { MarketType.SPOT, MarketType.FUTURES })
     {
     }
 

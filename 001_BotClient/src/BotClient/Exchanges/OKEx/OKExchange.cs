@@ -14,30 +14,30 @@ public class OKExchange : Exchange
     protected override Dictionary<MarketType, string> BaseAddress { get; set; } = new()
     {
         { MarketType.SPOT, "https://www.okx.com/api/v5" },
-        { MarketType.LINEAR_FUTURE, "https://www.okx.com/api/v5" },
-        { MarketType.INVERSE_FUTURE, "https://www.okx.com/api/v5" },
+        { MarketType.FUTURES, "https://www.okx.com/api/v5" },
+        { MarketType.DELIVERY, "https://www.okx.com/api/v5" },
     };
 
     protected override Dictionary<MarketType, string> EndPointMarkPrice { get; set; } = new()
     {
         { MarketType.SPOT, "/market/ticker?instId=" },
-        { MarketType.LINEAR_FUTURE, "/market/tickers?instType=SWAP&uly=" },
-        { MarketType.INVERSE_FUTURE, "/market/tickers?instType=FUTURES&uly=" }
+        { MarketType.FUTURES, "/market/tickers?instType=SWAP&uly=" },
+        { MarketType.DELIVERY, "/market/tickers?instType=FUTURES&uly=" }
     };
 
     protected override Dictionary<MarketType, string> EndPointSymbolsInfo { get; set; } = new()
     {
         { MarketType.SPOT, "/public/instruments?instType=SPOT" },
-        { MarketType.LINEAR_FUTURE, "/public/instruments?instType=SWAP" },
-        { MarketType.INVERSE_FUTURE, "/public/instruments?instType=FUTURES" }
+        { MarketType.FUTURES, "/public/instruments?instType=SWAP" },
+        { MarketType.DELIVERY, "/public/instruments?instType=FUTURES" }
     };
 
     public OKExchange() : base(new HashSet<MarketType>() { MarketType.SPOT },
         new HashSet<MarketType>()
         {
             MarketType.SPOT,
-            MarketType.LINEAR_FUTURE,
-            MarketType.INVERSE_FUTURE,
+            MarketType.FUTURES,
+            MarketType.DELIVERY,
         })
     {
     }
@@ -57,8 +57,8 @@ public class OKExchange : Exchange
                     marketSymbols.Add(new Symbol()
                     {
                         SymbolName = symbol.instId,
-                        BaseAsset = market is MarketType.INVERSE_FUTURE or MarketType.LINEAR_FUTURE ? string.Equals(symbol.ctType, "inverse", StringComparison.InvariantCultureIgnoreCase) ? symbol.settleCcy : symbol.ctValCcy : symbol.baseCcy,
-                        QuoteAsset = market is MarketType.INVERSE_FUTURE or MarketType.LINEAR_FUTURE ? string.Equals(symbol.ctType, "inverse", StringComparison.InvariantCultureIgnoreCase) ? symbol.ctValCcy : symbol.settleCcy : symbol.quoteCcy
+                        BaseAsset = market is MarketType.DELIVERY or MarketType.FUTURES ? string.Equals(symbol.ctType, "inverse", StringComparison.InvariantCultureIgnoreCase) ? symbol.settleCcy : symbol.ctValCcy : symbol.baseCcy,
+                        QuoteAsset = market is MarketType.DELIVERY or MarketType.FUTURES ? string.Equals(symbol.ctType, "inverse", StringComparison.InvariantCultureIgnoreCase) ? symbol.ctValCcy : symbol.settleCcy : symbol.quoteCcy
                     });
                 }
                 if (marketSymbols != null && marketSymbols.Any())

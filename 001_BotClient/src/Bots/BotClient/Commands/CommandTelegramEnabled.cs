@@ -86,7 +86,7 @@ public sealed class CommandTelegramEnabled : Command
     protected override MessageData HandleMessage(string text)
     {
         string? error = null;
-        bool success = (_steps.CurrentStep.Value switch
+        bool success = ((Func<bool>)(_steps.CurrentStep.Value switch
         {
             StepType.PROFILE => () =>
             {
@@ -123,7 +123,7 @@ public sealed class CommandTelegramEnabled : Command
                 error = ChatMessages.TextOutOfRequest;
                 return false;
             }
-        })();
+        }))();
 
         if (success == false)
             return Error(error);
@@ -151,7 +151,7 @@ public sealed class CommandTelegramEnabled : Command
                         StepType.ENABLED :
                         _steps.CurrentStep.Value is StepType.CHAT_ID && !_request.NotificationsTelegramUseCustomBot ?
                         StepType.USE_CUSTOM_BOT :
-                        (--_steps).CurrentStep.Value;
+                        (_steps -= 1).CurrentStep.Value;
 
         _steps.Set(currentStep);
 
@@ -163,7 +163,7 @@ public sealed class CommandTelegramEnabled : Command
         var currentStep =
                         _currentStepType is StepType.USE_CUSTOM_BOT && !_request.NotificationsTelegramUseCustomBot ?
                         StepType.CHAT_ID :
-                        (++_steps).CurrentStep.Value;
+                        (_steps += 1).CurrentStep.Value;
 
         _steps.Set(currentStep);
 

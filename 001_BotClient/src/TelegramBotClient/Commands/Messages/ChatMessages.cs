@@ -368,6 +368,35 @@ public static partial class ChatMessages
     public static string TextInfoMillisecondsRU => Language == LanguageType.RU
                 ? "миллисекунды" : "milliseconds";
 
+    public static string SecondsToString(this int value) =>
+        CountForm(value, TextInfoSecond, TextInfoSecondsRU, TextInfoSeconds);
+
+    public static string MinutesToString(this int value) =>
+        CountForm(value, TextInfoMinute, TextInfoMinutesRU, TextInfoMinutes);
+
+    public static string HoursToString(this int value) =>
+        CountForm(value, TextInfoHour, TextInfoHoursRU, TextInfoHours);
+
+    public static string DaysToString(this int value) =>
+        CountForm(value, TextInfoDay, TextInfoDaysRU, TextInfoDays);
+
+    // RU: 1, 21 секунда; 2-4, 22-24 секунды; 5-20, 25 секунд. EN: 1 second; seconds.
+    private static string CountForm(int value, string one, string few, string many)
+    {
+        if (Language != LanguageType.RU)
+            return value == 1 ? one : many;
+
+        int lastDigit = value % 10;
+        int lastTwoDigits = value % 100;
+        if (lastDigit == 1 && lastTwoDigits != 11)
+            return one;
+
+        if (lastDigit is >= 2 and <= 4 && lastTwoDigits is < 12 or > 14)
+            return few;
+
+        return many;
+    }
+
     public static string Translate(this bool flag) => flag switch
     {
         true => TextOn,
@@ -421,7 +450,7 @@ public static partial class ChatMessages
         => type switch
         {
             Types.Enums.AlgorithmShotParameters.SourceType.TRADE => TextButtonTradeSource,
-            Types.Enums.AlgorithmShotParameters.SourceType.TICKER => TextButtonTickerSource,
+            Types.Enums.AlgorithmShotParameters.SourceType.TICK => TextButtonTickerSource,
             _ => string.Empty
         };
 

@@ -23,19 +23,19 @@ public sealed class CommandModifyMargin : Command
         2
     )
     {
-        _steps = new(Command.Step.StepType.PROFILE, Command.Step.StepType.MARKET, Command.Step.StepType.SYMBOL,
-            Command.Step.StepType.MARGIN_TYPE);
+        _steps = new(StepType.PROFILE, StepType.MARKET, StepType.SYMBOL,
+            StepType.MARGIN_TYPE);
 
         _request = marginData ?? new()
         {
-            marketType = MarketType.FUTURES_USDT,
-            marginType = MarginType.Crossed
+            marketType = MarketType.FUTURES,
+            marginType = MarginType.CROSS
         };
 
         if (marginData != null && selectedProfiles != null)
         {
             _selectedProfiles.Rewrite(selectedProfiles);
-            _steps.Set(Command.Step.StepType.CONFIRM);
+            _steps.Set(StepType.CONFIRM);
             if (marginData.symbol.Equals("all", StringComparison.InvariantCultureIgnoreCase))
             {
                 _request.symbol = ExchangeManager.GetExchange(_selectedProfiles.FirstExchangeType).GetSymbols(_request.marketType).Join()!;
@@ -46,10 +46,10 @@ public sealed class CommandModifyMargin : Command
     private string Text()
     {
         StringBuilder messageBuilder = new(ChatMessages.HeaderItem(ChatMessages.FieldModifyMargin));
-        messageBuilder.Append(this.InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, Command.Step.StepType.PROFILE));
-        messageBuilder.Append(this.InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_request.marketType, _selectedProfiles.FirstExchangeType), Command.Step.StepType.MARKET));
-        messageBuilder.Append(this.InputItem(ChatMessages.FieldSymbol, _addedAllSymbols ? ChatMessages.TextAll : _request.symbol, Command.Step.StepType.SYMBOL));
-        messageBuilder.Append(this.InputItem(ChatMessages.FieldMarginType, ChatMessages.Translate(_request.marginType), Command.Step.StepType.MARGIN_TYPE));
+        messageBuilder.Append(this.InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, StepType.PROFILE));
+        messageBuilder.Append(this.InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_request.marketType, _selectedProfiles.FirstExchangeType), StepType.MARKET));
+        messageBuilder.Append(this.InputItem(ChatMessages.FieldSymbol, _addedAllSymbols ? ChatMessages.TextAll : _request.symbol, StepType.SYMBOL));
+        messageBuilder.Append(this.InputItem(ChatMessages.FieldMarginType, ChatMessages.Translate(_request.marginType), StepType.MARGIN_TYPE));
         messageBuilder.Append('\n');
         return messageBuilder.ToString();
     }
@@ -59,12 +59,12 @@ public sealed class CommandModifyMargin : Command
         var parameter = Text();
         MessageData input = _steps.CurrentStep.Value switch
         {
-            Command.Step.StepType.PROFILE => ChatMessages.SelectProfiles(_selectedProfiles, ProfileManager),
-            Command.Step.StepType.MARKET => ChatMessages.MessageMarketWithoutSPOT(_selectedProfiles.FirstExchangeType),
-            Command.Step.StepType.SYMBOL => ChatMessages.MessageSymbols,
-            Command.Step.StepType.MARGIN_TYPE => ChatMessages.MessageMarginType,
-            Command.Step.StepType.CONFIRM => ChatMessages.MessageConfirm,
-            Command.Step.StepType.REPEAT => ChatMessages.MessageRepeatMessage,
+            StepType.PROFILE => ChatMessages.SelectProfiles(_selectedProfiles, ProfileManager),
+            StepType.MARKET => ChatMessages.MessageMarketWithoutSPOT(_selectedProfiles.FirstExchangeType),
+            StepType.SYMBOL => ChatMessages.MessageSymbols,
+            StepType.MARGIN_TYPE => ChatMessages.MessageMarginType,
+            StepType.CONFIRM => ChatMessages.MessageConfirm,
+            StepType.REPEAT => ChatMessages.MessageRepeatMessage,
             _ => ChatMessages.MessageBadRequest
         };
         return ChatMessages.AddDescription(parameter, input);
@@ -75,7 +75,7 @@ public sealed class CommandModifyMargin : Command
         string? error = null;
         Func<bool> func = _steps.CurrentStep.Value switch
         {
-            Command.Step.StepType.PROFILE => () =>
+            StepType.PROFILE => () =>
             {
                 _selectedProfiles.AddList(text, ProfileManager.Profiles, out var differentExchanges, out _);
                 if (differentExchanges != null && differentExchanges.Any())
@@ -87,8 +87,8 @@ public sealed class CommandModifyMargin : Command
 
                 return true;
             },
-            Command.Step.StepType.MARKET => () => Validator.TryParse(text, out _request.marketType),
-            Command.Step.StepType.SYMBOL => () =>
+            StepType.MARKET => () => Validator.TryParse(text, out _request.marketType),
+            StepType.SYMBOL => () =>
             {
                 if (text.Equals("all", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -111,7 +111,7 @@ public sealed class CommandModifyMargin : Command
 
                 return true;
             },
-            Command.Step.StepType.MARGIN_TYPE => () => Validator.TryParse(text, out _request.marginType),
+            StepType.MARGIN_TYPE => () => Validator.TryParse(text, out _request.marginType),
             _ => () =>
             {
                 error = ChatMessages.TextOutOfRequest;
@@ -125,13 +125,13 @@ public sealed class CommandModifyMargin : Command
     {
         if (_selectedProfiles.profiles.IsNullOrEmpty())
         {
-            _steps.Set(Command.Step.StepType.PROFILE);
+            _steps.Set(StepType.PROFILE);
             return Error();
         }
 
         if (_request.symbol == null)
         {
-            _steps.Set(Command.Step.StepType.SYMBOL);
+            _steps.Set(StepType.SYMBOL);
             return Error();
         }
         RequestsManager.SendToCore(ListNetworData(_request.Serialize(), _request.symbol), CommandType.MODIFY_MARGIN,

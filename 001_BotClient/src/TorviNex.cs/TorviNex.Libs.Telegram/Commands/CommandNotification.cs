@@ -13,14 +13,14 @@ public sealed class CommandNotification : Command, IDisposable
 
     public CommandNotification(BotController manager) : base(CommandType.MENU_TG_SETTINGS, manager, true, 0)
     {
-        _steps = new(Command.Step.StepType.PROFILE, Command.Step.StepType.NOTIFICATION);
+        _steps = new(StepType.PROFILE, StepType.NOTIFICATION);
         _request = new(true, false);
     }
 
     private string Text()
     {
         StringBuilder messageBuilder = new(ChatMessages.HeaderItem(ChatMessages.FieldNotification));
-        messageBuilder.Append(this.InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, Command.Step.StepType.PROFILE));
+        messageBuilder.Append(this.InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, StepType.PROFILE));
         messageBuilder.Append(ChatMessages.TreeItem + this.InputItem(ChatMessages.FieldEmulationON, ChatMessages.Translate(_request.NotificationsEmulationEnabled)));
         messageBuilder.Append(ChatMessages.TreeItem +
                               this.InputItem(ChatMessages.FieldOrderFill, ChatMessages.Translate(_request.NotificationsSendOrderFilled)));
@@ -53,10 +53,10 @@ public sealed class CommandNotification : Command, IDisposable
         var parameter = Text();
         MessageData input = _steps.CurrentStep.Value switch
         {
-            Command.Step.StepType.PROFILE => ChatMessages.SelectProfiles(_selectedProfiles, ProfileManager),
-            Command.Step.StepType.NOTIFICATION => ChatMessages.Notification(_request),
-            Command.Step.StepType.CONFIRM => ChatMessages.MessageConfirm,
-            Command.Step.StepType.REPEAT => ChatMessages.MessageRepeatMessage,
+            StepType.PROFILE => ChatMessages.SelectProfiles(_selectedProfiles, ProfileManager),
+            StepType.NOTIFICATION => ChatMessages.Notification(_request),
+            StepType.CONFIRM => ChatMessages.MessageConfirm,
+            StepType.REPEAT => ChatMessages.MessageRepeatMessage,
             _ => ChatMessages.MessageBadRequest
         };
         return ChatMessages.AddDescription(parameter, input);
@@ -67,7 +67,7 @@ public sealed class CommandNotification : Command, IDisposable
         string? error = null;
         Func<bool> func = _steps.CurrentStep.Value switch
         {
-            Command.Step.StepType.PROFILE => () =>
+            StepType.PROFILE => () =>
             {
                 _selectedProfiles.AddList(text, ProfileManager.Profiles, out var differentExchanges, out _);
                 if (differentExchanges != null && differentExchanges.Any())
@@ -79,7 +79,7 @@ public sealed class CommandNotification : Command, IDisposable
 
                 return true;
             },
-            Command.Step.StepType.NOTIFICATION => () =>
+            StepType.NOTIFICATION => () =>
             {
                 if (string.Equals(text, ChatMessages.FieldOrderFill, StringComparison.CurrentCultureIgnoreCase))
                 {

@@ -56,9 +56,9 @@ namespace TorviNex.Commands
         private string Text()
         {
             StringBuilder builder = new(ChatMessages.HeaderItem(ChatMessages.FieldPanicSell));
-            builder.Append(InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, StepType.INPUT_PROFILE));
-            builder.Append(InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_request.marketType, _selectedProfiles.FirstExchangeType), StepType.INPUT_MARKET));
-            builder.Append(InputItem(ChatMessages.FieldSymbol, _addedAllSymbols ? ChatMessages.TextAll : _request.symbol, StepType.INPUT_SYMBOLS));
+            builder.Append(InputItem(ChatMessages.FieldProfile, _selectedProfiles.ProfileNames, StepType.PROFILE));
+            builder.Append(InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_request.marketType, _selectedProfiles.FirstExchangeType), StepType.MARKET));
+            builder.Append(InputItem(ChatMessages.FieldSymbol, _addedAllSymbols ? ChatMessages.TextAll : _request.symbol, StepType.SYMBOL));
             builder.Append('\n');
             return builder.ToString();
         }
@@ -134,14 +134,14 @@ namespace TorviNex.Commands
         {
             if (_selectedProfiles.profiles.IsNullOrEmpty())
             {
-                _steps.Set(StepType.INPUT_PROFILE);
+                _steps.Set(StepType.PROFILE);
                 return Error();
             }
             if (string.IsNullOrEmpty(_request.symbol))
             {
                 if (!_loadedPositions)
                     LoadSymbols();
-                _steps.Set(StepType.INPUT_SYMBOLS);
+                _steps.Set(StepType.SYMBOL);
                 return Error();
             }
             RequestsManager.SendToCore(ListNetworData(_request.Serialize(), _request.symbol), CommandType.PANIC_SELL, Message(), LastMessageId, SelectedProfilesName, _cancellation);

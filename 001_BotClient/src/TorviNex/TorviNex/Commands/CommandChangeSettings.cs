@@ -11,7 +11,7 @@ namespace TorviNex.Commands
 {
     public sealed class CommandChangeSettings : Command
     {
-        public CommandChangeSettings(BotController manager) : base(CommandType.MENU_TG_SETTINGS, manager)
+        public CommandChangeSettings(BotController manager) : base(CommandType.MENU_TG_SETTINGS, manager, false)
         {
             _steps = new(StepType.LANGUAGE,
              StepType.MAX_ACTIVE_COMMANDS,

@@ -33,10 +33,11 @@ namespace TorviNex.Commands
         {
             string actionName = _request.Action switch
             {
-                CoreServiceCommand.CLOSE_CLIENT_WITH_RESTART => ChatMessages.FieldRestart,
-                CoreServiceCommand.CLOSE_CLIENT_WITH_RESTART_NO_UPDATE => ChatMessages.FieldRestartNoUpdate,
-                CoreServiceCommand.CLOSE_CLIENT_WITH_RESTART_AND_CLEAR_ARCHIVE => ChatMessages.FieldRestartClearArchiveData,
-                CoreServiceCommand.CLOSE_CLIENT_WITH_RESTART_AND_CLEAR_CACHE => ChatMessages.FieldRestartClearOrderCache,
+                CoreServiceCommand.RESTART_WITH_UPDATE => ChatMessages.FieldRestart,
+                CoreServiceCommand.RESTART => ChatMessages.FieldRestartNoUpdate,
+                CoreServiceCommand.RESTART_WITH_CLEAR_ARCHIVE_DATA => ChatMessages.FieldRestartClearArchiveData,
+                CoreServiceCommand.RESTART_WITH_CLEAR_ORDERS_CACHE => ChatMessages.FieldRestartClearOrderCache,
+                CoreServiceCommand.START => ChatMessages.TextButtonRun,
                 _ => ChatMessages.FieldShutDuwn
             };
 
@@ -75,17 +76,20 @@ namespace TorviNex.Commands
 
             switch (_request.Action)
             {
-                case CoreServiceCommand.CLOSE_CLIENT_WITH_RESTART:
+                case CoreServiceCommand.RESTART_WITH_UPDATE:
                     command = CommandType.CORE_RESTART;
                     break;
-                case CoreServiceCommand.CLOSE_CLIENT_WITH_RESTART_NO_UPDATE:
+                case CoreServiceCommand.RESTART:
                     command = CommandType.CORE_RESTART_NO_UPDATE;
                     break;
-                case CoreServiceCommand.CLOSE_CLIENT_WITH_RESTART_AND_CLEAR_ARCHIVE:
+                case CoreServiceCommand.RESTART_WITH_CLEAR_ARCHIVE_DATA:
                     command = CommandType.CORE_RESTART_CLEAR_ARCHIVE_DATA;
                     break;
-                case CoreServiceCommand.CLOSE_CLIENT_WITH_RESTART_AND_CLEAR_CACHE:
+                case CoreServiceCommand.RESTART_WITH_CLEAR_ORDERS_CACHE:
                     command = CommandType.CORE_RESTART_CLEAR_ORDERS_CACHE;
+                    break;
+                case CoreServiceCommand.START:
+                    command = CommandType.START_CORE;
                     break;
                 default:
                     command = CommandType.CORE_SHUTDOWN;

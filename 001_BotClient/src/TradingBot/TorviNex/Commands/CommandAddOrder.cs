@@ -47,14 +47,14 @@ namespace TorviNex.Commands
 
             _request = requestData ?? new()
             {
-                marketType = MarketType.Futures,
-                orderSideType = OrderSideType.Buy, //выбор покупки или продажи
+                marketType = MarketType.FUTURES,
+                orderSideType = OrderSideType.BUY, //выбор покупки или продажи
                 symbol = null, //Пара BTCUSDT, ETHUSDT и так далее.
                 qty = default, //Количество монет к покупке
                 price = default,
                 orderSettings = new()
                 {
-                    clientOrderType = ClientOrderType.Limit,
+                    clientOrderType = ClientOrderType.LIMIT,
                     isIceberg = false,
                     stopPricePercentage = 3f
                 },
@@ -62,7 +62,7 @@ namespace TorviNex.Commands
                 {
                     isOn = true,
                     percentage = 1.5f,
-                    orderType = OrderType.Limit,
+                    orderType = OrderType.LIMIT,
                     autoPriceDownTimer = 0.5f,
                     autoPriceDownStep = 0.5f,
                     autoPriceDownLimit = 0.2f
@@ -73,7 +73,7 @@ namespace TorviNex.Commands
                     percentage = 3f,
                     spread = 1,
                     stopLossDelay = 0,
-                    orderType = OrderType.Market,
+                    orderType = OrderType.MARKET,
                     trailingSpread = 0.5f
                 }
             };
@@ -94,7 +94,7 @@ namespace TorviNex.Commands
             Extensions.Append(sb, new[] { ChatMessages.TreeItem, InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_request.marketType, _selectedProfiles.FirstExchangeType), StepType.MARKET) });
             Extensions.Append(sb, new[] { ChatMessages.TreeItem, InputItem(ChatMessages.FieldSide, ChatMessages.Translate(_request.orderSideType), StepType.SIDE) });
             Extensions.Append(sb, new[] { ChatMessages.TreeItem, InputItem(ChatMessages.FieldOrderType, ChatMessages.Translate(_request.orderSettings.clientOrderType), StepType.ORDER)});
-            if (_request.orderSettings.clientOrderType == ClientOrderType.Stop)
+            if (_request.orderSettings.clientOrderType == ClientOrderType.STOP_LIMIT)
             {
                 sb.Append(ChatMessages.TreeItem + InputItem(ChatMessages.FieldStopPricePercentage, $"{_request.orderSettings.stopPricePercentage}%", StepType.STOP_PRICE_PERCENTAGE));
             }
@@ -195,7 +195,7 @@ namespace TorviNex.Commands
                 case "EDIT":
                     string detailsText = Text();
                     return ChatMessages.AddDescription(detailsText, ChatMessages.MessageOrderDetails);
-                case "ORDERS":
+                case "ORDER":
                     _steps.Set(Command.StepType.MARKET);
                     return Message();
                 case "TP":
@@ -313,7 +313,7 @@ namespace TorviNex.Commands
             switch(_steps.CurrentStep.Value)
             {
                 case Command.StepType.SYMBOL:
-                    if(_request.orderSettings.clientOrderType != ClientOrderType.Stop)
+                    if(_request.orderSettings.clientOrderType != ClientOrderType.STOP_LIMIT)
                     { 
                         newStep = Command.StepType.ORDER;
                         break;
@@ -369,7 +369,7 @@ namespace TorviNex.Commands
             switch(_steps.CurrentStep.Value)
             {
                 case Command.StepType.ORDER:
-                    if(_request.orderSettings.clientOrderType != ClientOrderType.Stop) 
+                    if(_request.orderSettings.clientOrderType != ClientOrderType.STOP_LIMIT) 
                     {
                         newStep = Command.StepType.SYMBOL;
                         break;

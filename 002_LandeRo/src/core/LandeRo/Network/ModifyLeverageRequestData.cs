@@ -12,6 +12,7 @@ namespace LandeRo.Network
 			UNKNOWN,
 			MODIFY_TO_MAX,
 			MODIFY_USING_NOTIONAL,
+			MODIFY_TO_NEW,
 		}
 
 		public ExchangeType exchangeType;

@@ -12,4 +12,14 @@ public sealed class CoreActionData : NetworkData {
   }
 
   public CoreServiceCommand Action { get; set; }
+
+  public override byte[] Serialize() => new[] { (byte)Action };
+
+  public override bool Deserialize(byte[] data) {
+    if(data == null || data.Length != 1)
+      return false;
+
+    Action = (CoreServiceCommand)data[0];
+    return true;
+  }
 }

@@ -34,4 +34,33 @@ public sealed class NotificationData : NetworkData {
 
     return false;
   }
+
+  public override byte[] Serialize() {
+    using var stream = new MemoryStream();
+    using var writer = new BinaryWriter(stream);
+    foreach(var flag in new[] { IsNotification, IsTelegramEnabled, NotificationsTelegramIsEnabled, NotificationsTelegramUseCustomBot, NotificationsEmulationEnabled,
+               NotificationsSendOrderFilled, NotificationsSendUserNotification, NotificationsSendAlgorithmNotification, NotificationsSendPerformanceAlerts,
+               NotificationsSendReportNotification, NotificationsSendReportHourNotification, NotificationsSendBanNotification, NotificationsSendLicenseNotification,
+               NotificationsSendUpdateNotification, NotificationsSendListingNotification, NotificationsSendLeverageNotification })
+      writer.Write(flag);
+    writer.Write(NotificationsTelegramChatId ?? "");
+    writer.Write(NotificationsTelegramCustomBotToken ?? "");
+    writer.Flush();
+    return stream.ToArray();
+  }
+
+  public override bool Deserialize(byte[] data) {
+    using var reader = new BinaryReader(new MemoryStream(data));
+    try {
+      (IsNotification, IsTelegramEnabled, NotificationsTelegramIsEnabled, NotificationsTelegramUseCustomBot) = (reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean());
+      (NotificationsEmulationEnabled, NotificationsSendOrderFilled, NotificationsSendUserNotification, NotificationsSendAlgorithmNotification) = (reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean());
+      (NotificationsSendPerformanceAlerts, NotificationsSendReportNotification, NotificationsSendReportHourNotification, NotificationsSendBanNotification) = (reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean());
+      (NotificationsSendLicenseNotification, NotificationsSendUpdateNotification, NotificationsSendListingNotification, NotificationsSendLeverageNotification) = (reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean(), reader.ReadBoolean());
+      (NotificationsTelegramChatId, NotificationsTelegramCustomBotToken) = (reader.ReadString(), reader.ReadString());
+      return true;
+    } catch(Exception ex) {
+      LandeRoUtils.MTLog(MTLogLevel.ERROR, ex.Message);
+      return false;
+    }
+  }
 }

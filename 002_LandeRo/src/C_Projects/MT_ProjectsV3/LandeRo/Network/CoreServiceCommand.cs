@@ -8,6 +8,7 @@ namespace LandeRo.Network
         RESTART_WITH_UPDATE,
         RESTART_WITH_CLEAR_ORDERS_CACHE,
         RESTART_WITH_CLEAR_ARCHIVE_DATA,
+        START,
         SHUTDOWN = 100,
         COMMAND_REPLY = 200,
     }

@@ -48,14 +48,14 @@ namespace TorviNex.Commands.Managers
                     command = commandType switch
                     {
                         CommandType.CORE_STATUS => new CommandCoreStatus(_botController, profiles),
-                        CommandType.CORE_RESTART => new CommandCoreAction(_botController, CoreServiceCommand.Restart, profiles),
-                        CommandType.CORE_RESTART_NO_UPDATE => new CommandCoreAction(_botController, CoreServiceCommand.RestartNoUpdate, profiles),
-                        CommandType.CORE_SHUTDOWN => new CommandCoreAction(_botController, CoreServiceCommand.Shutdown, profiles),
+                        CommandType.CORE_RESTART => new CommandCoreAction(_botController, CoreServiceCommand.RESTART_WITH_UPDATE, profiles),
+                        CommandType.CORE_RESTART_NO_UPDATE => new CommandCoreAction(_botController, CoreServiceCommand.RESTART, profiles),
+                        CommandType.CORE_SHUTDOWN => new CommandCoreAction(_botController, CoreServiceCommand.SHUTDOWN, profiles),
 
                         CommandType.GET_POSITIONS => new CommandPositions(_botController, profiles),
 
-                        CommandType.START_ALL_ALGORITHM => new CommandStartStopAllAlgorithm(_botController, AlgorithmData.ActionType.StartAll, profiles),
-                        CommandType.STOP_ALL_ALGORITHM => new CommandStartStopAllAlgorithm(_botController, AlgorithmData.ActionType.StopAll, profiles),
+                        CommandType.START_ALL_ALGORITHM => new CommandStartStopAllAlgorithm(_botController, AlgorithmData.ActionType.START_ALL, profiles),
+                        CommandType.STOP_ALL_ALGORITHM => new CommandStartStopAllAlgorithm(_botController, AlgorithmData.ActionType.STOP_ALL, profiles),
 
                         CommandType.REMOVE_PROFILE => new CommandRemoveProfile(_botController, profiles),
                         CommandType.CHANGE_DEFAULT_PROFILES => new CommandChangeDefaultProfiles(_botController, profiles),
@@ -75,7 +75,7 @@ namespace TorviNex.Commands.Managers
                         CommandType.GET_REPORTS => new CommandReports(_botController),
                         CommandType.GET_ORDERS_LIST => new CommandGetOrdersInfo(_botController),
                         CommandType.TRADE_PAIRS => new CommandTradePairManagement(_botController, null),
-                        _ => null
+                        _ => CommandsManager.CommandsContainer.TryGetValue(commandType, out Func<BotController, Command> action) ? action.Invoke(_botController) : null
                     };
 
                     if (command == null)
@@ -176,12 +176,12 @@ namespace TorviNex.Commands.Managers
 
                 data = algorithmData.groupType switch
                 {
-                    AlgorithmGroupType.Shot => new ShotAlgorithmParameters(exchangeType, algorithmData),
-                    AlgorithmGroupType.Average => new AverageAlgorithmParameters(exchangeType, algorithmData),
-                    AlgorithmGroupType.MarketWatcher => new MarketWatcherAlgorithmParameters(exchangeType, algorithmData),
-                    AlgorithmGroupType.Signal => new SignalAlgorithmParameters(exchangeType, algorithmData),
-                    AlgorithmGroupType.MarketSaver => new MarketSaverAlgorithmParameters(exchangeType, algorithmData),
-                    AlgorithmGroupType.DepthShot => new DepthShotAlgorithmParameters(exchangeType, algorithmData),
+                    AlgorithmGroupType.SHOT => new ShotAlgorithmParameters(exchangeType, algorithmData),
+                    AlgorithmGroupType.AVERAGES => new AverageAlgorithmParameters(exchangeType, algorithmData),
+                    AlgorithmGroupType.MARKET_WATCHER => new MarketWatcherAlgorithmParameters(exchangeType, algorithmData),
+                    AlgorithmGroupType.SIGNALS => new SignalAlgorithmParameters(exchangeType, algorithmData),
+                    AlgorithmGroupType.MARKET_SAVER => new MarketSaverAlgorithmParameters(exchangeType, algorithmData),
+                    AlgorithmGroupType.DEPTH_SHOT => new DepthShotAlgorithmParameters(exchangeType, algorithmData),
                     _ => null
                 };
 
@@ -283,7 +283,7 @@ namespace TorviNex.Commands.Managers
 
         private Command ParseModifyLeverage(string text, SelectedProfiles profiles)
         {
-            ModifyLeverageRequestData reqData = new ModifyLeverageRequestData { exchangeType = profiles.FirstExchangeType, actionType = ModifyLeverageRequestData.ActionType.Get };
+            ModifyLeverageRequestData reqData = new ModifyLeverageRequestData { exchangeType = profiles.FirstExchangeType, actionType = ModifyLeverageRequestData.ActionType.MODIFY_TO_MAX };
 
             _ = Validator.TryRegexParse(text, out reqData.marketType);
 
@@ -291,7 +291,7 @@ namespace TorviNex.Commands.Managers
                 reqData.asset = string.Join(',', pairs);
 
             if (Validator.TryRegexParse("l+e*v*e*r*a*g*e*", text, out reqData.newLeverage))
-                reqData.actionType = ModifyLeverageRequestData.ActionType.Set;
+                reqData.actionType = ModifyLeverageRequestData.ActionType.MODIFY_TO_NEW;
 
             return new CommandModifyLeverage(_botController, reqData, profiles);
         }

@@ -121,7 +121,7 @@ namespace TorviNex.Commands.Managers
         {
             command = null;
 
-            if (!int.TryParse(text, out int _) && Enum.TryParse(text.Trim('/'), true, out CommandType commandType))
+            if (!text.Any(char.IsDigit) && Enum.TryParse(text.Trim('/'), true, out CommandType commandType))
             {
                 if (_commandsContainer.ContainsKey(commandType))
                     command = _commandsContainer[commandType].Invoke(_botController);

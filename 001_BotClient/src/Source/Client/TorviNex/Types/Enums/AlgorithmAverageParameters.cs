@@ -17,9 +17,9 @@ public static class AlgorithmAverageParameters {
   public const string shortPeriod = SHORT_PERIOD;
   public const string triggerDistance = TRIGGER_DISTANCE;
 
-  public static readonly List<TimeFrame> longShortPeriodTimeFrames = new() { TimeFrame.ONE_SECOND, TimeFrame.TWO_SECONDS, TimeFrame.THREE_SECONDS, TimeFrame.FOUR_SECONDS, TimeFrame.FIVE_SECONDS, TimeFrame.TEN_SECONDS, TimeFrame.FIFTEEN_SECONDS,
-                                                             TimeFrame.TWENTY_SECONDS, TimeFrame.TWENTY_FIVE_SECONDS, TimeFrame.THIRTY_SECONDS, TimeFrame.THIRTY_FIVE_SECONDS, TimeFrame.FORTY_SECONDS, TimeFrame.FORTY_FIVE_SECONDS, TimeFrame.FIFTY_SECONDS,
-                                                             TimeFrame.FIFTY_FIVE_SECONDS, TimeFrame.ONE_MINUTE, TimeFrame.THREE_MINUTES, TimeFrame.FIVE_MINUTES, TimeFrame.FIFTEEN_MINUTES, TimeFrame.THIRTY_MINUTES, TimeFrame.ONE_HOUR };
+  public static readonly List<TimeFrame> longShortPeriodTimeFrames = new() { TimeFrame.SEC1, TimeFrame.SEC2, TimeFrame.SEC3, TimeFrame.SEC4, TimeFrame.SEC5, TimeFrame.SEC10, TimeFrame.SEC15,
+                                                             TimeFrame.SEC20, TimeFrame.SEC25, TimeFrame.SEC30, TimeFrame.SEC35, TimeFrame.SEC40, TimeFrame.SEC45, TimeFrame.SEC50,
+                                                             TimeFrame.SEC55, TimeFrame.MIN1, TimeFrame.MIN3, TimeFrame.MIN5, TimeFrame.MIN15, TimeFrame.MIN30, TimeFrame.MIN60 };
 
   public const string RULE_KEY_PRICE_DISTANCE = "##DIST##";
   public const string RULE_KEY_SHORT_PERIOD = "##SHORTP##";

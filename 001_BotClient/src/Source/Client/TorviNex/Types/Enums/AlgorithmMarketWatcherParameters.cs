@@ -12,5 +12,5 @@ public static class AlgorithmMarketWatcherParameters {
   public const string askDelta = ASK_DELTA;
   public const string signalFrequency = SIGNAL_FREQUENCY;
 
-  public static readonly List<TimeFrame> avgTimeFrames = new() { TimeFrame.ONE_MINUTE, TimeFrame.THREE_MINUTES, TimeFrame.FIVE_MINUTES, TimeFrame.FIFTEEN_MINUTES, TimeFrame.THIRTY_MINUTES, TimeFrame.ONE_HOUR, TimeFrame.ONE_DAY };
+  public static readonly List<TimeFrame> avgTimeFrames = new() { TimeFrame.MIN1, TimeFrame.MIN3, TimeFrame.MIN5, TimeFrame.MIN15, TimeFrame.MIN30, TimeFrame.MIN60, TimeFrame.DAY1 };
 }

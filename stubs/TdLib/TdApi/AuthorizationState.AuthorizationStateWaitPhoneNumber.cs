@@ -1,0 +1,12 @@
+// Stand-in for the TDLib .NET binding: TDLib waits for the account's phone number.
+namespace TdLib;
+
+public static partial class TdApi
+{
+    public abstract partial class AuthorizationState
+    {
+        public sealed class AuthorizationStateWaitPhoneNumber : AuthorizationState
+        {
+        }
+    }
+}
