@@ -94,8 +94,6 @@ public sealed class TelegramHandler : Manager, IMessangerHandler
             EditMessage(messageId, message);
         }
 
-        if (_answeredCallbackID != callbackID)
-            SendCallback(callbackID, null);
     }
 
     /// <summary>

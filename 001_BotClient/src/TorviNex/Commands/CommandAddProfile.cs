@@ -122,17 +122,18 @@ namespace TorviNex.Commands
             {
                 int lastMessageId = LastMessageId;
                 ServicesController servicesController = new(_profile, _botController);
-                using (new ProgressBar(Message(), lastMessageId, _botController))
+                var message = Message();
+                using (new ProgressBar(message, lastMessageId, _botController))
                 {
                     if (servicesController.TryConnect() && !ProfileManager.ExistProfile(_profile.Name) && ProfileManager.TryAddProfile(_profile))
                     {
                         MessangerHandler.SendCallback(LastCallBackID, ChatMessages.TextSuccessAdded);
-                        MessangerHandler.EditMessage(lastMessageId, ChatMessages.AddDescription(Message(), ChatMessages.TextSuccessAdded));
+                        MessangerHandler.EditMessage(lastMessageId, ChatMessages.AddDescription(message, ChatMessages.TextSuccessAdded));
                     }
                     else
                     {
                         MessangerHandler.SendCallback(LastCallBackID, ChatMessages.ErrorFailedConnection);
-                        MessangerHandler.EditMessage(lastMessageId, ChatMessages.AddDescription(Message(), ChatMessages.FailedConnection(_profile.Name)));
+                        MessangerHandler.EditMessage(lastMessageId, ChatMessages.AddDescription(message, ChatMessages.FailedConnection(_profile.Name)));
                     }
                 }
                 servicesController.Disconnect();

@@ -175,17 +175,18 @@ namespace TorviNex.Commands
                     var messageId = LastMessageId;
                     var servicesController = new ServicesController(_profile, _botController);
 
-                    using (new ProgressBar(Message(), messageId, _botController))
+                    var message = Message();
+                    using (new ProgressBar(message, messageId, _botController))
                     {
                         if (servicesController.TryConnect() && ProfileManager.TryRemoveProfile(profile) && ProfileManager.TryAddProfile(_profile))
                         {
                             MessangerHandler.SendCallback(LastCallBackID, ChatMessages.TextSuccess);
-                            MessangerHandler.EditMessage(messageId, ChatMessages.AddDescription(Message(), ChatMessages.TextSuccessChanged));
+                            MessangerHandler.EditMessage(messageId, ChatMessages.AddDescription(message, ChatMessages.TextSuccessChanged));
                         }
                         else
                         {
                             MessangerHandler.SendCallback(LastCallBackID, ChatMessages.ErrorFailedConnection);
-                            MessangerHandler.EditMessage(messageId, ChatMessages.AddDescription(Message(), ChatMessages.FailedConnection(_profile.Name)));
+                            MessangerHandler.EditMessage(messageId, ChatMessages.AddDescription(message, ChatMessages.FailedConnection(_profile.Name)));
                         }
                     }
                     servicesController.Disconnect();

@@ -18,7 +18,7 @@ namespace LandeRo.DataFile
         private ExchangeType _exchangeType;
         private bool      _isLocal;
         
-        private          string serverBase   = $"https://archive.example/";
+        private          string serverBase   = Environment.GetEnvironmentVariable("LANDERO_ARCHIVE_URL") ?? $"https://archive.example/";
 
         public CloudArchiveClient(ExchangeType exchangeType, string accessKey, string serverBase, bool useLocalAccess = false)
         {
@@ -85,7 +85,7 @@ namespace LandeRo.DataFile
                 }
                 else
                 {
-                    files = new List<string>(Directory.GetFiles(serverBase + "/" + indexName));
+                    files = new List<string>(Array.ConvertAll(Directory.GetFiles(serverBase + "/" + path), Path.GetFileName));
                 }
             }
             catch (Exception e)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Net;
 using System.Threading;
 using LiteNetLib;
 using LiteNetLib.Utils;
@@ -21,6 +22,7 @@ namespace LandeRo.Utils
         {
             "pool.ntp.org", "time.nist.gov", "time.google.com", "time.windows.com", "time.apple.com", "time.cloudflare.com"
         };
+        private static List<string> NtpServersAddress => Environment.GetEnvironmentVariable("LANDERO_NTP_SERVERS") is { Length: > 0 } servers ? new List<string>(servers.Split(',')) : _ntpServersAddress;
         private static int _currentNTPServerId = 0;
 
         private const int WAIT_TIME = 1000 * 60;                      // 1 minute between NTP syncs
@@ -48,7 +50,8 @@ namespace LandeRo.Utils
 
         private static void JobRunner()
         {
-            while(_isRunning.Value)
+            var isRunning = _isRunning;
+            while(isRunning.Value)
             {
                 var error = false;
                 NetManager netManager = null;
@@ -75,7 +78,9 @@ namespace LandeRo.Utils
 
                     netManager = new NetManager(listener);
                     netManager.StartInManualMode(0);
-                    netManager.CreateNtpRequest(_ntpServersAddress[_currentNTPServerId]);
+                    var server = NtpServersAddress[_currentNTPServerId];
+                    if (IPEndPoint.TryParse(server, out var endPoint) && endPoint.Port > 0) netManager.CreateNtpRequest(endPoint);
+                    else netManager.CreateNtpRequest(server);
 
                     var s = new Stopwatch();
                     s.Start();
@@ -134,8 +139,8 @@ namespace LandeRo.Utils
 
         private static void SwitchNTPServer()
         {
-            _currentNTPServerId = _currentNTPServerId < _ntpServersAddress.Count - 1 ? _currentNTPServerId + 1 : 0;
-            MTLogger.Info($"Switched NTP Server to: {_ntpServersAddress[_currentNTPServerId]}");
+            _currentNTPServerId = _currentNTPServerId < NtpServersAddress.Count - 1 ? _currentNTPServerId + 1 : 0;
+            MTLogger.Info($"Switched NTP Server to: {NtpServersAddress[_currentNTPServerId]}");
         }
     }
 }

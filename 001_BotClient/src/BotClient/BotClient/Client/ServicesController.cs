@@ -78,8 +78,8 @@ namespace TorviNex.Client
 
         public void Disconnect()
         {
-            if (!IsConnected) { return; }
             _isRunning.Value = false;
+            if (!IsConnected) { return; }
             _connection?.Stop();
         }
 
