@@ -533,7 +533,7 @@ public static class AlgorithmValidator
 
                 if (updated)
                 {
-                    afl.value = (new
+                    afl.value = JsonConvert.SerializeObject(new
                     {
                         isEnabled = (bool)(jo["isEnabled"] ?? false),
                         Values = jv.ToList(),

@@ -14,7 +14,7 @@ namespace LandeRo.Managers
     {
         private static readonly OrderData[] EMPTY_ORDERS = new OrderData[0];
 
-        private readonly bool _watchDogMode;
+        private bool _watchDogMode;
         internal Func<OrderData, bool> IsLicenseLimitOrder;
 
         private int[,] _orderCounters;
@@ -46,6 +46,7 @@ namespace LandeRo.Managers
         public void Reset(ExchangeType exchangeType, IEnumerable<MarketType> markets, bool watchDogMode = false)
         {
             _exchangeType = exchangeType;
+            _watchDogMode = watchDogMode;
             _mutex = new Mutex();
             _orderLifeTime = _watchDogMode ? 0 : 3600000;
             _tpslLifeTime = _watchDogMode ? 0 : 86400000;
