@@ -230,7 +230,7 @@ namespace Core
                 profitPercentage = (float)(profit / (double)(qty * priceOpen) * 100),
                 orderSideType = side,
                 profitUSDT = profit,
-                totalUSDT = (double)(qty * priceClose),
+                totalUSDT = profit,
                 executedQtyUSDT = (double)(qty * priceClose),
                 orderInfo = new OrderInfoData { orderComment = comment }
             };
