@@ -248,6 +248,7 @@ namespace TorviNex.Client
                     profileSettings.NotificationsSendLicenseNotification = data.NotificationsSendLicenseNotification;
                     profileSettings.NotificationsSendUpdateNotification = data.NotificationsSendUpdateNotification;
                     profileSettings.NotificationsSendListingNotification = data.NotificationsSendListingNotification;
+                    profileSettings.NotificationsSendLeverageNotification = data.NotificationsSendLeverageNotification;
                 }
 
                 if (data.IsTelegramEnabled)

@@ -161,6 +161,8 @@ public sealed class CommandTelegramEnabled : Command
     protected override MessageData NextMessage()
     {
         var currentStep =
+                        _currentStepType is StepType.ENABLED && !_request.NotificationsTelegramIsEnabled ?
+                        StepType.CONFIRM :
                         _currentStepType is StepType.USE_CUSTOM_BOT && !_request.NotificationsTelegramUseCustomBot ?
                         StepType.CHAT_ID :
                         (_steps += 1).CurrentStep.Value;
