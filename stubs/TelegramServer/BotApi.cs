@@ -29,7 +29,7 @@ public static class BotApi
                     {
                         try
                         {
-                            result = await state.GetUpdates((int)(Long(args, "offset") ?? 0), (int)Math.Clamp(Long(args, "limit") ?? 100, 1, 100),
+                            result = await state.GetUpdates(token, (int)(Long(args, "offset") ?? 0), (int)Math.Clamp(Long(args, "limit") ?? 100, 1, 100),
                                 (int)(Long(args, "timeout") ?? 0), cancel.Token);
                         }
                         catch (OperationCanceledException)

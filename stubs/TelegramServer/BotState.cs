@@ -13,6 +13,7 @@ public sealed class BotState
 {
     private readonly object sync = new();
     private readonly List<Update> updates = new();
+    private readonly Dictionary<string, int> nextUpdateIds = new();
     private readonly Dictionary<long, BotChat> chats = new();
     private readonly Dictionary<string, long> openQueries = new();
     private int lastUpdateId;
@@ -96,7 +97,8 @@ public sealed class BotState
         }
     }
 
-    public async Task<Update[]> GetUpdates(int offset, int limit, int timeout, CancellationToken cancellationToken)
+    // Each bot (token) confirms the updates it has seen for itself, so bots on other chats don't take each other's updates.
+    public async Task<Update[]> GetUpdates(string token, int offset, int limit, int timeout, CancellationToken cancellationToken)
     {
         var deadline = DateTime.UtcNow.AddSeconds(timeout);
         while (true)
@@ -104,12 +106,15 @@ public sealed class BotState
             Task added;
             lock (sync)
             {
+                nextUpdateIds.TryGetValue(token, out int next);
                 if (offset > 0)
-                    updates.RemoveAll(u => u.Id < offset);
+                    next = Math.Max(next, offset);
                 else if (offset < 0 && updates.Count > -offset)
-                    updates.RemoveRange(0, updates.Count + offset);
-                if (updates.Count > 0)
-                    return updates.Take(limit).ToArray();
+                    next = Math.Max(next, updates[updates.Count + offset].Id);
+                nextUpdateIds[token] = next;
+                var pending = updates.Where(u => u.Id >= next).Take(limit).ToArray();
+                if (pending.Length > 0)
+                    return pending;
                 added = updateAdded.Task;
             }
             var left = deadline - DateTime.UtcNow;

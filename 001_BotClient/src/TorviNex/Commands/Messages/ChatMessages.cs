@@ -625,8 +625,8 @@ namespace TorviNex.Commands.Messages
 
         public static MessageData MessageCountAttemptsConnect => new()
         {
-            Buttons = ButtonsYesNo,
-            BaseText = TextInputTimeNotificationDelay,
+            Buttons = ButtonsBackNextMenuExecute,
+            BaseText = FieldCountAttemptsConnect,
             ErrorText = ErrorCountAttemptsConnect,
         };
 
