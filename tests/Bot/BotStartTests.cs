@@ -34,9 +34,9 @@ namespace TorviNex.Tests.Bot
                 bot.WriteLine("not a number");
                 bot.WriteLine("77");
 
-                var conf = ChatUser.WaitFor(() => File.Exists(Path.Combine(dataDir, "bot.conf")) ? File.ReadAllText(Path.Combine(dataDir, "bot.conf")) : null, "bot.conf");
+                var confFile = Path.Combine(dataDir, "bot.conf");
+                var conf = ChatUser.WaitFor(() => File.Exists(confFile) && File.ReadAllText(confFile) is var text && text.Contains("chat_id:77") ? text : null, "bot.conf");
                 Assert.Contains("bot_token:2:SECOND", conf);
-                Assert.Contains("chat_id:77", conf);
             }
             finally
             {
