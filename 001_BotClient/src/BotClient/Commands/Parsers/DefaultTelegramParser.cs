@@ -127,7 +127,7 @@ namespace TorviNex.Commands.Parsers
                 {
                     orderSide = OrderSideType.SELL;
                 }
-                else if (TryParseSide(value[0].Value, OrderSideType.BUY, sellWords, out _))
+                else if (TryParseSide(value[0].Value, OrderSideType.BUY, buyWords, out _))
                 {
                     orderSide = OrderSideType.BUY;
                 }
