@@ -186,7 +186,8 @@ public sealed class FileConfigManager : Manager
 
         if (result.TryGetValue("chat_parsers", out var _chatParsers) && !string.IsNullOrEmpty(_chatParsers))
         {
-            var tempParsers = JsonConvert.DeserializeObject<ConcurrentDictionary<long, KeyValuePair<string, DefaultTelegramParser>>>(_chatParsers);
+            var tempParsers = JsonConvert.DeserializeObject<ConcurrentDictionary<long, KeyValuePair<string, DefaultTelegramParser>>>(_chatParsers,
+                new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
 
             foreach (var item in tempParsers)
             {
