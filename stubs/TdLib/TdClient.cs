@@ -113,6 +113,8 @@ public sealed class TdClient
 
     public async Task LogOutAsync()
     {
+        // TDLib answers the requests after logOut in order: the state reads as logging out at once
+        _state = new TdApi.AuthorizationState.AuthorizationStateLoggingOut();
         await Request(HttpMethod.Post, "logout");
         await SetState(new TdApi.AuthorizationState.AuthorizationStateLoggingOut());
     }
