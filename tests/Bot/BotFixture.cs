@@ -65,7 +65,7 @@ namespace TorviNex.Tests.Bot
         }
 
         public static void WriteConfig(string dataDir, string telegramUrl, long chatId = ChatId)
-            => File.WriteAllText(Path.Combine(dataDir, "bot.conf"), $"bot_token:1:TEST\nchat_id:{chatId}\nbot_api_url:{telegramUrl}\n");
+            => File.WriteAllText(Path.Combine(dataDir, "bot.conf"), $"bot_token:{chatId}:TEST\nchat_id:{chatId}\nbot_api_url:{telegramUrl}\n");
 
         public static ProfileRecord Profile(string name, ExchangeType exchange, string token, int port) => new(name)
         {

@@ -14,9 +14,9 @@ namespace TorviNex.Tests.Bot
         {
             var stranger = new ChatUser(_bot.TelegramUrl, BotFixture.ChatId + 1000);
             stranger.Send("/start");
-            var answered = _bot.User.Messages().Count;
+            var last = _bot.User.Messages().Last().Id;
             _bot.User.Send("/help");
-            ChatUser.WaitFor(() => _bot.User.Messages().Count > answered + 1 ? "" : null, "the help answer");
+            ChatUser.WaitFor(() => _bot.User.LastBotMessage().Id > last ? "" : null, "the help answer");
 
             Assert.DoesNotContain(stranger.Messages(), m => m.From == "bot");
         }

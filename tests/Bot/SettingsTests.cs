@@ -19,7 +19,6 @@ namespace TorviNex.Tests.Bot
             var dataDir = Directory.CreateTempSubdirectory("torvinex-settings-").FullName;
             var conf = Path.Combine(dataDir, "bot.conf");
             BotFixture.WriteConfig(dataDir, _bot.TelegramUrl, ChatId);
-            File.WriteAllText(conf, File.ReadAllText(conf).Replace("bot_token:1:TEST", "bot_token:43:SETTINGS"));
             new global::LandeRo.Managers.ProfileManager(dataDir + "/")
                 .UpdateOrSaveProfile(BotFixture.Profile("alpha", ExchangeType.BINANCE, "secret-a", _bot.Alpha.Port), string.Empty);
             var user = new ChatUser(_bot.TelegramUrl, ChatId);

@@ -136,7 +136,9 @@ namespace TorviNex.Tests.Bot
 
                 foreach (var key in new[] { "MENU_SIGNAL", "AUTH_TELEGRAM", "SIGNAL_CHANNELS", "SIGNAL_CHANNELS_SETTINGS" })
                 {
-                    var answer = Answer(user, key);
+                    int last = user.LastBotMessage()?.Id ?? 0;
+                    user.Send(key);
+                    var answer = ChatUser.WaitFor(() => user.LastBotMessage() is { } m && m.Id > last ? m : null, $"the answer to '{key}'");
                     Assert.Contains("Signals are not available", answer.Text);
                 }
             }
@@ -144,27 +146,6 @@ namespace TorviNex.Tests.Bot
             {
                 Directory.Delete(dataDir, true);
             }
-        }
-
-        /// <summary>
-        /// Sends <paramref name="text"/> until the bot answers with a new message: while a second bot starts, the
-        /// main bot may take a text from the shared update queue first.
-        /// </summary>
-        private static ChatUser.Message Answer(ChatUser user, string text)
-        {
-            return ChatUser.WaitFor(() =>
-            {
-                int last = user.LastBotMessage()?.Id ?? 0;
-                user.Send(text);
-                try
-                {
-                    return ChatUser.WaitFor(() => user.LastBotMessage() is { } m && m.Id > last ? m : null, $"the answer to '{text}'", 5);
-                }
-                catch (TimeoutException)
-                {
-                    return null;
-                }
-            }, $"the answer to '{text}'", 60);
         }
 
         private ChatUser.Message Open(string text)
