@@ -315,7 +315,7 @@ namespace TorviNex.Commands.Managers
 
             _ = Validator.TryRegexParse(text, out reqData.transferFrom, @"(m+a*r*k*e*t*(\W|_)+f+r+o+m+|f+r+o+m+(\W|_)+m+a*r*k*e*t*)");
             _ = Validator.TryRegexParse(text, out reqData.transferTo, @"(m+a*r*k*e*t*(\W|_)+t+o+|t+o+(\W|_)+m+a*r*k*e*t*)");
-            _ = Validator.TryRegexParse(text, "a+m+o+u+n+t+", out reqData.amount);
+            _ = Validator.TryRegexParse("a+m+o+u+n+t+", text, out reqData.amount);
 
             _ = Validator.TryRegexParse(text, out IEnumerable<string> pairs);
             reqData.asset = pairs?.First();
