@@ -118,7 +118,7 @@ public sealed class CommandModifyMargin : Command
                 return false;
             }
         };
-        return func.Invoke() ? _steps.CurrentStep.Key == _firstStep ? NextMessage() : Message() : Error(error);
+        return func.Invoke() ? _steps.CurrentStep.Key != _firstStep ? NextMessage() : Message() : Error(error);
     }
 
     protected override MessageData ExecuteMessage()
