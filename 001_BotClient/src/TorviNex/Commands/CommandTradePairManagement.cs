@@ -40,7 +40,7 @@ public sealed class CommandTradePairManagement : Command
     {
         var builder = new StringBuilder(ChatMessages.HeaderItem(ChatMessages.FieldTradePairs));
         builder.Append(InputItem(ChatMessages.FieldExchange, _request.ExchangeType, StepType.EXCHANGE));
-        builder.Append(InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_request.MarketType, _selectedProfiles.FirstExchangeType), StepType.MARKET));
+        builder.Append(InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_request.MarketType, _request.ExchangeType), StepType.MARKET));
         builder.Append(InputItem(ChatMessages.FieldQuote, _request.Quote, StepType.QUOTE));
         builder.Append('\n');
 
