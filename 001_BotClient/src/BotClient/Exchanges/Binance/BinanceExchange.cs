@@ -66,7 +66,8 @@ namespace TorviNex.Exchanges.Binance
             try
             {
                 var address = BaseAddress[marketType] + EndPointMarkPrice[marketType] + symbol.ToUpper();
-                symbolPrice = JsonConvert.DeserializeObject<SymbolPrice>(_httpClient.GetStringAsync(address).Result);
+                var answer = _httpClient.GetStringAsync(address).Result;
+                symbolPrice = marketType == MarketType.DELIVERY ? JsonConvert.DeserializeObject<List<SymbolPrice>>(answer)?.FirstOrDefault() : JsonConvert.DeserializeObject<SymbolPrice>(answer);
                 return symbolPrice != null;
             }
             catch
