@@ -23,6 +23,7 @@ namespace TorviNex.Tests.Bot
 
         private readonly WebApplication _telegram;
         private readonly WebApplication _exchange;
+        private readonly Dictionary<string, CoreServer> _ownCores = new();
 
         public string TelegramUrl { get; }
         public string ExchangeUrl { get; }
@@ -67,6 +68,31 @@ namespace TorviNex.Tests.Bot
         public static void WriteConfig(string dataDir, string telegramUrl, long chatId = ChatId)
             => File.WriteAllText(Path.Combine(dataDir, "bot.conf"), $"bot_token:1:TEST\nchat_id:{chatId}\nbot_api_url:{telegramUrl}\n");
 
+        /// <summary>
+        /// A Core stand-in of the caller's own, for tests that change an account, started once and added to the bot as a
+        /// profile through the chat (Profile → Add).
+        /// </summary>
+        public CoreServer OwnCore(string name, ExchangeType exchange, string token)
+        {
+            lock (_ownCores)
+            {
+                if (_ownCores.TryGetValue(name, out var core))
+                    return core;
+
+                core = new CoreServer(name, 0, exchange, token);
+                core.Start();
+                _ownCores[name] = core;
+                User.Send("/addnewprofile");
+                User.WaitForText("Input profile name");
+                foreach (var answer in new[] { name, token, "127.0.0.1", core.Port.ToString(), exchange.ToString() })
+                    User.Send(answer);
+                User.WaitForText("Execute request?");
+                User.Press("Execute");
+                User.WaitForText("Success added");
+                return core;
+            }
+        }
+
         public static ProfileRecord Profile(string name, ExchangeType exchange, string token, int port) => new(name)
         {
             clientExchange = exchange,
@@ -81,6 +107,8 @@ namespace TorviNex.Tests.Bot
             Bot.Dispose();
             Alpha.Stop();
             Beta.Stop();
+            foreach (var core in _ownCores.Values)
+                core.Stop();
             _telegram.StopAsync().Wait();
             _exchange.StopAsync().Wait();
             Directory.Delete(DataDir, true);
