@@ -656,7 +656,7 @@ namespace TorviNex.Client
                 Interlocked.Increment(ref _reconnect);
                 Thread.Sleep(RECONNECT_TIME_DELAY);
                 MTLogger.Info($"Profile: {Profile.Name}, reconnect: {_reconnect}");
-                TryConnect();
+                if (_isRunning) { TryConnect(); }
             }
             else
             {
@@ -686,7 +686,7 @@ namespace TorviNex.Client
                         {
                             MessangerHandler?.SendNotification(ChatMessages.DisconnectMessage(Profile.Name));
                             Thread.Sleep(FileConfig.TimeNotificationDelay * 1000);
-                        } while (IsConnected && !_cancellation.IsCancellationRequested);
+                        } while (!IsConnected && !_cancellation.IsCancellationRequested);
                     }, _cancellation.Token);
                 }
 

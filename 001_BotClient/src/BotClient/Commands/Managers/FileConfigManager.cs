@@ -28,7 +28,7 @@ public sealed class FileConfigManager : Manager
     private int _maxActiveComands = 5;
     private int _countButtonColumns = 3;
     private bool _useCoreConnectNotification = true;
-    private int _timeNotificationDelay = 30000;
+    private int _timeNotificationDelay = 30;
     private int _countAttemptsConnect = 3;
 
     public int MaxActiveCommands
