@@ -49,6 +49,7 @@ namespace TorviNex.Commands
                 _ = ProfileManager.TryRemoveProfile(profile.Key);
                 ProfileDefaultManager.Remove(profile.Key);
             }
+            FileConfig.TrySaveConfig();
             MessangerHandler.SendCallback(LastCallBackID, ChatMessages.TextProfileRemoved + _selectedProfiles.ProfileNames);
             _selectedProfiles.profiles.Clear();
             CommandsManager.SetCurrentCommand(CommandType.MENU_PROFILE);

@@ -98,6 +98,9 @@ public sealed class ProfileManager : Manager
         if (!_servicesControllers.TryRemove(profileName, out var serviceController))
             return false;
 
+        serviceController.StopNotification();
+        serviceController.Disconnect();
+
         return _profileManager.RemoveProfile(serviceController.Profile);
     }
 
