@@ -33,6 +33,14 @@ namespace TorviNex.Tests.Bot
             _http.PostAsJsonAsync($"/user/{_chatId}/press", new { message_id = message.Id, callback_data = button.Data }).Result.EnsureSuccessStatusCode();
         }
 
+        /// <summary>Presses the button whose text is <paramref name="text"/> (ignoring case) on message <paramref name="messageId"/>, once it shows it.</summary>
+        public void Press(int messageId, string text)
+        {
+            var message = WaitFor(() => Messages().FirstOrDefault(m => m.Id == messageId && m.Buttons.SelectMany(row => row).Any(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase))), $"a button '{text}' on message {messageId}");
+            var button = message.Buttons.SelectMany(row => row).First(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
+            _http.PostAsJsonAsync($"/user/{_chatId}/press", new { message_id = messageId, callback_data = button.Data }).Result.EnsureSuccessStatusCode();
+        }
+
         public List<Message> Messages()
         {
             var chat = JsonNode.Parse(_http.GetStringAsync($"/user/{_chatId}/chat").Result)!;
