@@ -65,7 +65,9 @@ namespace TorviNex.Tests.Bot
                 ChatUser.WaitFor(() => Notices() >= 1 ? "" : null, "the connection-lost notice", 150);
                 ChatUser.WaitFor(() => Notices() >= 2 ? "" : null, "the notice repeated after the delay (30 s)", 60);
 
+                var mark = _bot.Bot.Output.Length;
                 core.Start();
+                ChatUser.WaitFor(() => _bot.Bot.Output[mark..].Contains($"State:Connected True IP:127.0.0.1:{core.Port} ") ? "" : null, "the bot connected again by itself", 60);
                 Assert.Contains("running", ProfileSteps.Status(user, name).Text);
 
                 user.Press("Stop notification");

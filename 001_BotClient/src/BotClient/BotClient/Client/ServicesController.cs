@@ -686,6 +686,7 @@ namespace TorviNex.Client
                         do
                         {
                             MessangerHandler?.SendNotification(ChatMessages.DisconnectMessage(Profile.Name));
+                            _connection?.Reconnect(_profile.clientConnect2Address, _profile.clientConnect2Port, _profile.GetConnectionKeySeed(), _reconnect);
                             Thread.Sleep(FileConfig.TimeNotificationDelay * 1000);
                         } while (!IsConnected && !_cancellation.IsCancellationRequested);
                     }, _cancellation.Token);
