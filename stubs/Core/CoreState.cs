@@ -1,9 +1,11 @@
 // Stand-in for the trading Core service: what one profile's Core holds in memory, and how a trade changes it.
 using System.Collections.Concurrent;
+using LandeRo.Algorithms;
 using LandeRo.Network;
 using LandeRo.Structs;
 using LandeRo.Types;
 using LandeRo.Utils;
+using Newtonsoft.Json;
 
 namespace Core
 {
@@ -75,9 +77,12 @@ namespace Core
             Algorithms.groups.Add(new AlgorithmGroupData { id = 1, name = "Averages", groupType = AlgorithmGroupType.AVERAGES });
             Algorithms.groups.Add(new AlgorithmGroupData { id = 2, name = "Shots", groupType = AlgorithmGroupType.SHOT });
             Algorithms.groups.Add(new AlgorithmGroupData { id = 3, name = "Signals", groupType = AlgorithmGroupType.SIGNALS });
-            Algorithms.algorithms.Add(new AlgorithmData { id = 1, groupID = 1, groupType = AlgorithmGroupType.AVERAGES, name = "BTC average", signature = "average", isTradingAlgo = true, isRunning = true, created = Now - 30 * day, updated = Now - 2 * day });
-            Algorithms.algorithms.Add(new AlgorithmData { id = 2, groupID = 2, groupType = AlgorithmGroupType.SHOT, name = "ETH shot", signature = "shot", isTradingAlgo = true, created = Now - 30 * day, updated = Now - 30 * day });
-            Algorithms.algorithms.Add(new AlgorithmData { id = 3, groupID = 3, groupType = AlgorithmGroupType.SIGNALS, name = "Channel signals", signature = "signals", isTradingAlgo = true, isRunning = true, created = Now - 7 * day, updated = Now - 7 * day });
+            Algorithms.algorithms.Add(new AlgorithmData { id = 1, groupID = 1, groupType = AlgorithmGroupType.AVERAGES, name = "BTC average", signature = "average", isTradingAlgo = true, isRunning = true, created = Now - 30 * day, updated = Now - 2 * day,
+                argsJson = Args(Trading("BTC average", MarketType.FUTURES, "BTCUSDT", null, OrderSideType.BUY, 100).Concat(new (string, object)[] { ("algorithmParameters", new AverageParameters()), ("multiOrdersIsOn", false), ("multiOrdersCount", 2), ("multiOrdersDistance", 1f), ("multiOrdersSizeIncrease", 1f) })) });
+            Algorithms.algorithms.Add(new AlgorithmData { id = 2, groupID = 2, groupType = AlgorithmGroupType.SHOT, name = "ETH shot", signature = "shot", isTradingAlgo = true, created = Now - 30 * day, updated = Now - 30 * day,
+                argsJson = Args(Trading("ETH shot", MarketType.SPOT, "ETHUSDT", null, OrderSideType.BUY, 50).Concat(new (string, object)[] { ("distance", 2f), ("buffer", 0.5f), ("followPriceDelay", 3f), ("useTickerSource", true) })) });
+            Algorithms.algorithms.Add(new AlgorithmData { id = 3, groupID = 3, groupType = AlgorithmGroupType.SIGNALS, name = "Channel signals", signature = "signals", isTradingAlgo = true, isRunning = true, created = Now - 7 * day, updated = Now - 7 * day,
+                argsJson = Args(Trading("Channel signals", MarketType.FUTURES, null, "USDT", OrderSideType.BUY, 20).Append(("channelList", "Crypto Signals"))) });
 
             var spot = Pairs[MarketType.SPOT].Values.ToList();
             var futures = Pairs[MarketType.FUTURES].Values.ToList();
@@ -114,6 +119,28 @@ namespace Core
         }
 
         public long NextId() => ++_lastId;
+
+        // An algorithm's arguments as the Core keeps them in AlgorithmData.argsJson (LandeRo's AlgorithmArguments)
+        private static string Args(IEnumerable<(string name, object value)> arguments)
+        {
+            return JsonConvert.SerializeObject(AlgorithmArguments.Args(arguments.Select(x => new Argument { name = x.name, value = x.value }).ToArray()));
+        }
+
+        // The arguments every trading algorithm has: on one symbol, or (symbol null) a group on the quote assets
+        private static IEnumerable<(string name, object value)> Trading(string info, MarketType market, string symbol, string quoteAssets, OrderSideType side, double orderSizeUSDT)
+        {
+            var arguments = new List<(string name, object value)>
+            {
+                ("info", info), ("marketType", market), ("isEmulated", false), ("orderIsIceberg", false), ("side", side),
+                ("orderSizeUSDT", new ValueToggleButton<double>(orderSizeUSDT, false)),
+                ("takeProfitIsOn", true), ("takeProfitPercentage", 1.5f), ("stopLossIsOn", true), ("stopLossPercentage", 3f),
+                ("stopLossTrailingIsOn", false), ("stopLossTrailingSpread", 0.5f)
+            };
+            arguments.AddRange(symbol != null
+                ? new (string, object)[] { ("symbol", symbol) }
+                : new (string, object)[] { ("quoteAssets", quoteAssets), ("whiteList", ""), ("blackList", "") });
+            return arguments;
+        }
 
         public bool TryGetPair(MarketType market, string symbol, out TradePairData pair)
         {

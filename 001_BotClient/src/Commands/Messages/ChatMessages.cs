@@ -43,7 +43,7 @@ namespace TorviNex.Commands.Messages
 
             tpslInfoListData.infoData?.ForEach(info =>
             {
-                values.Add(TPSLInfo(info), info.id.ToString());
+                values.Add($"{TPSLInfo(info)} id:[{info.id}]", info.id.ToString());
             });
 
             ButtonsData buttons = new ButtonsData()

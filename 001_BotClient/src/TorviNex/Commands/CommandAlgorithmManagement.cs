@@ -80,7 +80,7 @@ namespace TorviNex.Commands
                 StepType.ACTION => () =>
                 {
                     _selectedAlgorithms.Clear();
-                    return Validator.TryParse(text, out _request.actionType);
+                    return Validator.TryParse(text.Replace("_ALGORITHM", string.Empty), out _request.actionType);
                 },
                 StepType.ALGORITHMS => () =>
                 {

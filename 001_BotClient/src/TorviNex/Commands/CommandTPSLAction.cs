@@ -154,7 +154,7 @@ public class CommandTPSLAction : Command
             return Error();
         }
 
-        RequestsManager.SendToCore(ListNetworData(_request), _action switch
+        RequestsManager.SendToCore(_action == ActionType.JOIN ? _request : (object)ListNetworData(_request), _action switch
         {
             ActionType.CANCEL => CommandType.TPSL_CANCEL,
             ActionType.PANIC => CommandType.TPSL_PANIC,

@@ -292,7 +292,7 @@ namespace TorviNex.Commands
             if (data.isRunning)
             {
                 actionType = AlgorithmData.ActionType.SAVE_START;
-                data.actionType = AlgorithmData.ActionType.DELETE;
+                data.actionType = AlgorithmData.ActionType.STOP;
                 RequestsManager.SendToCore(data, CommandType.EDIT_ALGORITHMS_PARAMETERS, Message(), LastMessageId, SelectedProfilesName, _cancellation);
             }
 

@@ -160,6 +160,10 @@ namespace TorviNex.Client
                                 break;
                         }
                         break;
+                    case TPSLInfoListData tpslInfoListData:
+                        tpslInfoListData.requestExchangeType = _exchangeType;
+                        _connection?.SendJoinRequest(tpslInfoListData, NetCallback);
+                        break;
                     default:
                         NetCallback(new NotificationMessageData(NotificationCode.ERROR) { notificationCode = NotificationCode.ERROR, msgString = "Failed function not exists ..." });
                         break;
