@@ -33,6 +33,26 @@ namespace TorviNex.Tests.Bot
             _http.PostAsJsonAsync($"/user/{_chatId}/press", new { message_id = message.Id, callback_data = button.Data }).Result.EnsureSuccessStatusCode();
         }
 
+        /// <summary>
+        /// Presses <paramref name="label"/> on the newest bot message until that message is <paramref name="shown"/>; returns it.
+        /// While a command loads its data it drops presses and edits its message, so a press is repeated after a while.
+        /// </summary>
+        public Message PressUntil(string label, Func<Message, bool> shown)
+        {
+            var sincePress = new Stopwatch();
+            return WaitFor(() =>
+            {
+                var message = LastBotMessage();
+                if (message != null && shown(message))
+                    return message;
+                var button = message?.Buttons.SelectMany(row => row).FirstOrDefault(b => Is(b, label));
+                if (button?.Data != null && (!sincePress.IsRunning || sincePress.Elapsed.TotalSeconds > 3)
+                    && _http.PostAsJsonAsync($"/user/{_chatId}/press", new { message_id = message.Id, callback_data = button.Value.Data }).Result.IsSuccessStatusCode)
+                    sincePress.Restart();
+                return null;
+            }, $"the answer to '{label}'", 30);
+        }
+
         public List<Message> Messages()
         {
             var chat = JsonNode.Parse(_http.GetStringAsync($"/user/{_chatId}/chat").Result)!;
