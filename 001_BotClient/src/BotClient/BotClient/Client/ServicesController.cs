@@ -191,7 +191,7 @@ namespace TorviNex.Client
 
         private void ShutDownCore(CoreServiceCommand action, Action<NotificationMessageData> callback, CancellationToken cancellationToken)
         {
-            _isRestart = true;
+            _isRestart = action != CoreServiceCommand.START;
             _connection?.ShutdownCore(action);
             if (action != CoreServiceCommand.SHUTDOWN)
             {
