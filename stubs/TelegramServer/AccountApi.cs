@@ -14,18 +14,18 @@ public static class AccountApi
             Answer(() => StateAnswer(state.GetState(session))));
         app.MapPost("/tdlib/{session}/phone", async (string session, HttpRequest request, AccountState state) =>
         {
-            var body = await ReadBody(request);
-            return Answer(() => StateAnswer(state.SetPhoneNumber(session, Text(body, "phone_number"))));
+            var body = await TelegramServerApp.ReadBody(request);
+            return Answer(() => StateAnswer(state.SetPhoneNumber(session, TelegramServerApp.Text(body, "phone_number"))));
         });
         app.MapPost("/tdlib/{session}/code", async (string session, HttpRequest request, AccountState state) =>
         {
-            var body = await ReadBody(request);
-            return Answer(() => StateAnswer(state.CheckCode(session, Text(body, "code"))));
+            var body = await TelegramServerApp.ReadBody(request);
+            return Answer(() => StateAnswer(state.CheckCode(session, TelegramServerApp.Text(body, "code"))));
         });
         app.MapPost("/tdlib/{session}/password", async (string session, HttpRequest request, AccountState state) =>
         {
-            var body = await ReadBody(request);
-            return Answer(() => StateAnswer(state.CheckPassword(session, Text(body, "password"))));
+            var body = await TelegramServerApp.ReadBody(request);
+            return Answer(() => StateAnswer(state.CheckPassword(session, TelegramServerApp.Text(body, "password"))));
         });
         app.MapGet("/tdlib/{session}/me", (string session, AccountState state) => Answer(() =>
         {
@@ -65,25 +65,25 @@ public static class AccountApi
 
         app.MapPost("/account", async (HttpRequest request, AccountState state) =>
         {
-            var body = await ReadBody(request);
-            string phoneNumber = Account.Digits(Text(body, "phone_number") ?? "");
-            string code = Text(body, "code");
+            var body = await TelegramServerApp.ReadBody(request);
+            string phoneNumber = Account.Digits(TelegramServerApp.Text(body, "phone_number") ?? "");
+            string code = TelegramServerApp.Text(body, "code");
             var channels = new Dictionary<long, string>();
             foreach (var channel in body?["channels"] as JsonArray ?? [])
             {
-                if (channel?["id"] is not JsonValue id || !id.TryGetValue(out long chatId) || Text(channel as JsonObject, "title") is not string title)
+                if (channel?["id"] is not JsonValue id || !id.TryGetValue(out long chatId) || TelegramServerApp.Text(channel as JsonObject, "title") is not string title)
                     return Error(400, "expected channels as [{\"id\": -100123, \"title\": \"...\"}]");
                 channels[chatId] = title;
             }
             if (phoneNumber.Length == 0 || string.IsNullOrEmpty(code))
                 return Error(400, "expected JSON {\"phone_number\": \"...\", \"code\": \"...\"}");
-            state.SetAccount(new Account(phoneNumber, code, Text(body, "password"), Text(body, "first_name") ?? "", Text(body, "username") ?? "", channels));
+            state.SetAccount(new Account(phoneNumber, code, TelegramServerApp.Text(body, "password"), TelegramServerApp.Text(body, "first_name") ?? "", TelegramServerApp.Text(body, "username") ?? "", channels));
             return Results.Ok(new JsonObject { ["phone_number"] = phoneNumber });
         });
         app.MapPost("/account/channel/{chatId:long}/post", async (long chatId, HttpRequest request, AccountState state) =>
         {
-            var body = await ReadBody(request);
-            string text = Text(body, "text");
+            var body = await TelegramServerApp.ReadBody(request);
+            string text = TelegramServerApp.Text(body, "text");
             if (string.IsNullOrEmpty(text))
                 return Error(400, "expected JSON {\"text\": \"...\"}");
             int sessions = state.Post(chatId, text);
@@ -109,19 +109,4 @@ public static class AccountApi
 
     private static IResult Error(int code, string message) =>
         Results.Json(new JsonObject { ["code"] = code, ["message"] = message }, statusCode: code);
-
-    private static string Text(JsonObject body, string name) =>
-        body?[name] is JsonValue value && value.TryGetValue(out string text) ? text : null;
-
-    private static async Task<JsonObject> ReadBody(HttpRequest request)
-    {
-        try
-        {
-            return await JsonNode.ParseAsync(request.Body) as JsonObject;
-        }
-        catch (JsonException)
-        {
-            return null;
-        }
-    }
 }

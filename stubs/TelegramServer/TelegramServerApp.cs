@@ -46,10 +46,10 @@ public static class TelegramServerApp
         return app;
     }
 
-    private static string Text(JsonObject body, string name) =>
+    internal static string Text(JsonObject body, string name) =>
         body?[name] is JsonValue value && value.TryGetValue(out string text) ? text : null;
 
-    private static async Task<JsonObject> ReadBody(HttpRequest request)
+    internal static async Task<JsonObject> ReadBody(HttpRequest request)
     {
         try
         {
