@@ -110,7 +110,7 @@ namespace TorviNex.Commands
                     var symbol = _autoStopData.asset ?? string.Empty;
                     text.Append(InputItem(ChatMessages.FieldAutostop, $"[{ChatMessages.Translate(_autoStopData.marketType, _selectedProfiles.FirstExchangeType, false)}] {symbol.ToUpper()} [{_autoStopData.minMargin}] [{ChatMessages.Translate(_autostopType)}] [{_autoStopData.id}]", StepType.ALGORITHMS));
                 }
-                if (_selectedProfiles.FirstExchangeType is not ExchangeType.NONE) text.Append(InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_autoStopData.marketType, _selectedProfiles.FirstExchangeType, false), StepType.MARKET));
+                if (_selectedProfiles.FirstExchangeType is not ExchangeType.SPOT and not ExchangeType.DEMO) text.Append(InputItem(ChatMessages.FieldMarket, ChatMessages.Translate(_autoStopData.marketType, _selectedProfiles.FirstExchangeType, false), StepType.MARKET));
 
                 text.Append(InputItem(ChatMessages.FieldQuote, _autoStopData.asset, StepType.QUOTE));
                 text.Append(InputItem(ChatMessages.FieldKeyWordsAutoStop, _autoStopData.algorithmComment, StepType.KEY_WORDS));
@@ -319,7 +319,7 @@ namespace TorviNex.Commands
         }
         protected override MessageData NextMessage()
         {
-            if ((_autostopType == CommandAutoStopAction.AutostopType.ON_BALANCE && _selectedProfiles.FirstExchangeType is ExchangeType.NONE) &&
+            if ((_autostopType == CommandAutoStopAction.AutostopType.ON_BALANCE && _selectedProfiles.FirstExchangeType is ExchangeType.SPOT or ExchangeType.DEMO) &&
                 (_isEdit && _steps.CurrentStep.Value == StepType.ALGORITHMS || !_isEdit && _steps.CurrentStep.Value == StepType.PROFILE))
             {
                 _steps.Set(StepType.QUOTE);
@@ -332,7 +332,7 @@ namespace TorviNex.Commands
         }
         protected override MessageData BackMessage()
         {
-            if ((_autostopType == CommandAutoStopAction.AutostopType.ON_BALANCE && _selectedProfiles.FirstExchangeType is ExchangeType.NONE) &&
+            if ((_autostopType == CommandAutoStopAction.AutostopType.ON_BALANCE && _selectedProfiles.FirstExchangeType is ExchangeType.SPOT or ExchangeType.DEMO) &&
                 _steps.CurrentStep.Value == StepType.QUOTE)
             {
                 _steps.Set(_isEdit ? StepType.ALGORITHMS : StepType.PROFILE);
@@ -378,7 +378,7 @@ namespace TorviNex.Commands
                 _autoStopData.id = TimeOffset.UtcNow;
             }
 
-            if (_autostopType == CommandAutoStopAction.AutostopType.ON_BALANCE && _autoStopData.marketType != MarketType.FUTURES && _selectedProfiles.FirstExchangeType is ExchangeType.NONE) { _autoStopData.marketType = MarketType.FUTURES; }
+            if (_autostopType == CommandAutoStopAction.AutostopType.ON_BALANCE && _autoStopData.marketType != MarketType.FUTURES && _selectedProfiles.FirstExchangeType is ExchangeType.SPOT or ExchangeType.DEMO) { _autoStopData.marketType = MarketType.FUTURES; }
 
             RequestsManager.SendToCore(new KeyValuePair<CommandAutoStopAction.AutostopType, AutoStopAlgorithmData>(_autostopType, _autoStopData),
                 _autostopType switch

@@ -6,5 +6,11 @@ namespace LandeRo.Types
         BINANCE,
         BYBIT,
         OKX,
+        SPOT,
+        DEMO,
+        GATE_IO,
+        Mexc,
+        Bitget,
+        BINANCE_FUTURES,
     }
 }

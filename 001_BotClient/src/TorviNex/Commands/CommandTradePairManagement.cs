@@ -25,7 +25,7 @@ public sealed class CommandTradePairManagement : Command
         if (data is null)
             _request = new()
             {
-                ExchangeType = ExchangeType.BINANCE,
+                ExchangeType = ExchangeType.GATE_IO,
                 MarketType = MarketType.FUTURES,
                 Quote = "USDT"
             };

@@ -19,9 +19,9 @@ namespace LandeRo.Utils
             return value.ToString("0.############################", CultureInfo.InvariantCulture);
         }
 
-        public static string DoubleToString(double value)
+        public static string DoubleToString(double value, int digits = 15)
         {
-            return value.ToString("0.###############", CultureInfo.InvariantCulture);
+            return value.ToString("0." + new string('#', digits), CultureInfo.InvariantCulture);
         }
 
         public static string DoubleToPercent(double value)

@@ -31,10 +31,23 @@ namespace TorviNex.Commands.Managers
                     case CommandType.OpenMarket:
                     case CommandType.CloseMarket:
                     case CommandType.SetAutoStop:
-                    case CommandType.UpdateSettings:
                     {
                         break;
                     }
+                    case CommandType.UpdateSettings:
+                        if (coreData is ClientSettings clientSettings)
+                        {
+                            SimpleRequest(clientSettings.GetUpdateProfilesData(profiles),
+                                CommandType.UpdateSettings,
+                                progress, messageData, messageId, 
+                                profiles, cancellation);
+                        }
+                        else
+                        {
+                            messageData.Buttons = ChatMessages.ButtonsRepeatRequest;
+                            MessangerHandler.EditMessage(messageId, messageData);
+                        }
+                        break;
                     
                     case CommandType.CoreStatusData:
                         GetCoreStatusRequest(progress,
@@ -195,6 +208,15 @@ namespace TorviNex.Commands.Managers
                 if (ProfileManager.TryGetServicesController(profileName, out ServicesController? controller) && controller.TryConnect())
                 {
                     var profileMarketType = marketType;
+                    switch (controller.Profile.clientExchange)
+                    {
+                        case ExchangeType.Mexc: 
+                            profileMarketType = MarketType.FUTURES;
+                            break;
+                        case ExchangeType.Bitget: 
+                            profileMarketType = MarketType.FUTURES;
+                            break;
+                    }
                     
                     var balance = controller.GetBalanceData(cancellation) ?? new ConcurrentDictionary<MarketType, AccountInfoData>();
                     if (balance != null && !balance.IsEmpty && balance.TryGetValue(profileMarketType, out var data) && !data.balances.IsEmpty)

@@ -182,7 +182,7 @@ namespace TorviNex.Commands.Messages
                         TreeItem +
                         InputItem(FieldOrders, reportInfo.Value.Count) +
                         TreeLast +
-                        InputItem(FieldTotal, reportInfo.Value.Count > 0 ? $"{LandeRoUtils.DoubleToString(totalComment)} USDT\n" : "0 USDT")
+                        InputItem(FieldTotal, reportInfo.Value.Count > 0 ? $"{LandeRoUtils.DoubleToString(totalComment, 12)} USDT\n" : "0 USDT")
                         );
                     totalComment = 0;
                 }
@@ -212,9 +212,9 @@ namespace TorviNex.Commands.Messages
                         TreeItem +
                         InputItem(FieldOrders, reportData.Value.reports.Count.ToString()) +
                         TreeItem +
-                        InputItem(FieldAvgOrder, $"{(reportData.Value.reports.Count > 0 ? LandeRoUtils.DoubleToString(totalExecutEudComment) + " USDT" : "0 USDT")}") +
+                        InputItem(FieldAvgOrder, $"{(reportData.Value.reports.Count > 0 ? LandeRoUtils.DoubleToString(totalExecutEudComment, 12) + " USDT" : "0 USDT")}") +
                         TreeLast +
-                        InputItem(FieldTotal, $"{(reportData.Value.reports.Count > 0 ? $"{LandeRoUtils.DoubleToString(totalComment)} USDT {Math.Round((totalComment * 100 / totalExecutEudComment), 2)}%" : "0 USDT 0%")}"));
+                        InputItem(FieldTotal, $"{(reportData.Value.reports.Count > 0 ? $"{LandeRoUtils.DoubleToString(totalComment, 12)} USDT {Math.Round((totalComment * 100 / totalExecutEudComment), 2)}%" : "0 USDT 0%")}"));
 
                     allResult.Append("\n");
                 }
@@ -231,7 +231,7 @@ namespace TorviNex.Commands.Messages
             totalExecutEud /= totalCountReports;
 
             allResult.Append(totalCountReports > 0
-                ? $"{Bold(FieldOrders)}: {totalCountReports} | {Bold(FieldAvgOrder)}: {LandeRoUtils.DoubleToString(totalExecutEud) + " USDT"} | {Bold(FieldTotal)}: {LandeRoUtils.DoubleToString(total)} USDT {LandeRoUtils.DoubleToString(total * 100 / totalExecutEud)}%"
+                ? $"{Bold(FieldOrders)}: {totalCountReports} | {Bold(FieldAvgOrder)}: {LandeRoUtils.DoubleToString(totalExecutEud, 12) + " USDT"} | {Bold(FieldTotal)}: {LandeRoUtils.DoubleToString(total, 12)} USDT {LandeRoUtils.DoubleToString(total * 100 / totalExecutEud, 12)}%"
                 : $"{Bold(FieldOrders)}: {totalCountReports} | {Bold(FieldAvgOrder)}: 0 USDT | {Bold(FieldTotal)}: 0 USDT 0%");
 
             allResult.Append("\n\n");

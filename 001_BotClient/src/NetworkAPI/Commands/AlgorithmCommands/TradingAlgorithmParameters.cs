@@ -14,7 +14,7 @@ namespace TorviNex.Commands.AlgorithmCommands
             ParametersGroupList.Add(GroupParametersType.TP);
             ParametersGroupList.Add(GroupParametersType.SL);
 
-            if (exchangeType == ExchangeType.BINANCE)
+            if (exchangeType == ExchangeType.BINANCE_FUTURES)
             {
                 _setValueFunctions["orderIsIceberg"] = SetOrderIsIceberg;
             }
@@ -111,12 +111,12 @@ namespace TorviNex.Commands.AlgorithmCommands
                 InputItem(ChatMessages.FieldMinOrderSize, ChatMessages.Translate(algorithmItemData.orderSize.toggle)));
 
             sb.Append(
-                algorithmItemData.exchangeType == ExchangeType.BINANCE
+                algorithmItemData.exchangeType == ExchangeType.BINANCE_FUTURES
                     ? ChatMessages.TreeItem
                     : ChatMessages.TreeLast,
                 InputItem(ChatMessages.FieldEmulationON, ChatMessages.Translate(algorithmItemData.isEmulated)));
 
-            if (algorithmItemData.exchangeType == ExchangeType.BINANCE)
+            if (algorithmItemData.exchangeType == ExchangeType.BINANCE_FUTURES)
             {
                 sb.AppendLine(
                     ChatMessages.TreeLast,
