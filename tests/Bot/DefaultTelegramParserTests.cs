@@ -75,6 +75,14 @@ namespace TorviNex.Tests.Bot
         }
 
         [Fact]
+        public void ThePriceKeepsEveryDecimalDigit()
+        {
+            Assert.True(new DefaultTelegramParser().TryParse("BUY BTCUSDT 0.04924 now", out var signals));
+
+            Assert.Equal(0.04924m, Assert.Single(signals).price);
+        }
+
+        [Fact]
         public void SeveralSymbolsGiveOneSignalEachAtTheExchangePrices()
         {
             Assert.True(new DefaultTelegramParser().TryParse("buy ETHUSDT BTCUSDT", out var signals));

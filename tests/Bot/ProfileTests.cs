@@ -24,6 +24,10 @@ namespace TorviNex.Tests.Bot
             var core = ProfileSteps.StartCore(name);
             try
             {
+                var unreachable = ProfileSteps.AddProfile(user, name, ProfileSteps.Token, 99999);
+                ProfileSteps.WaitForMessage(user, unreachable, "Answer: FAILED TO CONNECT");
+                Assert.Null(Saved(name));
+
                 var refused = ProfileSteps.AddProfile(user, name, "wrong-token", core.Port);
                 ProfileSteps.WaitForMessage(user, refused, "Answer: FAILED TO CONNECT");
                 ChatUser.WaitFor(() => user.CallbackAnswer() == "Failed to connect to the core" ? "" : null, "the refusal");

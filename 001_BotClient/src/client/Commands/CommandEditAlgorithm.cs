@@ -18,7 +18,7 @@ namespace TorviNex.Commands
 {
     public sealed class CommandEditAlgorithm : Command
     {
-        private List<AlgorithmData> _algorithmsData;
+        private List<AlgorithmData> _algorithmsData = new();
         private BaseAlgorithmParameters _selectedAlgorithm;
         private Dictionary<string, string> _newParameters;
         private string _changeParameterName = string.Empty;

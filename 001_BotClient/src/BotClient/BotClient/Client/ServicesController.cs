@@ -649,12 +649,12 @@ namespace TorviNex.Client
 
         private void OnConnect(NetPeer peer)
         {
-            MTLogger.Info($"State:{peer.ConnectionState} {IsConnected} IP:{peer} Connection id:{_connection?.ConnectionInfo.connectionId}");
+            MTLogger.Info($"State:{peer?.ConnectionState} {IsConnected} IP:{peer} Connection id:{_connection?.ConnectionInfo.connectionId}");
         }
         
         private void OnDisconnect(NetPeer peer, DisconnectInfo info)
         {
-            MTLogger.Info($"State:{peer.ConnectionState} {IsConnected} IP:{peer} Connection id:{_connection?.ConnectionInfo.connectionId}");
+            MTLogger.Info($"State:{peer?.ConnectionState} {IsConnected} IP:{peer} Connection id:{_connection?.ConnectionInfo.connectionId}");
             
             if (!_isRestart && _reconnect < FileConfig.CountAttemptsConnect)
             {

@@ -88,7 +88,7 @@ namespace TorviNex.Commands.Parsers
             {
                 for (int i = 0; i < matches.Count; i++)
                 {
-                    if (Validator.TryRegexParse(@"\d+\S\s|\d+(\.|,)\d", matches[i].Value, out MatchCollection matchList))
+                    if (Validator.TryRegexParse(@"\d+\S\s|\d+(\.|,)\d+", matches[i].Value, out MatchCollection matchList))
                     {
                         for (int j = 0; j < matchList.Count; j++)
                         {
