@@ -30,6 +30,8 @@ namespace Core
         public MarginTypeInfoData MarginTypes { get; } = new();
         public AlgorithmListData Algorithms { get; } = new() { isConfigList = false };
         public TPSLInfoListData TPSLs { get; }
+        // The exact quantity of the TP/SL records made by fills (a record's qty is a double on the wire)
+        public Dictionary<TPSLInfoData, decimal> TPSLQuantities { get; } = new();
         public List<ReportData> Reports { get; } = new();
         public ConcurrentDictionary<string, string> SettingsMap { get; } = new();
         public ProfileSettings Settings { get; }

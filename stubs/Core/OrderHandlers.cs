@@ -83,7 +83,7 @@ namespace Core
                 order.executedQtyUSDT = (double)(qty * price);
                 if (order.takeProfitSettings.isOn || order.stopLossSettings.isOn)
                 {
-                    _state.TPSLs.infoData.Add(new TPSLInfoData
+                    var record = new TPSLInfoData
                     {
                         id = _state.NextId(),
                         marketType = order.marketType,
@@ -95,7 +95,9 @@ namespace Core
                         takeProfitSettings = order.takeProfitSettings,
                         stopLossSettings = order.stopLossSettings,
                         requestExchangeType = _state.Exchange
-                    });
+                    };
+                    _state.TPSLs.infoData.Add(record);
+                    _state.TPSLQuantities[record] = qty;
                     _state.TPSLsChanged = true;
                 }
             }

@@ -22,6 +22,7 @@ namespace Core
             }
 
             _state.TPSLs.infoData.Remove(record);
+            _state.TPSLQuantities.Remove(record);
             _state.TPSLsChanged = true;
             return Replies.Ok($"TP/SL {record.id} {record.symbol.ToUpper()} cancelled");
         }
@@ -36,7 +37,7 @@ namespace Core
             }
 
             var side = record.side == OrderSideType.BUY ? OrderSideType.SELL : OrderSideType.BUY;
-            var qty = (decimal)record.qty;
+            var qty = Quantity(record);
             var price = (decimal)pair.TickerPrice;
             if (pair.marketType == MarketType.SPOT)
             {
@@ -59,6 +60,7 @@ namespace Core
             }
 
             _state.TPSLs.infoData.Remove(record);
+            _state.TPSLQuantities.Remove(record);
             _state.TPSLsChanged = true;
             return Replies.Ok($"TP/SL {record.id} {record.symbol.ToUpper()} closed at {pair.TickerPrice}");
         }
@@ -73,6 +75,8 @@ namespace Core
             }
 
             var parts = Math.Max(2, (int)request.tpslSplitCount);
+            var qty = Quantity(record) / parts;
+            _state.TPSLQuantities[record] = Quantity(record) - qty * (parts - 1);
             record.qty /= parts;
             for (var i = 1; i < parts; i++)
             {
@@ -81,6 +85,7 @@ namespace Core
                 part.id = _state.NextId();
                 part.requestExchangeType = _state.Exchange;
                 _state.TPSLs.infoData.Add(part);
+                _state.TPSLQuantities[part] = qty;
             }
             _state.TPSLsChanged = true;
             return Replies.Ok($"TP/SL {record.id} {record.symbol.ToUpper()} split into {parts}");
@@ -103,9 +108,11 @@ namespace Core
             var qty = records.Sum(x => x.qty);
             joined.entryPrice = records.Sum(x => x.qty * x.entryPrice) / qty;
             joined.qty = qty;
+            _state.TPSLQuantities[joined] = records.Sum(Quantity);
             foreach (var record in records.Skip(1))
             {
                 _state.TPSLs.infoData.Remove(record);
+                _state.TPSLQuantities.Remove(record);
             }
             _state.TPSLsChanged = true;
             return Replies.Ok($"{records.Count} TP/SL {joined.symbol.ToUpper()} joined into {joined.id}");
@@ -114,6 +121,12 @@ namespace Core
         private TPSLInfoData Find(long id)
         {
             return _state.TPSLs.infoData.Find(x => x.id == id);
+        }
+
+        // The exact quantity a fill gave the record, or its qty for a record made otherwise
+        private decimal Quantity(TPSLInfoData record)
+        {
+            return _state.TPSLQuantities.TryGetValue(record, out var qty) ? qty : (decimal)record.qty;
         }
     }
 }
