@@ -1,4 +1,4 @@
-// Stand-in for the trading Core service: the algorithms and groups of the profile's CoreState, changed by ALGORITHM_REQUEST.
+// Stand-in for the trading Core service: the algorithms of the profile's CoreState, changed by ALGORITHM_REQUEST.
 using LandeRo.Network;
 using static LandeRo.Network.AlgorithmData;
 
@@ -16,9 +16,7 @@ namespace Core
         public NotificationMessageData AlgorithmRequest(AlgorithmData request)
         {
             var algorithms = _state.Algorithms.algorithms;
-            var groups = _state.Algorithms.groups;
             var algorithm = _state.Algorithms.GetAlgorithmByID(request.id);
-            var group = groups.Find(x => x.id == request.groupID);
             string done;
             switch (request.actionType)
             {
@@ -41,7 +39,6 @@ namespace Core
                     break;
                 case ActionType.START:
                 case ActionType.STOP:
-                case ActionType.TOGGLE_DEBUG:
                 case ActionType.DELETE:
                     if (algorithm == null)
                     {
@@ -51,11 +48,6 @@ namespace Core
                     {
                         algorithms.Remove(algorithm);
                         done = $"{algorithm.name} deleted";
-                    }
-                    else if (request.actionType == ActionType.TOGGLE_DEBUG)
-                    {
-                        algorithm.isProfilingOn = !algorithm.isProfilingOn;
-                        done = $"{algorithm.name} debug {(algorithm.isProfilingOn ? "on" : "off")}";
                     }
                     else
                     {
@@ -68,37 +60,6 @@ namespace Core
                     var selected = algorithms.Where(x => request.groupID == 0 || x.groupID == request.groupID).ToList();
                     selected.ForEach(x => x.isRunning = request.actionType == ActionType.START_ALL);
                     done = $"{selected.Count} algorithms {(request.actionType == ActionType.START_ALL ? "started" : "stopped")}";
-                    break;
-                case ActionType.SAVE_GROUP:
-                    if (group == null)
-                    {
-                        group = new AlgorithmGroupData { id = request.groupID > 0 ? request.groupID : _state.NextId() };
-                        groups.Add(group);
-                    }
-                    group.name = request.name;
-                    group.groupType = request.groupType;
-                    done = $"Group {group.name} saved";
-                    break;
-                case ActionType.DELETE_GROUP:
-                case ActionType.CLONE_GROUP:
-                    if (group == null)
-                    {
-                        return Replies.Error($"No algorithm group {request.groupID}");
-                    }
-                    if (request.actionType == ActionType.DELETE_GROUP)
-                    {
-                        groups.Remove(group);
-                        algorithms.RemoveAll(x => x.groupID == group.id);
-                        done = $"Group {group.name} deleted";
-                    }
-                    else
-                    {
-                        var clone = new AlgorithmGroupData(group) { id = _state.NextId(), name = $"{group.name} (clone)" };
-                        groups.Add(clone);
-                        algorithms.AddRange(algorithms.Where(x => x.groupID == group.id).ToList()
-                            .Select(x => new AlgorithmData(x) { id = _state.NextId(), groupID = clone.id, isClone = true, isRunning = false, created = CoreState.Now, updated = CoreState.Now }));
-                        done = $"Group {group.name} cloned into {clone.name}";
-                    }
                     break;
                 default:
                     return Replies.Error($"Unknown algorithm action {request.actionType}");

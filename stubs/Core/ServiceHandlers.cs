@@ -56,9 +56,6 @@ namespace Core
             string reply;
             switch (command)
             {
-                case CoreServiceCommand.GET_STATUS:
-                    reply = $"{(_state.IsRunning ? "running" : "stopped")} since {DateTimeOffset.FromUnixTimeMilliseconds(_state.StartTime):u}, updates: {_state.UpdateCount}";
-                    break;
                 case CoreServiceCommand.RESTART:
                 case CoreServiceCommand.RESTART_WITH_UPDATE:
                 case CoreServiceCommand.RESTART_WITH_CLEAR_ORDERS_CACHE:
