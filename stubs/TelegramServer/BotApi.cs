@@ -21,9 +21,6 @@ public static class BotApi
             object result;
             switch (method.ToLowerInvariant())
             {
-                case "getme":
-                    result = Bot(token);
-                    break;
                 case "getupdates":
                     using (var cancel = CancellationTokenSource.CreateLinkedTokenSource(context.RequestAborted, lifetime.ApplicationStopping))
                     {
@@ -46,10 +43,7 @@ public static class BotApi
                 case "editmessagetext":
                     var newEntities = new List<MessageEntity>();
                     string newText = Text(args, newEntities);
-                    result = state.EditMessage(ChatId(args), MessageId(args), true, newText, newEntities.Count > 0 ? newEntities.ToArray() : null, Keyboard(args));
-                    break;
-                case "editmessagereplymarkup":
-                    result = state.EditMessage(ChatId(args), MessageId(args), false, null, null, Keyboard(args));
+                    result = state.EditMessage(ChatId(args), MessageId(args), newText, newEntities.Count > 0 ? newEntities.ToArray() : null, Keyboard(args));
                     break;
                 case "deletemessage":
                     state.DeleteMessage(ChatId(args), MessageId(args));

@@ -140,7 +140,7 @@ public sealed class BotState
         }
     }
 
-    public Message EditMessage(long chatId, int messageId, bool newText, string text, MessageEntity[] entities, InlineKeyboardMarkup keyboard)
+    public Message EditMessage(long chatId, int messageId, string text, MessageEntity[] entities, InlineKeyboardMarkup keyboard)
     {
         lock (sync)
         {
@@ -155,8 +155,8 @@ public sealed class BotState
                 Chat = message.Chat,
                 Date = message.Date,
                 EditDate = Now(),
-                Text = newText ? text : message.Text,
-                Entities = newText ? entities : message.Entities,
+                Text = text,
+                Entities = entities,
                 ReplyMarkup = keyboard
             };
             if (Content(edited) == Content(message))

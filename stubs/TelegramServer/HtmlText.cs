@@ -1,7 +1,6 @@
 // Stand-in for the Telegram Bot API server: turns text sent with parse_mode HTML into plain text and entities.
 using System.Globalization;
 using System.Text;
-using System.Text.RegularExpressions;
 using Telegram.Bot.Types;
 using Telegram.Bot.Types.Enums;
 
@@ -9,8 +8,6 @@ namespace TelegramServer;
 
 public static class HtmlText
 {
-    private static readonly Regex Attribute = new(@"([\w-]+)(?:\s*=\s*(?:""([^""]*)""|'([^']*)'|([^\s""']+)))?");
-
     public static string Parse(string html, List<MessageEntity> entities)
     {
         var text = new StringBuilder();
@@ -42,7 +39,7 @@ public static class HtmlText
                 var top = open.Pop();
                 if (top.Name != name)
                     throw Bad($"Unmatched end tag at byte offset {ByteOffset(html, i)}, expected \"</{top.Name}>\", found \"</{name}>\"");
-                if (top.Entity != null && text.Length > top.Start)
+                if (text.Length > top.Start)
                 {
                     top.Entity.Offset = top.Start;
                     top.Entity.Length = text.Length - top.Start;
@@ -53,23 +50,7 @@ public static class HtmlText
             {
                 int nameEnd = tag.IndexOfAny([' ', '\t', '\r', '\n']);
                 string name = (nameEnd < 0 ? tag : tag[..nameEnd]).ToLowerInvariant();
-                var attributes = new Dictionary<string, string>();
-                foreach (Match match in Attribute.Matches(nameEnd < 0 ? "" : tag[nameEnd..]))
-                {
-                    var value = new StringBuilder();
-                    string raw = match.Groups[2].Success ? match.Groups[2].Value : match.Groups[3].Success ? match.Groups[3].Value : match.Groups[4].Value;
-                    for (int j = 0; j < raw.Length;)
-                        j = raw[j] == '&' ? Decode(raw, j, value) : Append(raw, j, value);
-                    attributes[match.Groups[1].Value.ToLowerInvariant()] = value.ToString();
-                }
-                var entity = Entity(name, attributes, html, i);
-                if (name == "code" && open.Count > 0 && open.Peek().Name == "pre")
-                {
-                    if (attributes.TryGetValue("class", out var language) && language.StartsWith("language-"))
-                        open.Peek().Entity.Language = language["language-".Length..];
-                    entity = null;
-                }
-                open.Push((name, text.Length, entity));
+                open.Push((name, text.Length, Entity(name, html, i)));
             }
             i = end + 1;
         }
@@ -79,49 +60,17 @@ public static class HtmlText
         return text.ToString();
     }
 
-    private static MessageEntity Entity(string name, Dictionary<string, string> attributes, string html, int at)
+    private static MessageEntity Entity(string name, string html, int at)
     {
         MessageEntityType type;
         switch (name)
         {
             case "b":
-            case "strong":
                 type = MessageEntityType.Bold;
-                break;
-            case "i":
-            case "em":
-                type = MessageEntityType.Italic;
-                break;
-            case "u":
-            case "ins":
-                type = MessageEntityType.Underline;
-                break;
-            case "s":
-            case "strike":
-            case "del":
-                type = MessageEntityType.Strikethrough;
-                break;
-            case "tg-spoiler":
-                type = MessageEntityType.Spoiler;
-                break;
-            case "span":
-                if (attributes.GetValueOrDefault("class") != "tg-spoiler")
-                    throw Bad($"Tag \"span\" must have class \"tg-spoiler\" at byte offset {ByteOffset(html, at)}");
-                type = MessageEntityType.Spoiler;
                 break;
             case "code":
                 type = MessageEntityType.Code;
                 break;
-            case "pre":
-                type = MessageEntityType.Pre;
-                break;
-            case "blockquote":
-                type = attributes.ContainsKey("expandable") ? MessageEntityType.ExpandableBlockquote : MessageEntityType.Blockquote;
-                break;
-            case "a":
-                return new MessageEntity { Type = MessageEntityType.TextLink, Url = attributes.GetValueOrDefault("href") };
-            case "tg-emoji":
-                return new MessageEntity { Type = MessageEntityType.CustomEmoji, CustomEmojiId = attributes.GetValueOrDefault("emoji-id") };
             default:
                 throw Bad($"Unsupported start tag \"{name}\" at byte offset {ByteOffset(html, at)}");
         }
@@ -159,12 +108,6 @@ public static class HtmlText
         if (!int.TryParse(digits, style, null, out int code) || code > 0x10FFFF || code is >= 0xD800 and <= 0xDFFF)
             return null;
         return char.ConvertFromUtf32(code);
-    }
-
-    private static int Append(string raw, int at, StringBuilder text)
-    {
-        text.Append(raw[at]);
-        return at + 1;
     }
 
     private static int ByteOffset(string html, int at) => Encoding.UTF8.GetByteCount(html.AsSpan(0, at));
