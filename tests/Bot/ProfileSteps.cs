@@ -75,6 +75,17 @@ namespace TorviNex.Tests.Bot
             ChatUser.WaitFor(() => user.CallbackAnswer() is { } answer && answer.Contains(name) ? answer : null, $"{name} removed");
         }
 
+        /// <summary>Profile → Selected: the profile, Execute.</summary>
+        public static void SetDefaultProfiles(ChatUser user, string name)
+        {
+            var id = Start(user);
+            user.Press(id, "Profile");
+            user.Press(id, "Selected");
+            Select(user, id, name);
+            user.Press(id, "Execute");
+            ChatUser.WaitFor(() => user.CallbackAnswer() == "Success" ? "" : null, "the defaults saved");
+        }
+
         /// <summary>Opens the Core menu's <paramref name="button"/>, selects the profiles and executes; returns the message id.</summary>
         public static int RunOnProfiles(ChatUser user, string button, params string[] profiles)
         {

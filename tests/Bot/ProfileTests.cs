@@ -97,7 +97,7 @@ namespace TorviNex.Tests.Bot
             try
             {
                 ProfileSteps.AddProfile(user, name, core);
-                SetDefaultProfiles(user, name);
+                ProfileSteps.SetDefaultProfiles(user, name);
 
                 ProfileSteps.RemoveProfile(user, name);
 
@@ -126,7 +126,7 @@ namespace TorviNex.Tests.Bot
             try
             {
                 ProfileSteps.AddProfile(user, name, core);
-                SetDefaultProfiles(user, name);
+                ProfileSteps.SetDefaultProfiles(user, name);
 
                 Assert.Equal(name, SavedDefaultProfiles());
                 var id = ProfileSteps.Start(user);
@@ -142,16 +142,6 @@ namespace TorviNex.Tests.Bot
                     ProfileSteps.RemoveProfile(user, name);
                 core.Stop();
             }
-        }
-
-        private static void SetDefaultProfiles(ChatUser user, string name)
-        {
-            var id = ProfileSteps.Start(user);
-            user.Press(id, "Profile");
-            user.Press(id, "Selected");
-            ProfileSteps.Select(user, id, name);
-            user.Press(id, "Execute");
-            ChatUser.WaitFor(() => user.CallbackAnswer() == "Success" ? "" : null, "the defaults saved");
         }
     }
 }

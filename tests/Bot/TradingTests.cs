@@ -15,11 +15,13 @@ namespace TorviNex.Tests.Bot
         private const string Profile = "gamma";
 
         private readonly ChatUser _user;
+        private readonly BotProcess _bot;
         private readonly CoreServer _core;
 
         public TradingTests(BotFixture bot)
         {
             _user = bot.User;
+            _bot = bot.Bot;
             _core = bot.OwnCore(Profile, ExchangeType.BINANCE, "secret-g");
         }
 
@@ -119,6 +121,26 @@ namespace TorviNex.Tests.Bot
             _user.WaitForText("Symbol: ETHUSDT");
             Execute();
             Assert.Equal(PositionStatus.CLOSED, _core.State.Accounts[MarketType.FUTURES].positionList.positions["ethusdt"][PositionSide.BOTH].positionStatus);
+
+            // With a default profile the command first loads its positions and has no page of its own until they are there.
+            var name = ProfileSteps.NewName("panic");
+            var core = ProfileSteps.StartCore(name);
+            try
+            {
+                ProfileSteps.AddProfile(_user, name, core);
+                ProfileSteps.SetDefaultProfiles(_user, name);
+                int mark = _bot.Output.Length;
+                _user.Send("/panicsell");
+                _user.WaitForText("Panic Sell", $"Profile: {name}", "Select market");
+                _user.Press(ProfileSteps.Start(_user), "Panic sell");
+                _user.WaitForText("Panic Sell", $"Profile: {name}", "Select market");
+                Assert.DoesNotContain("Telegram update failed", _bot.Output[mark..]);
+            }
+            finally
+            {
+                ProfileSteps.RemoveProfile(_user, name);
+                core.Stop();
+            }
         }
 
         [Fact]

@@ -57,7 +57,8 @@ public sealed class TelegramHandler : Manager, IMessangerHandler
         if (CommandParserManager.TryParseCommand(text, out Command command, out _) || CommandsManager.TryGetCommand(text, out command))
         {
             var message = command.Handle(text);
-            LastMessageId = Send(message);
+            if (message != null)
+                LastMessageId = Send(message);
             CurrentCommand = command;
         }
         else if (CommandsManager.TryHandleCommand(text, CurrentCommand, out var message))
@@ -87,7 +88,9 @@ public sealed class TelegramHandler : Manager, IMessangerHandler
         else if (OpensCommand(data) && CommandsManager.TryGetCommand(data, out Command command))
         {
             CurrentCommand = command;
-            EditMessage(messageId, command.Handle(data));
+            var message = command.Handle(data);
+            if (message != null)
+                EditMessage(messageId, message);
         }
         else if (CommandsManager.TryHandleCommand(data, CurrentCommand, out var message))
         {
