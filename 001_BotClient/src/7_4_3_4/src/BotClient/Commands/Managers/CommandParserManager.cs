@@ -133,14 +133,14 @@ namespace TorviNex.Commands.Managers
             data = null;
             algoCount = 0;
 
+            if (values.TryGetValue("profile", out string profileValue) && selectedProfiles.TrySelectProfile(profileValue, ProfileManager.Profiles))
+            {
+                if (ProfileManager.TryGetServicesController(profileValue, out Client.ServicesController controller))
+                    algorithms = controller.GetAlgorithmsData(new CancellationTokenSource()) ?? new List<AlgorithmData>();
+            }
+
             foreach (var (paramName, paramValue) in values)
             {
-                if (paramName == "profile" && selectedProfiles.TrySelectProfile(paramValue, ProfileManager.Profiles))
-                {
-                    if (ProfileManager.TryGetServicesController(paramValue, out Client.ServicesController controller))
-                        algorithms = controller.GetAlgorithmsData(new CancellationTokenSource()) ?? new List<AlgorithmData>();
-                }
-
                 if (paramName == "algorithmName")
                     return GetData(alg => alg.GettArgumentValue("info")?.ToString() == paramValue, algorithms, selectedProfiles, out data, out algoCount);
 
