@@ -33,6 +33,7 @@ namespace TorviNex.Client
         private          CancellationTokenSource  _cancellation = new CancellationTokenSource();
         private volatile bool                     _isRestart;
         private          int                      _reconnect;
+        private          Thread                   _eventThread;
 
         public bool IsConnected => _connection?.IsConnected ?? false;
         public ProfileRecord Profile => _profile;
@@ -56,12 +57,15 @@ namespace TorviNex.Client
                 onDisconnect = OnDisconnect
             };
             _connection?.Run();
-            var thread = new Thread(OnProcessEventData)
+            if (_eventThread == null || !_eventThread.IsAlive)
             {
-                Priority = ThreadPriority.Highest
-            };
-            
-            thread.Start();
+                _eventThread = new Thread(OnProcessEventData)
+                {
+                    Priority = ThreadPriority.Highest
+                };
+
+                _eventThread.Start();
+            }
             LandeRo.MTLogger.Info(_profile.Name + " Client connect to Core ... ");
             for (int i = 0; i < 10 && !IsConnected; i++)
             {
@@ -220,6 +224,7 @@ namespace TorviNex.Client
                     if (!i.IsSucceeded)
                     {
                         LandeRoUtils.MTLog(MTLogLevel.ERROR, _profile.Name + " Error getting profile settings: '" + i.ErrorMessage + "'");
+                        waitProfileSetting?.Add(null);
                         return;
                     }
 
@@ -370,19 +375,21 @@ namespace TorviNex.Client
             var waitTPSLInfoListData = new BlockingCollection<TPSLInfoListData>();
             var posListData = new ConcurrentDictionary<MarketType, PositionListData>();
             var positionsList = new ConcurrentDictionary<MarketType, HashSet<string>>();
+            int positionSubscriber = -1;
+            int tpslSubscriber = -1;
 
             try
             {
                 if (TryConnect())
                 {
-                    int positionSubscriber = _connection.SendUDSSubscribe(_exchangeType, (_, data) =>
+                    positionSubscriber = _connection.SendUDSSubscribe(_exchangeType, (_, data) =>
                     {
                         if (data is AccountInfoData info)
                         {
                             waitPositionListData?.Add(info.positionList);
                         }
                     });
-                    int tpslSubscriber = _connection.SendAlgorithmTPSLsSubscribe(data =>
+                    tpslSubscriber = _connection.SendAlgorithmTPSLsSubscribe(data =>
                     {
                         waitTPSLInfoListData?.Add(data);
                     });
@@ -427,9 +434,6 @@ namespace TorviNex.Client
                         }
                     }
 
-                    _connection.SendAlgorithmTPSLsUnsubscribe(ref tpslSubscriber);
-                    _connection.SendUDSUnsubscribe(ref positionSubscriber, _exchangeType);
-
                     return positionsList;
                 }
 
@@ -437,6 +441,8 @@ namespace TorviNex.Client
             }
             finally
             {
+                if (tpslSubscriber != -1) { _connection.SendAlgorithmTPSLsUnsubscribe(ref tpslSubscriber); }
+                if (positionSubscriber != -1) { _connection.SendUDSUnsubscribe(ref positionSubscriber, _exchangeType); }
                 positionsList = null;
                 posListData = null;
                 waitTPSLInfoListData = null;
@@ -704,12 +710,21 @@ namespace TorviNex.Client
 
         public void SetCurrentProfileSettings(ProfileSettings profileSettings)
         {
+            SetCurrentProfileSettings(profileSettings, _ => { });
+        }
+
+        private void SetCurrentProfileSettings(ProfileSettings profileSettings, Action<bool> onResult)
+        {
             if (profileSettings.EndUpdate(out var updatedOptions, out var removedOptions, false))
             {
-                _connection.SendUpdateProfileSettingsRequest("", updatedOptions, removedOptions, _ =>
+                _connection.SendUpdateProfileSettingsRequest("", updatedOptions, removedOptions, response =>
                 {
-                    
+                    onResult(response.IsSucceeded);
                 });
+            }
+            else
+            {
+                onResult(true);
             }
         }
 
@@ -720,6 +735,12 @@ namespace TorviNex.Client
 
             _connection.SendGetCurrentProfileSettingsRequest(settings =>
             {
+                if (!settings.IsSucceeded)
+                {
+                    result = false;
+                    anyAnswer = true;
+                    return;
+                }
                 var profileSettings = new ProfileSettings(new ConcurrentDictionary<string, string>(settings.Settings));
                 profileSettings.BeginUpdate();
                 try
@@ -743,16 +764,20 @@ namespace TorviNex.Client
                     profileSettings.CancelUpdate();
                     result = false;
                 }
-                SetCurrentProfileSettings(profileSettings);
-                anyAnswer = true;
+                SetCurrentProfileSettings(profileSettings, ok =>
+                {
+                    result = result && ok;
+                    anyAnswer = true;
+                });
             });
             
-            while (!anyAnswer)
+            var deadline = DateTime.UtcNow.AddMilliseconds(TIMEOUT);
+            while (!anyAnswer && DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(64);
             }
 
-            return result;
+            return anyAnswer && result;
         }
 
         public bool AddAutoStop(AutoStopAlgorithmData autoStopAlgorithm, CommandAutoStopAction.AutostopType autostopType)
@@ -762,6 +787,12 @@ namespace TorviNex.Client
 
             _connection.SendGetCurrentProfileSettingsRequest(settings =>
             {
+                if (!settings.IsSucceeded)
+                {
+                    result = false;
+                    anyAnswer = true;
+                    return;
+                }
                 var profileSettings = new ProfileSettings(new ConcurrentDictionary<string, string>(settings.Settings));
                 profileSettings.BeginUpdate();
                 try
@@ -802,16 +833,20 @@ namespace TorviNex.Client
                     result = false;
                 }
 
-                SetCurrentProfileSettings(profileSettings);
-                anyAnswer = true;
+                SetCurrentProfileSettings(profileSettings, ok =>
+                {
+                    result = result && ok;
+                    anyAnswer = true;
+                });
             });
 
-            while (!anyAnswer)
+            var deadline = DateTime.UtcNow.AddMilliseconds(TIMEOUT);
+            while (!anyAnswer && DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(64);
             }
 
-            return result;
+            return anyAnswer && result;
         }
     }
 }
