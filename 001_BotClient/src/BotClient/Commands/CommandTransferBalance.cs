@@ -91,7 +91,7 @@ namespace TorviNex.Commands
             {
                 StepType.PROFILE => ChatMessages.SelectProfile(ProfileManager),
                 StepType.MARKET => ChatMessages.AvailableMarket(_balance, _selectedProfiles.FirstExchangeType),
-                StepType.SYMBOL => ChatMessages.AvailableAssets(_balance[_request.transferFrom], _selectedProfiles.FirstExchangeType),
+                StepType.SYMBOL => _balance.TryGetValue(_request.transferFrom, out var fromBalance) ? ChatMessages.AvailableAssets(fromBalance, _selectedProfiles.FirstExchangeType) : ChatMessages.MessageBadRequest,
                 StepType.AMOUNT => ChatMessages.MessageAmount,
                 StepType.TO_MARKET => ChatMessages.MessageTransferMarket(_selectedProfiles.FirstExchangeType, _request.transferFrom, _request.asset),
                 StepType.CONFIRM => ChatMessages.MessageConfirm,
@@ -120,11 +120,14 @@ namespace TorviNex.Commands
                                     {
                                         _balance = new ConcurrentDictionary<MarketType, AccountInfoData>(controller.GetBalanceData(_cancellation) ?? new ConcurrentDictionary<MarketType, AccountInfoData>());
 
-                                        foreach (KeyValuePair<string, BalanceData> data in _balance[MarketType.SPOT].balances)
+                                        if (_balance.ContainsKey(MarketType.SPOT))
                                         {
-                                            if (data.Value.AvailableAmount > 0.0f && ExchangeManager.TryGetMarketsByQuote(_selectedProfiles.FirstExchangeType, data.Value.asset, out var markets) && markets.Count == 0)
+                                            foreach (KeyValuePair<string, BalanceData> data in _balance[MarketType.SPOT].balances)
                                             {
-                                                _balance[MarketType.SPOT].balances.Remove(data.Key, out _);
+                                                if (data.Value.AvailableAmount > 0.0f && ExchangeManager.TryGetMarketsByQuote(_selectedProfiles.FirstExchangeType, data.Value.asset, out var markets) && markets.Count == 0)
+                                                {
+                                                    _balance[MarketType.SPOT].balances.Remove(data.Key, out _);
+                                                }
                                             }
                                         }
 
@@ -162,11 +165,12 @@ namespace TorviNex.Commands
                 },
                 StepType.SYMBOL => () =>
                 {
-                    if (ExchangeManager.ContainsBaseAsset(_selectedProfiles.FirstExchangeType, _request.transferFrom, text) ||
-                        ExchangeManager.ContainsQuote(_selectedProfiles.FirstExchangeType, _request.transferFrom, text))
+                    if ((ExchangeManager.ContainsBaseAsset(_selectedProfiles.FirstExchangeType, _request.transferFrom, text) ||
+                        ExchangeManager.ContainsQuote(_selectedProfiles.FirstExchangeType, _request.transferFrom, text)) &&
+                        _balance.TryGetValue(_request.transferFrom, out var info) && info.balances.TryGetValue(text.ToLower(), out var held))
                     {
                         _request.asset = text;
-                        _request.amount = _balance[_request.transferFrom].balances[_request.asset.ToLower()].AvailableAmount;
+                        _request.amount = held.AvailableAmount;
 
                         return true;
                     }
@@ -175,7 +179,7 @@ namespace TorviNex.Commands
                 },
                 StepType.AMOUNT => () =>
                 {
-                    if (Validator.TryParse(text, out double amount, true))
+                    if (!string.IsNullOrEmpty(_request.asset) && Validator.TryParse(text, out double amount, true))
                     {
                         double available = _balance[_request.transferFrom].balances[_request.asset.ToLower()].AvailableAmount;
 
