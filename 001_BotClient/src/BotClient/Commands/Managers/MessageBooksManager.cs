@@ -125,7 +125,7 @@ public sealed class MessageBooksManager
         {
             this._messageData = messageData;
             _pages = messageData.Buttons.AdvancedButtons?.ChunkBy(10);
-            this._currentPage = _currentPage.LimitRange(0, CountPages());
+            this._currentPage = _currentPage.LimitRange(0, Math.Max(0, CountPages() - 1));
         }
 
         #region private
