@@ -37,7 +37,14 @@ public sealed class ProfileManager : Manager
     {
         var similarProfilesCount = Profiles.Count(profile => string.Equals(profile.Name, name, StringComparison.CurrentCultureIgnoreCase));
         if (similarProfilesCount > 0)
-            name = $"{name.Split('-', '_')[0]}_{similarProfilesCount + 1}";
+        {
+            var baseName = name.Split('-', '_')[0];
+            do
+            {
+                name = $"{baseName}_{++similarProfilesCount}";
+            }
+            while (Profiles.Any(profile => string.Equals(profile.Name, name, StringComparison.CurrentCultureIgnoreCase)));
+        }
 
         return new ProfileRecord(string.Empty)
         {
