@@ -63,7 +63,8 @@ namespace TorviNex.Commands.Managers
         {
             var chatsMain = await _client!.GetChatsAsync(new TdApi.ChatList.ChatListMain(), int.MaxValue);
             var chatsArchive = await _client!.GetChatsAsync(new TdApi.ChatList.ChatListArchive(), int.MaxValue);
-            var chatsFilter = await _client!.GetChatsAsync(new TdApi.ChatList.ChatListFilter(), int.MaxValue);
+            var chatsFilter = await _client!.GetChatsAsync(new TdApi.ChatList.ChatListFilter(), int.MaxValue)
+                .ContinueWith(t => t.Status == TaskStatus.RanToCompletion ? t.Result : new TdApi.Chats { ChatIds = Array.Empty<long>() });
 
             HashSet<long> listChatId = new();
             Dictionary<long, TdApi.Chat> chats = new();
