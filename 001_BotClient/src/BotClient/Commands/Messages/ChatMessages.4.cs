@@ -548,7 +548,7 @@ namespace TorviNex.Commands.Messages
 
         internal static bool IsActiveOrder(OrderData data)
         {
-            return data.qty > 0 && (data.status == OrderStatus.NEW || data.status == OrderStatus.PARTIALLY_FILLED) && (!data.isEmulated || !data.isStopLoss || !data.isTakeProfit);
+            return data.qty > 0 && (data.status == OrderStatus.NEW || data.status == OrderStatus.PARTIALLY_FILLED) && (!data.isEmulated || (!data.isStopLoss && !data.isTakeProfit));
         }
 
         public static string PageFrom(int currentPage, int pages)
@@ -587,6 +587,8 @@ namespace TorviNex.Commands.Messages
             if (titles.values.TryAdd(title, key.ToString()))
                 return true;
             int count = titles.values.Count(item => string.Equals(item.Key, title, StringComparison.CurrentCultureIgnoreCase));
+            while (titles.values.ContainsKey($"{title}_{count + 1}"))
+                count++;
             nextTitle = $"{title}_{count + 1}";
             return titles.values.TryAdd($"{title}_{count + 1}", key.ToString());
         }
