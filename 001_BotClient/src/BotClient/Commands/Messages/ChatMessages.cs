@@ -150,7 +150,20 @@ namespace TorviNex.Commands.Messages
 
 		public static MessageData AvailableChannels(IEnumerable<KeyValuePair<long, TdLib.TdApi.Chat>> chats, IEnumerable<long> selectedChats)
 		{
-			Dictionary<string, string> values = chats == null ? null : chats.ToDictionary(item => item.Value.Title, item => $"{item.Key}");
+			Dictionary<string, string> values = chats == null ? null : new Dictionary<string, string>();
+
+			if (chats != null)
+			{
+				foreach (KeyValuePair<long, TdLib.TdApi.Chat> item in chats)
+				{
+					string name = item.Value.Title;
+
+					while (!values.TryAdd(name, $"{item.Key}"))
+					{
+						name = IChatExchangeChannel.ChangeName(name);
+					}
+				}
+			}
 
 			ButtonsData pressedButtons = new ButtonsData()
 			{
