@@ -50,6 +50,12 @@ namespace TorviNex.Tests.Bot
             Assert.Equal(ExchangeType.BYBIT, signal.exchangeType);
             Assert.Equal(OrderSideType.SELL, signal.orderSide);
             Assert.Equal(3300.5m, signal.price);
+
+            // The exchange as the last word, and a whole price at the end of the post.
+            Assert.True(new DefaultTelegramParser().TryParse("short ETHUSDT at 3300 bybit", out signals));
+            Assert.Equal(ExchangeType.BYBIT, Assert.Single(signals).exchangeType);
+            Assert.True(new DefaultTelegramParser().TryParse("bybit: short ETHUSDT at 3300", out signals));
+            Assert.Equal(3300m, Assert.Single(signals).price);
         }
 
         [Fact]
@@ -101,6 +107,12 @@ namespace TorviNex.Tests.Bot
             Assert.Equal(5f, signal.takeProfitPercentage);
             Assert.True(signal.useStopLoss);
             Assert.Equal(2f, signal.stopLossPersentage);
+
+            // A price is a price though a later part is in percent.
+            Assert.True(new DefaultTelegramParser().TryParse("buy BTCUSDT 60000 tp 66000 sl 2%", out signals));
+            Assert.Equal((10f, 2f), (signals[0].takeProfitPercentage, signals[0].stopLossPersentage));
+            Assert.True(new DefaultTelegramParser().TryParse("buy BTCUSDT 60000 sl 57000 tp 5%", out signals));
+            Assert.Equal((5f, 5f), (signals[0].takeProfitPercentage, signals[0].stopLossPersentage));
         }
     }
 }

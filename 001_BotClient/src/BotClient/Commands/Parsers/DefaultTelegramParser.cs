@@ -88,7 +88,7 @@ namespace TorviNex.Commands.Parsers
             {
                 for (int i = 0; i < matches.Count; i++)
                 {
-                    if (Validator.TryRegexParse(@"\d+\S\s|\d+(\.|,)\d+", matches[i].Value, out MatchCollection matchList))
+                    if (Validator.TryRegexParse(@"\d+(\.|,)\d+|\b\d+(?=\s|$)", matches[i].Value, out MatchCollection matchList))
                     {
                         for (int j = 0; j < matchList.Count; j++)
                         {
@@ -147,9 +147,9 @@ namespace TorviNex.Commands.Parsers
 
             return exchangeType switch
             {
-                ExchangeType.BINANCE => Validator.TryRegexParse($"(\\b|\\S)({key}b+i+n+a+n+c+e*|б+а+н+а+н+е*|б+и+н+а+н+с+)[^a-z0-9]", text),
-                ExchangeType.OKX => Validator.TryRegexParse($"(\\b|\\S)({key}o+k+e*x+|о+к+е+к+с+|о+к+х+)[^a-z0-9]", text),
-                ExchangeType.BYBIT => Validator.TryRegexParse($"(\\b|\\S)({key}b+y+b*i+t+)[^a-z0-9]", text),
+                ExchangeType.BINANCE => Validator.TryRegexParse($"(\\b|\\S)({key}b+i+n+a+n+c+e*|б+а+н+а+н+е*|б+и+н+а+н+с+)([^a-z0-9]|$)", text),
+                ExchangeType.OKX => Validator.TryRegexParse($"(\\b|\\S)({key}o+k+e*x+|о+к+е+к+с+|о+к+х+)([^a-z0-9]|$)", text),
+                ExchangeType.BYBIT => Validator.TryRegexParse($"(\\b|\\S)({key}b+y+b*i+t+)([^a-z0-9]|$)", text),
                 _ => false,
             };
         }
@@ -212,7 +212,7 @@ namespace TorviNex.Commands.Parsers
                     && Validator.TryParse(takeProfitTarget.Value, out var takeProfitValue, false))
                 {
                     signalData.useTakeProfit = true;
-                    signalData.takeProfitPercentage = match.Value.Contains('%') ? (float)takeProfitValue : Math.Abs((float)(takeProfitValue * 100 / signalData.price - 100));
+                    signalData.takeProfitPercentage = match.Value.Substring(takeProfitTarget.Index + takeProfitTarget.Length).TrimStart().StartsWith('%') ? (float)takeProfitValue : Math.Abs((float)(takeProfitValue * 100 / signalData.price - 100));
                 }
 
                 return true;
@@ -243,7 +243,7 @@ namespace TorviNex.Commands.Parsers
                     && Validator.TryParse(stopLossTarget.Value, out var stopLossValue, false))
                 {
                     signalData.useStopLoss = true;
-                    signalData.stopLossPersentage = match.Value.Contains('%') ? (float)stopLossValue : Math.Abs((float)(stopLossValue * 100 / signalData.price - 100));
+                    signalData.stopLossPersentage = match.Value.Substring(stopLossTarget.Index + stopLossTarget.Length).TrimStart().StartsWith('%') ? (float)stopLossValue : Math.Abs((float)(stopLossValue * 100 / signalData.price - 100));
                 }
 
                 return true;
