@@ -53,6 +53,8 @@ namespace TorviNex.Commands.AlgorithmCommands
             TryUpdate("takeProfitPercentage", takeProfitPercentage);
             TryUpdate("stopLossIsOn", stopLossIsOn);
             TryUpdate("stopLossPercentage", stopLossPercentage);
+            TryUpdate("secondStopLossIsOn", secondStopLossIsOn);
+            TryUpdate("secondStopLossPercentage", secondStopLossPercentage);
             TryUpdate("stopLossTrailingIsOn", trailintStopIsOn);
             TryUpdate("stopLossTrailingSpread", trailintStopSpread);
 
