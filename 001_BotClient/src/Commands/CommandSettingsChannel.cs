@@ -88,7 +88,8 @@ namespace TorviNex.Commands
 
                 if (FileConfig.ChatParsers.TryGetValue(channelId, out KeyValuePair<string, DefaultTelegramParser> channelParser))
                 {
-                    _parser = channelParser.Value;
+                    _parser = JsonConvert.DeserializeObject<DefaultTelegramParser>(JsonConvert.SerializeObject(channelParser.Value),
+                        new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
                     _selectedChannels.Add(channelId);
                     return true;
                 }
