@@ -61,6 +61,8 @@ namespace TorviNex.Commands
                         LoadInfo(Text(), (message, messageId) =>
                         {
                             using var pb = new ProgressBar(message, messageId, _botController);
+                            _algorithmsData = new();
+                            _selectedAlgorithms.Clear();
                             if (ProfileManager.TryGetServicesController(text, out var serviceController) && serviceController.TryConnect())
                             {
                                 _algorithmsData = new(serviceController.GetAlgorithmsData(_cancellation) ?? new());
