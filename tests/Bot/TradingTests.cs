@@ -54,6 +54,12 @@ namespace TorviNex.Tests.Bot
             var order = _user.LastBotMessage().Buttons.SelectMany(row => row).First(b => b.Text.Contains("ethusdt  2800 "));
             _user.Press(order.Data);
             _user.WaitForText("Order: ETHUSDT 2800 BUY");
+            // Pressed again, the order is deselected, with no error.
+            _user.Press(order.Data);
+            var deselected = ChatUser.WaitFor(() => _user.LastBotMessage() is { } m && !m.Text.Contains("ETHUSDT 2800 BUY") ? m : null, "the order deselected");
+            Assert.DoesNotContain("not valid", deselected.Text, StringComparison.OrdinalIgnoreCase);
+            _user.Press(order.Data);
+            _user.WaitForText("Order: ETHUSDT 2800 BUY");
             _user.Press("NEXT");
             _user.WaitForText("Select action");
             _user.Press("EXECUTE");

@@ -94,12 +94,13 @@ namespace TorviNex.Commands
                     }
                     return false;
                 }),     
-                Command.StepType.MARKET => new Func<bool>(() => Utils.Validator.TryParse(text, out _request.orderRequest.marketType)),
+                Command.StepType.MARKET => new Func<bool>(() => Utils.Validator.TryParse(text, out _request.orderRequest.marketType) && _orders.ContainsKey(_request.orderRequest.marketType)),
                 Command.StepType.ORDER => new Func<bool>(() =>
                 {
                     if (_selectedOrders.ContainsKey(text))
                     {
                         _selectedOrders.Remove(text);
+                        return true;
                     }
                     else if (_orders[_request.orderRequest.marketType].orders.TryGetValue(text, out var finded))
                     {
