@@ -80,6 +80,8 @@ public class CommandTPSLAction : Command
                 if (_selectedProfiles.TrySelectProfile(text, ProfileManager.Profiles) && ProfileManager.TryGetServicesController(text, out ServicesController? controller))
                 {
                     _tpslList.Clear();
+                    _request.infoData.Clear();
+                    _selectedTPSL.Clear();
 
                     foreach (var item in ExchangeManager.GetExchange(_selectedProfiles.FirstExchangeType).Markets)
                         _tpslList.TryAdd(item, new());
@@ -180,7 +182,7 @@ public class CommandTPSLAction : Command
         {
             StepType.PROFILE => ChatMessages.SelectProfile(ProfileManager),
             StepType.MARKET => ChatMessages.AvailableMarket(_selectedProfiles.FirstExchangeType, _tpslList),
-            StepType.TPSL => ChatMessages.TPSL(_tpslList[_market], _selectedTPSL),
+            StepType.TPSL => ChatMessages.TPSL(_tpslList.TryGetValue(_market, out var tpsl) ? tpsl : new TPSLInfoListData(), _selectedTPSL),
             StepType.ACTION => ChatMessages.MessageTpslAction,
             StepType.CONFIRM => ChatMessages.MessageConfirm,
             StepType.REPEAT => ChatMessages.MessageRepeatMessage,
