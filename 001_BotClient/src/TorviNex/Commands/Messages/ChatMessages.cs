@@ -295,7 +295,7 @@ namespace TorviNex.Commands.Messages
         public static MessageData MessageTakePercentage => new()
         {
             Buttons = ButtonsBackEditNextMenuExecute,
-            BaseText = FieldKeyWordsAutoStopUse,
+            BaseText = TextTPPercentage,
             ErrorText = ErrorTakePercentage
         };
 
