@@ -142,8 +142,8 @@ namespace TorviNex.Types
             new() { ButtonMenu, ButtonExecute }
         };
 
-        private static Button ButtonOn => new(ChatMessages.TextButtonBack, true.ToString());
-        private static Button ButtonOff => new(ChatMessages.TextButtonBack, false.ToString());
+        private static Button ButtonOn => new(ChatMessages.TextButtonOn, true.ToString());
+        private static Button ButtonOff => new(ChatMessages.TextButtonOff, false.ToString());
         private static Button ButtonBack => new(ChatMessages.TextButtonBack, CommandType.BACK);
         private static Button ButtonNext => new(ChatMessages.TextButtonNext, CommandType.NEXT);
         private static Button ButtonEdit => new(ChatMessages.TextButtonEdit, CommandType.EDIT);
