@@ -72,9 +72,9 @@ namespace TorviNex.Utils
         public const string PRICE = "p+r*i*c*e";
 
         public const string TP_PERCENTAGE = "t+a*k*e*(\\W|_)+p+r*o*f*i*t*(\\W|_)+p+e*r*c*e*n*t*a*g*e*";
-        public const string TP_AUTO_PRICE_DOWN_TIMER = "t+a*k*e*(\\W|_)+p+r*o*f*i*t*(\\W|_)+a+u*t*o*(\\W|_)+p+r*i*c*e*(\\W|_)+d+o*w*n*t+i*m*e*r*";
-        public const string TP_AUTO_PRICE_DOWN_STEP = "t+a*k*e*(\\W|_)+p+r*o*f*i*t*(\\W|_)+a+u*t*o*(\\W|_)+p+r*i*c*e*(\\W|_)+d+o*w*n*s+t*e*p*";
-        public const string TP_AUTO_PRICE_DOWN_LIMIT = "t+a*k*e*(\\W|_)+p+r*o*f*i*t*(\\W|_)+a+u*t*o*(\\W|_)+p+r*i*c*e*(\\W|_)+d+o*w*n*l+i*m*i*t*";
+        public const string TP_AUTO_PRICE_DOWN_TIMER = "t+a*k*e*(\\W|_)+p+r*o*f*i*t*(\\W|_)+a+u*t*o*(\\W|_)+p+r*i*c*e*(\\W|_)+d+o*w*n*(\\W|_)+t+i*m*e*r*";
+        public const string TP_AUTO_PRICE_DOWN_STEP = "t+a*k*e*(\\W|_)+p+r*o*f*i*t*(\\W|_)+a+u*t*o*(\\W|_)+p+r*i*c*e*(\\W|_)+d+o*w*n*(\\W|_)+s+t*e*p*";
+        public const string TP_AUTO_PRICE_DOWN_LIMIT = "t+a*k*e*(\\W|_)+p+r*o*f*i*t*(\\W|_)+a+u*t*o*(\\W|_)+p+r*i*c*e*(\\W|_)+d+o*w*n*(\\W|_)+l+i*m*i*t*";
         public const string TP_IS_ICEBERG = "t+a*k*e*(\\W|_)+p+r*o*f*i*t*(\\W|_)+i+s+(\\W|_)+i+c+e+b*e*r*g*";
 
         public const string SL_PERCENTAGE = "s+t*o*p*(\\W|_)+l+o*s*(\\W|_)+p+e*r*c*e*n*t*a*g*e*";
