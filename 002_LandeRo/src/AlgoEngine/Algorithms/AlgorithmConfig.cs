@@ -35,7 +35,7 @@ namespace LandeRo.Algorithms
 
         #region Properties
 
-        public bool AutoStart => (bool)(args?["autoStart"] ?? false);
+        public bool AutoStart => args?.GetBool("autoStart") ?? false;
 
         public string Info => (string)(args?["info"] ?? string.Empty);
 
