@@ -54,20 +54,26 @@ namespace LandeRo.Algorithms
 
             var copy = new List<LandeRo.Triggers.Info.TriggerInfo>(this.Values);
             var otherCopy = new List<LandeRo.Triggers.Info.TriggerInfo>(other.Values);
+            copy.Sort((a, b) => a.CompareTo(b));
+            otherCopy.Sort((a, b) => a.CompareTo(b));
             while (copy.Count > 0 && otherCopy.Count > 0)
             {
                 var trigger = copy[0];
+                bool found = false;
                 foreach (var otherTrigger in otherCopy)
                 {
                     if (trigger.CompareTo(otherTrigger) == 0)
                     {
-                        copy.Remove(trigger);
+                        found = true;
                         otherCopy.Remove(otherTrigger);
                         break;
                     }
                 }
+
+                if (!found)
+                    return trigger.CompareTo(otherCopy[0]);
                 
-                // NOTE: убираем элемент в любом случае даже если не нашли одинаковый в другом массиве
+                // NOTE: убираем обработанный элемент
                 copy.Remove(trigger);
             }
 
