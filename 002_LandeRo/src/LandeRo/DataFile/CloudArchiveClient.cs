@@ -74,8 +74,15 @@ namespace LandeRo.DataFile
                 if (!_isLocal)
                 {
                     var client = HttpClientManager.Claim(new Uri(serverBase));
-                    var jsonArray = client.GetStringAsync(serverBase + _accessKey + "/" + indexName).Result;
-                    HttpClientManager.Release(client);
+                    string jsonArray;
+                    try
+                    {
+                        jsonArray = client.GetStringAsync(serverBase + _accessKey + "/" + indexName).Result;
+                    }
+                    finally
+                    {
+                        HttpClientManager.Release(client);
+                    }
 
                     var objJsonArray = JsonConvert.DeserializeObject<AutoIndexJSON[]>(jsonArray);
                     if (objJsonArray != null)
@@ -165,11 +172,14 @@ namespace LandeRo.DataFile
             try
             {
                 response = client.GetByteArrayAsync(serverBase + _accessKey + "/" + dataUrl).Result;
-                HttpClientManager.Release(client);
             }
             catch (Exception e)
             {
                 MTLogger.Error($"Exception [{e.Message}], while requesting data for [{serverBase}***/{dataUrl}]");
+            }
+            finally
+            {
+                HttpClientManager.Release(client);
             }
 
             return response;
