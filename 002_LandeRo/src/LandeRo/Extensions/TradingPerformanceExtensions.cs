@@ -21,9 +21,9 @@ namespace LandeRo.Extensions
             var timeFrame = (TradingPerformanceTimeFrame)filter.timeframe;
             for (var i = 0; i < timeFrameValues.Count; i++)
             {
-                total = timeFrame == TradingPerformanceTimeFrame.BASE_LINE && timeFrameValues[i] == timeFrame ? data.totals[i - 1] - data.totals[i] : data.totals[i];
                 if (timeFrameValues[i] == timeFrame && i < data.totals.Count)
                 {
+                    total = timeFrame == TradingPerformanceTimeFrame.BASE_LINE && i > 0 ? data.totals[i - 1] - data.totals[i] : data.totals[i];
                     if (!filter.checkByRange && total < filter.checkValue || filter.checkByRange && (total < filter.checkRange.min || total > filter.checkRange.max))
                         return true;
                 }
