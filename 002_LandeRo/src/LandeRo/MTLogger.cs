@@ -525,8 +525,16 @@ namespace LandeRo {
 					bool shouldFlush;
 					if(ShouldBreakLoop(out shouldFlush)) break;
 
-					if(_logWriter == null || _logEntries.IsAddingCompleted)
+					if(_logWriter == null || _logEntries.IsAddingCompleted) {
+						if(shouldFlush && _logWriter == null) {
+							try {
+								_dataFlushedEvent.Set();
+							}
+							catch { }
+						}
+
 						continue;
+					}
 
 					DateTime now = DateTime.UtcNow;
 
