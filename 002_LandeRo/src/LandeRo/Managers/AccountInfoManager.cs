@@ -125,7 +125,13 @@ namespace LandeRo.Managers
             if (IsInitialized(marketType)) return true;
             if (waitTime == TimeSpan.Zero || cancellation.IsCancellationRequested) return false;
 
-            GetIsInitializedEvent(marketType).Wait(waitTime, cancellation);
+            try
+            {
+                GetIsInitializedEvent(marketType).Wait(waitTime, cancellation);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
             return IsInitialized(marketType);
         }
 
