@@ -54,12 +54,12 @@ namespace TorviNex.Tests.LandeRo
             var statusFile = "";
             try
             {
-                Assert.Equal(ProcessManager.ProcessManagerError.SUCCESS, manager.StartCore(profile, "/data/alpha"));
+                Assert.Equal(ProcessManager.ProcessManagerError.SUCCESS, manager.StartCore(profile, "/data/my alpha"));
                 var pid = profile.corePID;
                 Assert.True(pid > 0);
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(dir, "env.txt")) && File.ReadAllLines(Path.Combine(dir, "env.txt")).Length == 3, 10000));
                 Assert.Equal(new[] { "--no-update", "--address", "127.0.0.1", "--port", "4300", "--profile", "alpha" }, File.ReadAllLines(Path.Combine(dir, "args.txt")));
-                Assert.Equal(new[] { "Y29yZQ==", profile.clientToken, "/data/alpha" }, File.ReadAllLines(Path.Combine(dir, "env.txt")));
+                Assert.Equal(new[] { "Y29yZQ==", profile.clientToken, "/data/my alpha" }, File.ReadAllLines(Path.Combine(dir, "env.txt")));
 
                 Assert.Equal(ProcessManager.ProcessManagerError.SUCCESS, manager.StartCore(profile));
                 Assert.Equal(pid, profile.corePID);

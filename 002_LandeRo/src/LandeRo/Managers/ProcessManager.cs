@@ -143,7 +143,7 @@ namespace LandeRo.Managers
                         if(profileDir != "")
                         {
                             UriBuilder fileUri = new UriBuilder($"file://{profileDir}");
-                            cProcess.StartInfo.EnvironmentVariables["MT_CORE_DATA_DIR"] = fileUri.Path;
+                            cProcess.StartInfo.EnvironmentVariables["MT_CORE_DATA_DIR"] = Uri.UnescapeDataString(fileUri.Path);
                         }
                         cProcess.StartInfo.WorkingDirectory = CoreExecutableDir;
 
