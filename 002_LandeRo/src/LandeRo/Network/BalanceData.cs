@@ -28,7 +28,9 @@ namespace LandeRo.Network
             asset          = balanceData.asset;
             totalAmount    = balanceData.totalAmount;
             lockedAmount   = balanceData.lockedAmount;
+            isTransferable = balanceData.isTransferable;
             estimation     = balanceData.estimation;
+            searchWeight   = balanceData.searchWeight;
             isDust         = balanceData.isDust;
         }
 
