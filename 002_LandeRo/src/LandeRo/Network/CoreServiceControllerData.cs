@@ -40,8 +40,8 @@ namespace LandeRo.Network
             try
             {
                 writer.Write((byte)Command);
-                writer.Write(KVData);
-                writer.Write(CommandReply);
+                writer.Write(KVData ?? string.Empty);
+                writer.Write(CommandReply ?? string.Empty);
                 writer.Flush();
                 return memoryStream.ToArray();
             }
@@ -60,7 +60,8 @@ namespace LandeRo.Network
 
             try
             {
-                commandData.Deserialize(data.messageBody);
+                if (!commandData.Deserialize(data.messageBody))
+                    return false;
             }
             catch(Exception ex)
             {
