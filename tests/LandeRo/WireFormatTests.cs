@@ -103,6 +103,10 @@ namespace TorviNex.Tests.LandeRo
             var copy = new CoreStatusData(false);
             Assert.True(copy.Deserialize(status.Serialize()));
             Assert.Equal((12, 300, 1700000000123L, "alpha", (short)40), (copy.avgCPU, copy.coreThreads, copy.startingTime, copy.licenseUserComment, copy.apiLoading[MarketType.SPOT]));
+
+            // A later update of small values is shorter.
+            Assert.True(copy.Deserialize(new CoreStatusData(false) { avgCPU = 7 }.Serialize()));
+            Assert.Equal((false, 7), (copy.isInitialUpdate, copy.avgCPU));
         }
     }
 }

@@ -8,7 +8,7 @@ namespace LandeRo.Network
 {
     public class CoreStatusData : NetworkData
     {
-        public const int dataLength = 18;
+        public const int dataLength = 1 + 7 + sizeof(ushort) + 1 + 1;
 
         public bool isInitialUpdate;
         public int avgCoreExchageLatency;
