@@ -34,11 +34,11 @@ namespace LandeRo.Network
                 {
                     try
                     {
-                        eventTime <<= 1;
+                        long packedTime = eventTime << 1;
                         if (isInitial)
-                            eventTime |= 1;
+                            packedTime |= 1;
 
-                        writer.Write7BEInt64(eventTime);
+                        writer.Write7BEInt64(packedTime);
                         writer.Write7BEInt64(coreTime);
                         writer.Write7BEInt32(bids.Count);
                         writer.Write7BEInt32(asks.Count);
