@@ -5,7 +5,7 @@ using System.IO;
 
 namespace LandeRo.Network {
 	public class PanicSellRequestData : NetworkData {
-		private const int _dataLength = 5;
+		private const int _dataLength = 4;
 
 		//= def start
 		public ExchangeType exchangeType;
