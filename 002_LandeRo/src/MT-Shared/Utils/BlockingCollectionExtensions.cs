@@ -16,7 +16,7 @@ namespace LandeRo.Utils {
             try {
                 item = collection.Take();
                 return true;
-            } catch (ObjectDisposedException) { }
+            } catch (InvalidOperationException) { }
             item = default;
             return false;
         }
