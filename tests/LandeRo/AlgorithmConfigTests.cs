@@ -28,7 +28,7 @@ namespace TorviNex.Tests.LandeRo
             Arg("stopIfTradeLatencyGreaterThan", ArgumentType.FLOAT, -300),
             Arg("marketType", ArgumentType.MARKET_TYPE, 3),
             Arg("deltaFilterList", ArgumentType.DELTA_FILTER_LIST, "{\"Values\":[{\"symbol\":\"btcusdt\",\"range\":{\"min\":-1,\"max\":1}}]}"),
-            Arg("activeMarketsFilter", ArgumentType.ACTIVE_MARKETS_FILTER, new { isEnabled = true, maxActiveMarkets = -5, ignorFirst = 2, Values = new[] { new { markerType = "DELTA_2MIN" }, new { markerType = "QUOTE_VOLUME_48H" } } }),
+            Arg("activeMarketsFilter", ArgumentType.ACTIVE_MARKETS_FILTER, new { isEnabled = true, maxActiveMarkets = -5, ignorFirst = 2, Values = new[] { new { markerType = "DELTA_2MIN" }, new { markerType = "QUOTE_VOLUME_48H" }, new { markerType = "DELTA_5MIN" } } }),
             Arg("autoStopFilterList", ArgumentType.AUTO_STOP_FILTER_LIST, "{\"isEnabled\":true,\"Values\":[{\"symbol\":\"btcusdt\",\"sleepTime\":-12.3456789}],\"Count\":1}")) + " } } } }";
 
         private static T Value<T>(AlgorithmArguments args, string name, ArgumentType type)
@@ -60,7 +60,7 @@ namespace TorviNex.Tests.LandeRo
             var deltas = Value<DeltaFilterList>(config.args, "deltaFilterList", ArgumentType.DELTA_FILTER_LIST);
             Assert.Equal((true, MarketType.FUTURES, 1f), (deltas[0].isEnabled, deltas[0].marketType, deltas[0].range.max));
             var active = Value<ActiveMarketsFilter>(config.args, "activeMarketsFilter", ArgumentType.ACTIVE_MARKETS_FILTER);
-            Assert.Equal((5, 2, MarkerType.DELTA_1MIN, MarkerType.QUOTE_VOLUME_24H), (active.maxActiveMarkets, active.ignoreFirst, active[0].markerType, active[1].markerType));
+            Assert.Equal((5, 2, MarkerType.DELTA_1MIN, MarkerType.QUOTE_VOLUME_24H, MarkerType.DELTA_5MIN), (active.maxActiveMarkets, active.ignoreFirst, active[0].markerType, active[1].markerType, active[2].markerType));
             var autoStops = Value<AutoStopFilterList>(config.args, "autoStopFilterList", ArgumentType.AUTO_STOP_FILTER_LIST);
             Assert.Equal(("btcusdt", 12.3456f), (autoStops[0].symbolList, autoStops[0].sleepTime));
 

@@ -373,7 +373,7 @@ public static class AlgorithmValidator
 
         try
         {
-            if (algorithm.args.Arguments.Remove("activeMarketsFilter", out var activeMarketsFilter))
+            if (algorithm.args.Arguments.TryGetValue("activeMarketsFilter", out var activeMarketsFilter))
             {
                 var amf = ActiveMarketsFilter.FromJson(activeMarketsFilter.value.ToString()!);
                 amf.ignoreFirst = JObject.FromObject(activeMarketsFilter.value)["ignorFirst"]?.Value<int>() ?? 0;
@@ -396,11 +396,11 @@ public static class AlgorithmValidator
                         Network.MarkerType.RELATIVE_DELTA_80MIN => Network.MarkerType.RELATIVE_DELTA_60MIN,
                         Network.MarkerType.RELATIVE_DELTA_48H => Network.MarkerType.RELATIVE_DELTA_24H,
                         Network.MarkerType.QUOTE_VOLUME_48H => Network.MarkerType.QUOTE_VOLUME_24H,
-                        _ => Network.MarkerType.DELTA_1MIN,
+                        _ => amf.Values[i].markerType,
                     };
                 }
 
-                algorithm.args.Arguments.Add("activeMarketsFilter", new Argument
+                algorithm.args.Arguments["activeMarketsFilter"] = new Argument
                 {
                     name = "activeMarketsFilter",
                     value = JsonConvert.SerializeObject(amf),
@@ -409,7 +409,7 @@ public static class AlgorithmValidator
                     order = 0,
                     label = "mt-algo-active-markets-filter-lbl",
                     tooltip = "mt-algo-active-markets-filter-tt",
-                });
+                };
             }
         }
         catch
