@@ -457,7 +457,7 @@ namespace LandeRo.Managers {
 			}
 
 			if (TryGetPrice(tradePair.baseAsset, asset, out var priceRate, enableLog)) {
-				priceRatio = tradePair.TickerPrice / priceRate;
+				priceRatio = priceRate;
 				return true;
 			}
 
