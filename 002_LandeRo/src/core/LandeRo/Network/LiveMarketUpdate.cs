@@ -135,7 +135,7 @@ namespace LandeRo.Network
 
         public override bool Deserialize(byte[] data)
         {
-            if (data == null || data.Length < dataLength)
+            if (data == null)
             {
                 LandeRoUtils.MTLog(MTLogLevel.ERROR, $"????? Data len = {data?.Length}");
                 return false;
