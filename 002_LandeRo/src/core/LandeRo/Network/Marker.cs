@@ -82,6 +82,7 @@ public class Marker : IMTSerializable
                 _longValue   = dataReader.Read7BEInt64();
                 _floatValue  = dataReader.ReadSingle();
                 _doubleValue = dataReader.ReadSingle();
+                IsInitialized = true;
             }
             catch(Exception e)
             {
