@@ -76,8 +76,8 @@ namespace LandeRo.Network
             tickerPrice = new Marker(other.tickerPrice);         
             markPrice   = new Marker(other.markPrice);           
             nextFunding = new Marker(other.nextFunding);         
-            lastFunding = new Marker(other.lastFunding);          
-            price2SecAgo = new Marker(other.price2SecAgo);
+            lastFunding = other.lastFunding == null ? null : new Marker(other.lastFunding);
+            price2SecAgo = other.price2SecAgo == null ? null : new Marker(other.price2SecAgo);
         }
 
 
