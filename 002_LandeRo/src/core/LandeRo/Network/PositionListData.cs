@@ -129,6 +129,7 @@ namespace LandeRo.Network
             using BinaryReader reader = new BinaryReader(m);
 
             positions = new ConcurrentDictionary<string, ConcurrentDictionary<PositionSide, PositionData>>();
+            _openPositions.Clear();
 
             try
             {
@@ -149,6 +150,7 @@ namespace LandeRo.Network
                             positions.TryAdd(pd.symbol, new ConcurrentDictionary<PositionSide, PositionData>());
                         }
                         positions[pd.symbol][pd.positionSide] = pd;
+                        SetOpenPositions(pd.symbol, pd, out _);
                     }
                 }
             }
