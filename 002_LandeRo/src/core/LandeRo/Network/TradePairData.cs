@@ -218,9 +218,7 @@ namespace LandeRo.Network
 
         public override int GetHashCode()
         {
-            using SHA1 sha1 = SHA1.Create();
-
-            return BitConverter.ToInt32(sha1.ComputeHash(Serialize()), 16);
+            return HashCode.Combine(marketType, symbol);
         }
 
         public override string ToString()
@@ -614,7 +612,7 @@ namespace LandeRo.Network
 		        }
 		        else if (lotSizeFilterResult.notificationCode == NotificationCode.LOT_SIZE_MAXQTY)
 		        {
-			        qty = (decimal)maxQty;
+			        qty = (decimal)(orderType is OrderType.MARKET or OrderType.STOP_MARKET ? marketMaxQty : maxQty);
 		        }
 	        }
 
