@@ -42,6 +42,8 @@ namespace LandeRo.Network
 			this.visibleToTime = visTo;
 			if(priority != null)
 				this.priority = priority.Value;
+			else
+				this.priority = 100;
 			this.minTradeId = minTradeId;
 		}
 
