@@ -77,6 +77,12 @@ namespace TorviNex.Tests.LandeRo
             blackList.UpdateFilters(new Dictionary<string, string>(), new HashSet<string> { "BlackList.Quotes" });
             Assert.False(blackList.IsQuoteFiltered(SPOT, "eth"));
             Assert.Equal("{}", blackList.ToString());
+
+            // A saved window that is already open holds from the start.
+            profile.Settings.BlackListSymbols = JsonConvert.SerializeObject(new[] { new FilterInfo { marketType = SPOT, asset = "btcusdt", FromTimeStamp = TimeOffset.UtcNow - 1000, ToTimeStamp = TimeOffset.UtcNow + 60000 } });
+            var reloaded = new ExchangeBlackList();
+            reloaded.Init(profile.Settings, (change, saved) => saved());
+            Assert.True(SpinWait.SpinUntil(() => reloaded.IsSymbolFiltered(SPOT, "btcusdt"), 1000));
         }
     }
 }

@@ -524,7 +524,7 @@ namespace LandeRo.Structs
 
         private static bool IsTimeStampValid(long fromTimeStamp, long toTimeStamp)
         {
-            var isFromTimeValid = fromTimeStamp == 0 || fromTimeStamp > TimeOffsetUtcNow;
+            var isFromTimeValid = fromTimeStamp >= 0;
             var isToTimeValid = toTimeStamp == 0 || toTimeStamp > TimeOffsetUtcNow;
             var isToTimeHigherThanFromTime = fromTimeStamp == 0 || toTimeStamp == 0 || toTimeStamp > fromTimeStamp;
             return isFromTimeValid && isToTimeValid && isToTimeHigherThanFromTime;
