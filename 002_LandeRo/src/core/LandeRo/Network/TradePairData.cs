@@ -491,6 +491,9 @@ namespace LandeRo.Network
 			return true;
 		}
 
+		// Market orders have a limit of their own.
+		private double MaxQty(OrderType orderType) => orderType is OrderType.MARKET or OrderType.STOP_MARKET ? marketMaxQty : maxQty;
+
 		public bool LotSizeFilter(decimal qty, ref decimal newQty, OrderType orderType, ref NotificationMessageData exchangeError, bool logError = true)
 		{
 			newQty = qty;
@@ -523,7 +526,7 @@ namespace LandeRo.Network
 				return false;
 			}
 
-			double maxQuantity = orderType is OrderType.MARKET or OrderType.STOP_MARKET ? marketMaxQty : maxQty;
+			double maxQuantity = MaxQty(orderType);
 
 			if (maxQuantity != 0 && (double)newQty > maxQuantity)
 			{
@@ -612,7 +615,7 @@ namespace LandeRo.Network
 		        }
 		        else if (lotSizeFilterResult.notificationCode == NotificationCode.LOT_SIZE_MAXQTY)
 		        {
-			        qty = (decimal)(orderType is OrderType.MARKET or OrderType.STOP_MARKET ? marketMaxQty : maxQty);
+			        qty = (decimal)MaxQty(orderType);
 		        }
 	        }
 
