@@ -375,8 +375,8 @@ namespace TorviNex.Client
             var waitTPSLInfoListData = new BlockingCollection<TPSLInfoListData>();
             var posListData = new ConcurrentDictionary<MarketType, PositionListData>();
             var positionsList = new ConcurrentDictionary<MarketType, HashSet<string>>();
-            int positionSubscriber = -1;
-            int tpslSubscriber = -1;
+            int positionSubscriber = 0;
+            int tpslSubscriber = 0;
 
             try
             {
@@ -441,8 +441,8 @@ namespace TorviNex.Client
             }
             finally
             {
-                if (tpslSubscriber != -1) { _connection.SendAlgorithmTPSLsUnsubscribe(ref tpslSubscriber); }
-                if (positionSubscriber != -1) { _connection.SendUDSUnsubscribe(ref positionSubscriber, _exchangeType); }
+                _connection?.SendAlgorithmTPSLsUnsubscribe(ref tpslSubscriber);
+                _connection?.SendUDSUnsubscribe(ref positionSubscriber, _exchangeType);
                 positionsList = null;
                 posListData = null;
                 waitTPSLInfoListData = null;
