@@ -68,7 +68,6 @@ namespace TorviNex.Commands
                                 _algorithmsData = new(serviceController.GetAlgorithmsData(_cancellation) ?? new());
                                 if (_algorithmsData.Count != 0)
                                 {
-                                    _selectedAlgorithms.Clear();
                                     _request = new() { actionType = AlgorithmData.ActionType.START };
                                 }
                             }
