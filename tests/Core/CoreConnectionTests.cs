@@ -1,9 +1,11 @@
 using System.Diagnostics;
+using System.Net;
 using System.Text;
 using Core;
 using LandeRo;
 using LandeRo.Network;
 using LandeRo.Types;
+using LiteNetLib;
 using Xunit;
 
 namespace TorviNex.Tests.Core
@@ -33,6 +35,13 @@ namespace TorviNex.Tests.Core
             server.Start();
             var client = new UDPClient("127.0.0.1", server.Port, Seed(ExchangeType.BYBIT, "secret-1"));
             var stranger = new UDPClient("127.0.0.1", server.Port, Seed(ExchangeType.BYBIT, "secret-2"));
+            // a plain LiteNetLib server that reads the connection key a client sends
+            string sentKey = null;
+            var observer = new EventBasedNetListener();
+            observer.ConnectionRequestEvent += request => { sentKey = request.Data.GetString(); request.Reject(); };
+            var observerManager = new NetManager(observer) { UnsyncedEvents = true };
+            observerManager.Start(IPAddress.Loopback, IPAddress.IPv6Loopback, 0);
+            var observed = new UDPClient("127.0.0.1", observerManager.LocalPort, Seed(ExchangeType.BYBIT, "secret-1"));
             try
             {
                 client.Run();
@@ -47,9 +56,15 @@ namespace TorviNex.Tests.Core
 
                 stranger.Run();
                 Assert.False(WaitFor(() => stranger.IsConnected, stranger, 1500));
+
+                // The seed the encryption key is made from does not travel in the connect request.
+                Assert.True(WaitFor(() => sentKey != null, observed));
+                Assert.NotEqual(Seed(ExchangeType.BYBIT, "secret-1"), sentKey);
             }
             finally
             {
+                observed.Stop();
+                observerManager.Stop();
                 client.Stop();
                 stranger.Stop();
                 server.Stop();

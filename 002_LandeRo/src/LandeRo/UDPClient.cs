@@ -77,7 +77,7 @@ namespace LandeRo
         public ConnectionInfoData OldConnectionInfo { get; private set; } = new ConnectionInfoData() { connectionId = -1 };
         public ConnectionInfoData ConnectionInfo { get; private set; } = new ConnectionInfoData() { connectionId = -1 };
 
-        /// <param name="connectionKeySeed">Used to calculate the encryption key and as a connection key on the LiteNetLib level</param>
+        /// <param name="connectionKeySeed">Used to calculate the encryption key and the connection key on the LiteNetLib level</param>
         public UDPClient(string address, int port, string connectionKeySeed)
         {
             Address = address;
@@ -101,7 +101,7 @@ namespace LandeRo
             _listener.NetManager = _netManager;
             _msgProcessor.NetManager = _netManager;
             _netManager.Start();
-            _netPeer = _netManager.Connect(address, port, connectionKeySeed);
+            _netPeer = _netManager.Connect(address, port, connectionKey);
             _msgProcessor.NetPeer = _netPeer;
 
             _stopwatch = new Stopwatch();
@@ -114,7 +114,8 @@ namespace LandeRo
 
         public void Reconnect(string address, int port, string connectionKeySeed, int tryCount)
         {
-            _netPeer = _netManager.Connect(address, port, connectionKeySeed);
+            AES256EncryptorPool.GenerateCryptoKey(connectionKeySeed, out var connectionKey);
+            _netPeer = _netManager.Connect(address, port, connectionKey);
             _msgProcessor.NetPeer = _netPeer;
             onReconnectStart?.Invoke(address, port, tryCount);
         }

@@ -15,11 +15,11 @@ namespace LandeRo.Utils
         private static readonly ConcurrentBag<Aes> _pool = new();
 
         /// <summary>
-        /// Both sides derive the key from the connection-key seed alone; the seed itself is the LiteNetLib connection key.
+        /// Both sides derive the key from the connection-key seed alone; the LiteNetLib connection key is another hash of the seed, from which the key can't be had.
         /// </summary>
         public static byte[] GenerateCryptoKey(string connectionKeySeed, out string connectionKey)
         {
-            connectionKey = connectionKeySeed;
+            connectionKey = Convert.ToHexString(HMACSHA256.HashData(Encoding.UTF8.GetBytes(connectionKeySeed), Encoding.UTF8.GetBytes("connection")));
             return SHA256.HashData(Encoding.UTF8.GetBytes(connectionKeySeed));
         }
 
