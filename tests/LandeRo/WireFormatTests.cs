@@ -108,5 +108,19 @@ namespace TorviNex.Tests.LandeRo
             Assert.True(copy.Deserialize(new CoreStatusData(false) { avgCPU = 7 }.Serialize()));
             Assert.Equal((false, 7), (copy.isInitialUpdate, copy.avgCPU));
         }
+
+        [Fact]
+        public void AnEncryptedFrameWithAChangedCipherTextIsRefused()
+        {
+            var key = AES256EncryptorPool.GenerateCryptoKey("BINANCE|seed", out _);
+            var packed = Enumerable.Range(0, 40).Select(x => (byte)x).ToArray();
+            Assert.True(LandeRoUtils.TryEncrypt(NetworkMessageType.INTERNAL, packed, key, out var frame));
+            Assert.True(LandeRoUtils.TryDecrypt(NetworkMessageType.INTERNAL, frame[1..], key, out var plain));
+            Assert.Equal(packed, plain);
+
+            // a bit of the first cipher block (after the type, the flag and the IV) changed on the way
+            frame[2 + 16] ^= 1;
+            Assert.False(LandeRoUtils.TryDecrypt(NetworkMessageType.INTERNAL, frame[1..], key, out _));
+        }
     }
 }

@@ -6,11 +6,12 @@ using System.Text;
 namespace LandeRo.Utils
 {
     /// <summary>
-    /// AES-256 (CBC, PKCS7, a random IV before each cipher text) with pooled Aes instances.
+    /// AES-256 (CBC, PKCS7, a random IV before each cipher text, an HMAC-SHA256 of both after them) with pooled Aes instances.
     /// </summary>
     public static class AES256EncryptorPool
     {
         private const int IV_SIZE = 16;
+        private const int MAC_SIZE = 32;
 
         private static readonly ConcurrentBag<Aes> _pool = new();
 
@@ -30,9 +31,10 @@ namespace LandeRo.Utils
             {
                 var iv = RandomNumberGenerator.GetBytes(IV_SIZE);
                 var cipher = aes.EncryptCbc(data, iv);
-                var result = new byte[IV_SIZE + cipher.Length];
+                var result = new byte[IV_SIZE + cipher.Length + MAC_SIZE];
                 iv.CopyTo(result, 0);
                 cipher.CopyTo(result, IV_SIZE);
+                HMACSHA256.HashData(MacKey(key), result.AsSpan(0, IV_SIZE + cipher.Length), result.AsSpan(IV_SIZE + cipher.Length));
                 return result;
             }
             finally
@@ -46,12 +48,23 @@ namespace LandeRo.Utils
             var aes = Claim(key);
             try
             {
-                return aes.DecryptCbc(data.AsSpan(offset + IV_SIZE), data.AsSpan(offset, IV_SIZE));
+                var body = data.AsSpan(offset, data.Length - offset - MAC_SIZE);
+                if (!CryptographicOperations.FixedTimeEquals(HMACSHA256.HashData(MacKey(key), body), data.AsSpan(data.Length - MAC_SIZE)))
+                {
+                    throw new CryptographicException("The message authentication code does not match");
+                }
+
+                return aes.DecryptCbc(body[IV_SIZE..], body[..IV_SIZE]);
             }
             finally
             {
                 _pool.Add(aes);
             }
+        }
+
+        private static byte[] MacKey(byte[] key)
+        {
+            return HMACSHA256.HashData(key, Encoding.UTF8.GetBytes("mac"));
         }
 
         private static Aes Claim(byte[] key)
