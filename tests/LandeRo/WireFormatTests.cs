@@ -110,6 +110,24 @@ namespace TorviNex.Tests.LandeRo
         }
 
         [Fact]
+        public void MarkersAndWorkingHoursKeepEveryFieldTheyCarry()
+        {
+            var markers = new MarkerData();
+            foreach (var field in typeof(MarkerData).GetFields().Where(x => x.FieldType == typeof(Marker)))
+                field.SetValue(markers, new Marker());
+            markers.lastFunding.LongValue = 1700000000123;
+            var markersCopy = new MarkerData();
+            Assert.True(markersCopy.Deserialize(markers.Serialize()));
+            Assert.Equal(1700000000123L, markersCopy.lastFunding?.LongValue);
+
+            var hours = WorkingHoursData.Default;
+            hours.stopIfOutOfWorkingTime = true;
+            var hoursCopy = new WorkingHoursData();
+            Assert.True(hoursCopy.Deserialize(hours.Serialize()));
+            Assert.True(hoursCopy.stopIfOutOfWorkingTime);
+        }
+
+        [Fact]
         public void AnEncryptedFrameWithAChangedCipherTextIsRefused()
         {
             var key = AES256EncryptorPool.GenerateCryptoKey("BINANCE|seed", out _);

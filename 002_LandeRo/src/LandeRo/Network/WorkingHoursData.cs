@@ -104,6 +104,7 @@ namespace LandeRo.Network
                         length = reader.ReadInt32();
                         var dailyData = reader.ReadBytes(length);
                         this.dailyData.Deserialize(dailyData);
+                        stopIfOutOfWorkingTime = reader.ReadBoolean();
                     }
                     catch (Exception ex)
                     {
@@ -132,6 +133,7 @@ namespace LandeRo.Network
                         weeklyData = this.dailyData.Serialize();
                         writer.Write(weeklyData.Length);
                         writer.Write(weeklyData);
+                        writer.Write(stopIfOutOfWorkingTime);
                         writer.Flush();
                     }
                     catch (Exception ex)

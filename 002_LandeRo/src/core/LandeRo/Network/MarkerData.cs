@@ -128,6 +128,7 @@ namespace LandeRo.Network
                     AddToBinaryWriter(memWriter, tickerPrice);
                     AddToBinaryWriter(memWriter, markPrice);
                     AddToBinaryWriter(memWriter, nextFunding);
+                    AddToBinaryWriter(memWriter, lastFunding);
 
                     memWriter.Flush();
                 }
@@ -173,6 +174,7 @@ namespace LandeRo.Network
                     tickerPrice = ReadFromBinaryReader(dataReader);      
                     markPrice   = ReadFromBinaryReader(dataReader);        
                     nextFunding = ReadFromBinaryReader(dataReader);     
+                    lastFunding = ReadFromBinaryReader(dataReader);
                 }
                 catch (Exception e)
                 {
