@@ -128,6 +128,12 @@ namespace TorviNex.Tests.Bot
             Execute();
             Assert.Equal(PositionStatus.CLOSED, _core.State.Accounts[MarketType.FUTURES].positionList.positions["ethusdt"][PositionSide.BOTH].positionStatus);
 
+            // As text, the command opens with no symbol, and takes a symbol of the given profile's exchange.
+            _user.Send($"#panic sell; profile: {Profile}; market: delivery");
+            _user.WaitForText("Panic Sell", "Market: COIN-M");
+            _user.Send($"#panic sell; profile: {Profile}; market: delivery; symbol: BTCUSD_PERP");
+            _user.WaitForText("Panic Sell", "Market: COIN-M", "Symbol: BTCUSD_PERP");
+
             // With a default profile the command first loads its positions and has no page of its own until they are there.
             var name = ProfileSteps.NewName("panic");
             var core = ProfileSteps.StartCore(name);

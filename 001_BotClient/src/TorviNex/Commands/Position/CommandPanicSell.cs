@@ -28,8 +28,8 @@ namespace TorviNex.Commands
             _request = requestData ?? new() { marketType = MarketType.FUTURES, isPanicSelling = true };
             if (requestData != null && selectedProfiles != null)
             {
-                _ = SetSymbol(requestData.symbol);
                 _selectedProfiles.Rewrite(selectedProfiles);
+                _ = SetSymbol(requestData.symbol ?? string.Empty);
                 return;
             }
             if (_selectedProfiles.profiles.Any())
