@@ -44,12 +44,6 @@ namespace LandeRo.Managers
         /// <param name="oldName">Previous name of a renamed profile, whose directory is removed; empty for a new or unchanged name.</param>
         public bool UpdateOrSaveProfile(ProfileRecord profile, string oldName)
         {
-            if (!string.IsNullOrEmpty(oldName) && oldName.ToLowerInvariant() != profile.DirectoryName
-                && _profiles.TryGetValue(oldName.ToLowerInvariant(), out var oldProfile))
-            {
-                RemoveProfile(oldProfile);
-            }
-
             profile.changedWhen = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
             string profileDir = Path.Combine(_profilesPath, profile.DirectoryName);
@@ -66,6 +60,12 @@ namespace LandeRo.Managers
             if (!SaveKVData(Path.Combine(profileDir, ProfileFileName), ToKVData(profile), false))
             {
                 return false;
+            }
+
+            if (!string.IsNullOrEmpty(oldName) && oldName.ToLowerInvariant() != profile.DirectoryName
+                && _profiles.TryGetValue(oldName.ToLowerInvariant(), out var oldProfile))
+            {
+                RemoveProfile(oldProfile);
             }
 
             _profiles[profile.DirectoryName] = profile;
